@@ -1,0 +1,8 @@
+namespace TelleVel.Data.CommUtils
+{
+    public interface ICommObjectEntryParent
+    {
+        bool IsQueued { get; }
+        object Lock { get; }
+    }
+}

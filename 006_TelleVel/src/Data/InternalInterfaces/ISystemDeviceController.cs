@@ -1,0 +1,10 @@
+using lanbenia.pnds.model.enums;
+
+namespace TelleVel.Data.InternalInterfaces
+{
+    internal interface ISystemDeviceController
+    {
+        ConnectionResult ConnectSystemDevice(ISystemDevice systemDevice);
+        void DisconnectSystemDevice(ISystemDevice systemDevice);
+    }
+}

@@ -1,0 +1,8 @@
+namespace TelleVel.Enums
+{
+    public enum SerializationTypes
+    {
+        XML,
+        JSON
+    }
+}

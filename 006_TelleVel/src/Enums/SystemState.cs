@@ -1,0 +1,12 @@
+namespace TelleVel.Enums
+{
+    public enum SystemState
+    {
+        Disconnected = -1,
+        Idle,
+        Autosetup,
+        MovingTest,
+        FirmwareUpdate,
+        NanoJ,
+    }
+}

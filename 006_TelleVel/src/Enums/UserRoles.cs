@@ -1,0 +1,16 @@
+using System.ComponentModel;
+
+namespace TelleVel.Enums
+{
+    public enum UserRoles
+    {
+        [Description("Expert")]
+        Expert,
+
+        [Description("Engineer")]
+        Engineer,
+
+        [Description("Mechanic")]
+        Mechanic
+    }
+}

@@ -1,0 +1,5 @@
+using lanbenia.pnds.model.data.comm;
+
+namespace TelleVel.Exceptions
+{
+}

@@ -1,0 +1,11 @@
+namespace TelleVel.Models.DataEntries.Interfaces
+{
+    public interface IBitContainerDataEntry: IObjectDictionaryElement
+    {
+       uint GetBitMask { get; }
+
+        int GetMaskedValue { get; }
+
+        bool IsOverlap(IBitContainerDataEntry dataEntry);
+    }
+}

@@ -1,0 +1,15 @@
+using TelleVel.Models.DataEntries.Interfaces;
+using TelleVel.Models.Interfaces;
+using TelleVel.Tree.Interfaces;
+using System;
+using System.Xml.Serialization;
+
+namespace TelleVel.Models.DataEntries
+{
+    [Serializable]
+    public class MaxDataEntry<T> : DataEntry<T>, IMax<T>
+    {
+        [XmlIgnore]
+        public T Max { get; set; }
+    }
+}

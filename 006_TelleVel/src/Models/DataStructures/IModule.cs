@@ -1,0 +1,7 @@
+namespace TelleVel.Models.DataStructures
+{
+    public interface IModule
+    {
+        void AddGroup(ZenneTraPropertiesGroup propertyGroup);
+    }
+}

@@ -1,0 +1,7 @@
+namespace TelleVel.Models.DataStructures
+{
+    public interface IPropertiesGroup
+    {
+        void AddModuleEntry(ViewModels.ProjectComponents.ModuleEntry moduleEntry);
+    }
+}

@@ -1,0 +1,8 @@
+namespace TelleVel.Models.DataStructures.Interfaces
+{
+    public interface IMeasuredValue<T, V>
+    {
+        T Time { get; }
+        V Value { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TelleVel.Models.Interfaces
+{
+    public interface IClipboardOperational : IContainedObject
+    {
+        bool CopyToClipboard();
+    }
+}

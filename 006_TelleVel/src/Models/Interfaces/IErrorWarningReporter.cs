@@ -1,0 +1,10 @@
+using TelleVel.Data;
+using TelleVel.Models.Enums;
+using TelleVel.Tree.Interfaces;
+
+namespace TelleVel.Models.Interfaces
+{
+    public interface IErrorWarningReporter:IErrorReporter, IWarningReporter
+    {
+    }
+}

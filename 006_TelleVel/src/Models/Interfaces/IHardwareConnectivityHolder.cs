@@ -1,0 +1,7 @@
+namespace TelleVel.Models.Interfaces
+{
+    public interface IHardwareConnectivityHolder : IHardwareConnectivity
+    {
+        bool IsHolderHardwareConnectivity();
+    }
+}

@@ -1,0 +1,7 @@
+namespace TelleVel.Models.Interfaces
+{
+    public interface INamedUniqueData : IUniqueData
+    {
+        string Name { get; set; }
+    }
+}

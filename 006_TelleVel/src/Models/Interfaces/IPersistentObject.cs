@@ -1,0 +1,7 @@
+namespace TelleVel.Models.Interfaces
+{
+    public interface IPersistentObject : IContainedObject
+    {
+        bool SaveToFile(string fileName);
+    }
+}

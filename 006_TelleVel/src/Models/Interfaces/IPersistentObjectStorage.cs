@@ -1,0 +1,11 @@
+using System;
+
+namespace TelleVel.Models.Interfaces
+{
+    public interface IPersistentObjectStorage
+    {
+        bool SavePersistent(IPersistentObject persistentObject, string fileName);
+        IPersistentObject LoadPersistent(Type persistentType, string fileName);
+
+    }
+}

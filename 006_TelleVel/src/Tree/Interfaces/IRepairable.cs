@@ -1,0 +1,7 @@
+namespace TelleVel.Tree.Interfaces
+{
+    public interface IRepairable
+    {
+        void Repair(object param);
+    }
+}

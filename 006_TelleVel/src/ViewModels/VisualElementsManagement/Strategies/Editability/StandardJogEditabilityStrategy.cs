@@ -1,0 +1,25 @@
+#region Using Directives
+using TelleVel.Data;
+using TelleVel.ViewModels.ProjectComponents;
+using TelleVel.ViewModels.VisualElementsManagement.Interfaces;
+using lanbenia.pnds.model.enums;
+#endregion //Using Directives
+
+namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
+{
+    /// <summary>
+    /// Represenation of a StandardJogEditabilityStrategy.
+    /// </summary>
+    public class StandardJogEditabilityStrategy : IJogEditabilityStrategy
+    {
+        #region Public Methods
+        /// <summary>
+        /// Checks the editability.
+        /// </summary>
+        public bool CheckEditability(ModuleEntry moduleEntry, IUserLevelService userLevelService, SystemState systemState)
+        {
+            return systemState == SystemState.Ready && moduleEntry.GetZenneTraSystem().DeviceIsInError == false;
+        }
+        #endregion //Public Methods
+    }
+}
