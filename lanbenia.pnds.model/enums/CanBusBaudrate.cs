@@ -1,0 +1,16 @@
+namespace lanbenia.pnds.model.enums
+{
+    /// <summary>
+    /// Baud rates of a CAN bus.
+    /// </summary>
+    public enum CanBusBaudrate
+    {
+        Baud_1000K,
+        Baud_500K,
+        Baud_250K,
+        Baud_125K,
+        Baud_50K,
+        Baud_20K,
+        Baud_10K
+    }
+}
