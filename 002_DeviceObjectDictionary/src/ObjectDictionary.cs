@@ -12,7 +12,6 @@ using Nlc;
 using lanbenia.pnds.model.enums;
 using lanbenia.pnds.model.files;
 using lanbenia.pnds.model.files.od;
-using lanbenia.pnds.model.misc;
 using lanbenia.techbase.filesystem;
 using System;
 using System.Collections.Generic;
@@ -195,8 +194,9 @@ namespace DeviceObjectDictionary
                         subEntriesReadOnly);
 
                     // Loop subentry
-                    for (byte subIndex = 0; subIndex <= objEntry.getMaxSubIndex(); subIndex++)
+                    for (int subIndexValue = 0; subIndexValue <= objEntry.getMaxSubIndex(); subIndexValue++)
                     {
+                        var subIndex = (byte)subIndexValue;
                         // Create subentry
                         ObjectSubEntryBase? sub = null;
 
@@ -220,6 +220,20 @@ namespace DeviceObjectDictionary
                         // to byte, so a length above 255 wraps: 256 bits becomes 0.
                         switch (dataTypeFromNanoLib)
                         {
+                            case Nlc.ObjectEntryDataType.DATA_TYPE_BOOLEAN:
+                                {
+                                    sub = new ObjectSubEntry<bool>(objectEntry,
+                                        false,
+                                        subDataFromFile is null
+                                                ? objEntry.getSubEntry(subIndex).getName()
+                                                : subDataFromFile.Name,
+                                        objEntry.getSubEntry(subIndex).getSubIndex(),
+                                        (ObjectEntryDataType)objEntry.getSubEntry(subIndex).getDataType(),
+                                        (byte)objEntry.getSubEntry(subIndex).getBitLength(),
+                                        objEntry.getSubEntry(subIndex).getSdoAccess(),
+                                        objEntry.getSubEntry(subIndex).getPdoAccess());
+                                    break;
+                                }
                             case Nlc.ObjectEntryDataType.DATA_TYPE_UNSIGNED8:
                                 {
                                     // The second argument is the starting value for the chosen CLR

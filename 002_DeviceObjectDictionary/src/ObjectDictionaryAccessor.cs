@@ -3,6 +3,7 @@
  * receive it through IObjectDictionaryComm.
  */
 using System.Collections.Immutable;
+using System.Linq;
 
 namespace DeviceObjectDictionary
 {
@@ -13,6 +14,14 @@ namespace DeviceObjectDictionary
         public ObjectDictionaryAccessor(ImmutableArray<ObjectEntry> objectEntryRegistry)
         {
             this.objectEntryRegistry = objectEntryRegistry;
+        }
+
+        /// <summary>
+        /// The sub entry at the given index and sub index, or null if the dictionary has none.
+        /// </summary>
+        public ObjectSubEntryBase GetObject(ushort index, byte subIndex)
+        {
+            return objectEntryRegistry[index]?.SubEntries.FirstOrDefault(s => s.SubIndex == subIndex);
         }
     }
 }

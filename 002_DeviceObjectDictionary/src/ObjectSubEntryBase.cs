@@ -6,7 +6,6 @@
 using Nlc;
 using lanbenia.pnds.model.enums;
 using lanbenia.pnds.model.files;
-using lanbenia.pnds.model.misc;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;

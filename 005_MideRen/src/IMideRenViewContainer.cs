@@ -1,7 +1,7 @@
 namespace MideRen {
     using System.Diagnostics.CodeAnalysis;
     using System.Windows.Media;
-    using MideRen.Properties;
+    using global::MideRen.Properties;
     /// <summary>
     /// The context interface for an <see cref="IMideRenView" />
     /// </summary>

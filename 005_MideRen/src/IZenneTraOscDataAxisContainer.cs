@@ -7,7 +7,7 @@ namespace MideRen {
     using System.Diagnostics.CodeAnalysis;
     using System.Windows;
     using System.Windows.Media.TextFormatting;
-    using MideRen.Properties;
+    using global::MideRen.Properties;
     internal interface IZenneTraOscDataAxisContainer : INotifyPropertyChanged {
         /// <summary>
         /// The number of ticks to show on the axis.

@@ -22,7 +22,7 @@ namespace MideRen {
         /// <summary>
         /// Gets a data series iterator.
         /// </summary>
-        /// <returns>A new iterator. Initially pointing at the second data item in the series.</returns>
+        /// <returns>A new iterator. Initially pointing at the first data item in the series.</returns>
         IZenneTraOscDataSeriesIterator GetIterator();
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Defines a two-way cursor over a time-ordered data series, which the series hands out from
- * GetIterator already positioned at its second item. Callers step with MovePrevious and MoveNext.
+ * GetIterator already positioned at its first item. Callers step with MovePrevious and MoveNext.
  * Each returns false and leaves the position unchanged at an end. Callers can also jump with
  * FindLastLessOrEqual and FindFirstEqualOrGreater, which search by time and so rely on the series'
  * strictly increasing times. For example, with samples at times 1, 2 and 4, searching for 3 lands

@@ -78,10 +78,10 @@ namespace MideRen
         public void AddData(double time, double value)
         {
             // Equal times pass this check; only a time earlier than the last one is refused,
-            // before the lock is taken and before anything changes.
-            if (time < _lastTimeValue)
+            // before the lock is taken and before anything changes. The first sample may have any time.
+            if (_length > 0 && time < _lastTimeValue)
             {
-                throw new ArgumentOutOfRangeException(paramName: "The sampling time is not sequential.");
+                throw new ArgumentOutOfRangeException(nameof(time), "The sampling time is not sequential.");
             }
 
             lock (_dataBlocksList)
@@ -250,6 +250,11 @@ namespace MideRen
             /// </returns>
             public bool MovePrevious()
             {
+                if (!Attach())
+                {
+                    return false;
+                }
+
                 // Within a block, step back one slot.
                 if (_valueIndex > 0)
                 {
@@ -277,6 +282,11 @@ namespace MideRen
             /// </returns>
             public bool MoveNext()
             {
+                if (!Attach())
+                {
+                    return false;
+                }
+
                 // Steps forward while a filled slot follows in the current block.
                 if (_valueIndex < _linkedListNode.Value.Size - 1)
                 {
@@ -296,6 +306,21 @@ namespace MideRen
                 // At the last sample of the series, including the end of a partly filled last
                 // block, the position stays where it is.
                 return false;
+            }
+
+            /// <summary>
+            /// An iterator taken from an empty series starts at the first sample once one exists.
+            /// </summary>
+            /// <returns><c>true</c> if the iterator points at a sample.</returns>
+            private bool Attach()
+            {
+                if (_linkedListNode == null)
+                {
+                    _linkedListNode = _parent._dataBlocksList.First;
+                    _valueIndex = 0;
+                }
+
+                return _linkedListNode != null;
             }
 
             /// <summary>

@@ -6,7 +6,7 @@ namespace MideRen
     {
         public ZenneTraViewPort(double startTime, double endTime)
         {
-            if (startTime != 0 && endTime != 0 && startTime >= endTime) throw new ArgumentException(Properties.Resources.ZenneTraViewPort_ZenneTraViewPort_Start_time_must_be_before_the_end_time);
+            if ((startTime != 0 || endTime != 0) && startTime >= endTime) throw new ArgumentException(Properties.Resources.ZenneTraViewPort_ZenneTraViewPort_Start_time_must_be_before_the_end_time);
             StartTime = startTime;
             EndTime = endTime;
         }

@@ -1,6 +1,5 @@
 namespace DeviceObjectDictionary.Helpers
 {
-    using DorlaDor;
     using System;
     using System.Collections.ObjectModel;
     using System.Globalization;
@@ -219,7 +218,7 @@ namespace DeviceObjectDictionary.Helpers
         public String ValueHex { get; set; }
 
 
-        public Nlc.String_String_Map DefaultValues { get; set; }
+        public Nlc.StringStringMap DefaultValues { get; set; }
 
         public String DefaultValue(int index)
         {

@@ -161,7 +161,7 @@ namespace DorlaDor
                     BusHardwareId = oldBusHardwareId;
 
                     Nlc.DeviceIdVector foundDevices = new Nlc.DeviceIdVector();
-                    if (scanEventHandler != null)
+                    scanEventHandler ??= new ScanEventHandler(ScanEventHandler);
                     {
                         scanEventHandler(this, Nlc.BusScanInfo.BUS_SCAN_INFO_START, foundDevices, 0);
 
@@ -221,7 +221,7 @@ namespace DorlaDor
         /// <param name="transferUpdateEventHandler">Callback function to signal the updating progress restul. (Default is @ref lanbenia.pnds.com.BusAdapterBase.TransferUpdateEventHandler)</param>
         public override void UpdateFirmware(Nlc.DeviceHandle handle, byte[] firmwareData, TransferUpdateEventHandler transferUpdateEventHandler)
         {
-            if (GetDeviceConnectionState(handle) == Nlc.DeviceConnectionStateInfo.DEVICE_CONNECTION_BOOTLOADER_STATE_INFO)
+            if (GetDeviceConnectionState(handle) == Nlc.DeviceConnectionStateInfo.DeviceConnectedToBootloader)
             {
                 base.UpdateFirmware(handle, firmwareData, transferUpdateEventHandler);
                 return;

@@ -16,7 +16,7 @@ namespace DorlaDor
 
         public BusAdapterCanOpen(Nlc.NanoLibAccessor accessor, Nlc.BusHardwareId busHwId) : base( accessor, busHwId)
         {
-            Baudrate = CanBusBaudrate.CANBAUD_1000K;
+            Baudrate = CanBusBaudrate.Baud_1000K;
         }
 
         public CanBusBaudrate Baudrate { 
@@ -41,13 +41,13 @@ namespace DorlaDor
             String tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_1000K;
             switch (Baudrate)
             {
-                case CanBusBaudrate.CANBAUD_1000K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_1000K; break;
-                case CanBusBaudrate.CANBAUD_500K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_500K; break;
-                case CanBusBaudrate.CANBAUD_250K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_250K; break;
-                case CanBusBaudrate.CANBAUD_125K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_125K; break;
-                case CanBusBaudrate.CANBAUD_50K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_50K; break;
-                case CanBusBaudrate.CANBAUD_20K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_20K; break;
-                case CanBusBaudrate.CANBAUD_10K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_10K; break;
+                case CanBusBaudrate.Baud_1000K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_1000K; break;
+                case CanBusBaudrate.Baud_500K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_500K; break;
+                case CanBusBaudrate.Baud_250K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_250K; break;
+                case CanBusBaudrate.Baud_125K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_125K; break;
+                case CanBusBaudrate.Baud_50K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_50K; break;
+                case CanBusBaudrate.Baud_20K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_20K; break;
+                case CanBusBaudrate.Baud_10K: tmpBaudrate = defaultOptions.canBus.baudRate.BAUD_RATE_10K; break;
             }
             options.addOption(defaultOptions.canBus.BAUD_RATE_OPTIONS_NAME, tmpBaudrate);
 

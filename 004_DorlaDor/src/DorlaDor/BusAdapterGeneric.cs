@@ -497,13 +497,7 @@ namespace DorlaDor
             var bootloaderVec = new ByteVector(bootloaderData);
             var firmwareVec = new ByteVector(firmwareData);
 
-            ResultVoid rv = Accessor.uploadFirmware(handle, firmwareVec, callback);
-            if (rv.hasError())
-            {
-                throw new DorlaDorException(rv);
-            }
-
-            rv = Accessor.uploadBootloaderFirmware(handle, bootloaderVec, firmwareVec, callback);
+            ResultVoid rv = Accessor.uploadBootloaderFirmware(handle, bootloaderVec, firmwareVec, callback);
             if (rv.hasError())
             {
                 throw new DorlaDorException(rv);

@@ -110,6 +110,7 @@ namespace DorlaDor
         public override Nlc.DeviceIdVector ScanBus(ScanEventHandler scanEventHandler)
         {
             Nlc.DeviceIdVector deviceIds = new Nlc.DeviceIdVector();
+            scanEventHandler ??= (sender, info, devicesFound, data) => new Nlc.ResultVoid();
 
             if (scanEventHandler(this, Nlc.BusScanInfo.BUS_SCAN_INFO_START, deviceIds, 0).hasError())
             {

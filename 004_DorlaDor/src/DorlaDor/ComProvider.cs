@@ -31,6 +31,7 @@ namespace DorlaDor
 
                 // Shutdown zennetra studio, because zennetra studio depends on comProvider and cannot be used.
                 Application.Current.Shutdown();
+                return;
             }
 
             // Names are matched after trimming and lower-casing, so " Debug " selects

@@ -63,7 +63,7 @@ namespace TelleVel.Data
         void UpdateBootloader(byte[] bootloaderData, TransferUpdateEventHandler transferUpdateEventHandler);
         void UpdateNanoJ(byte[] nanoJData, TransferUpdateEventHandler transferUpdateEventHandler);
 
-        lanbenia.pnds.model.enums.NanoJProgramStatus RunNanoJProgram(); 
+        TelleVel.Enums.NanoJProgramStatus RunNanoJProgram(); 
 
         void MotorJogVelocity(int velocity, int acceleration, int deceleration);
         void SetVelocityProfileMode();

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 
 namespace TelleVel.Data
 {

@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.Models;
 using TelleVel.Models.DataEntries;
 using TelleVel.Models.DataEntries.Interfaces;
@@ -136,7 +137,7 @@ namespace TelleVel.Data
                     SubIndex = bitEntry.SubIndex,
                     IsSafeValue = true,
                     ValueType = bitEntry.ValueType,
-                    DataEntryType = DataEntryType.Virtual
+                    DataEntryType = DataEntryType.Temporary
                 };
                 newEntry.SetID(Guid.Empty);
 
@@ -200,8 +201,8 @@ namespace TelleVel.Data
                             Index = index,
                             SubIndex = subindex,
                             IsSafeValue = true,
-                            ValueType = DeviceObjectDictionary.ObjectEntryDataType.INTEGER32,
-                            DataEntryType = DataEntryType.Virtual,
+                            ValueType = DeviceObjectDictionary.ObjectEntryDataType.I32,
+                            DataEntryType = DataEntryType.Temporary,
                             Owner = item
                         };
                         dataEntry.SetID(Guid.Empty);
@@ -218,8 +219,8 @@ namespace TelleVel.Data
                             Index = index,
                             SubIndex = subindex,
                             IsSafeValue = true,
-                            ValueType = DeviceObjectDictionary.ObjectEntryDataType.INTEGER32,
-                            DataEntryType = DataEntryType.Virtual,
+                            ValueType = DeviceObjectDictionary.ObjectEntryDataType.I32,
+                            DataEntryType = DataEntryType.Temporary,
                             Owner = item
                         };
                         dataEntry.SetID(Guid.Empty);
@@ -236,8 +237,8 @@ namespace TelleVel.Data
                             Index = index,
                             SubIndex = subindex,
                             IsSafeValue = true,
-                            ValueType = DeviceObjectDictionary.ObjectEntryDataType.INTEGER32,
-                            DataEntryType = DataEntryType.Virtual,
+                            ValueType = DeviceObjectDictionary.ObjectEntryDataType.I32,
+                            DataEntryType = DataEntryType.Temporary,
                             Owner = item
                         };
                         dataEntry.SetID(Guid.Empty);
@@ -254,8 +255,8 @@ namespace TelleVel.Data
                             Index = index,
                             SubIndex = subindex,
                             IsSafeValue = true,
-                            ValueType = DeviceObjectDictionary.ObjectEntryDataType.INTEGER32,
-                            DataEntryType = DataEntryType.Virtual,
+                            ValueType = DeviceObjectDictionary.ObjectEntryDataType.I32,
+                            DataEntryType = DataEntryType.Temporary,
                             Owner = item
                         };
                         dataEntry.SetID(Guid.Empty);

@@ -33,6 +33,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using System.Text;
 using CommonServiceLocator;
 
@@ -483,7 +484,7 @@ namespace TelleVel.Data
 
 			private void ConnectDeviceTask()
 			{
-				ConnectionResult connectionResult = ConnectionResult.Fail;
+				ConnectionResult connectionResult = ConnectionResult.DeviceNotConnected;
 				try
 				{
 					try
@@ -492,7 +493,7 @@ namespace TelleVel.Data
 						// finally block resets the device to Disconnected.
 						if (!Id.IsValid)
 						{
-							connectionResult = ConnectionResult.BusIdNotValid;
+							connectionResult = ConnectionResult.InvalidNodeID;
 							return;
 						}
 						lock (deviceController)
@@ -514,7 +515,7 @@ namespace TelleVel.Data
 						// BusIdNotValid.
 						if (!(Id as SystemDeviceBusId).GetAsUInt(out var v))
 						{
-							connectionResult = ConnectionResult.BusIdNotValid;
+							connectionResult = ConnectionResult.InvalidNodeID;
 							return;
 						}
 						DeviceId deviceId;
@@ -547,7 +548,7 @@ namespace TelleVel.Data
 					}
 					catch (Exception exception4)
 					{
-						connectionResult = ConnectionResult.Fail;
+						connectionResult = ConnectionResult.DeviceNotConnected;
 						Log.Error(exception4, string.Format(Resources.SystemDevice_ConnectDeviceTask_Unable_to_init_the_device___0_, exception4.Message));
 						return;
 					}
@@ -567,7 +568,7 @@ namespace TelleVel.Data
 						adapter.DisconnectDevice(deviceHandle);
 						adapter.RemoveDevice(deviceHandle);
 						Log.Error(exception3, string.Format(Resources.SystemDevice_ConnectDeviceTask_Unable_to_connect_to_the_device___0_, exception3.Message));
-						connectionResult = ConnectionResult.Fail;
+						connectionResult = ConnectionResult.DeviceNotConnected;
 						return;
 					}
 					if (latestConnectionStateInfo == DeviceConnectionStateInfo.DeviceConnectedToFirmware)
@@ -599,7 +600,7 @@ namespace TelleVel.Data
 							Id.SecondaryBusId = BusAddressConverter.MacAddressToString(array);
 						}
 					}
-					connectionResult = ConnectionResult.Success;
+					connectionResult = ConnectionResult.Connected;
 					// Setting the property starts the worker threads when the drive runs firmware,
 					// before the identity reads below.
 					ConnectionState = latestConnectionStateInfo;
@@ -674,7 +675,7 @@ namespace TelleVel.Data
 				}
 				finally
 				{
-					if (connectionResult != ConnectionResult.Success)
+					if (connectionResult != ConnectionResult.Connected)
 					{
 						// Reached on every exit, including the early returns. On failure the
 						// adapter is dropped and the state goes back to Disconnected. On success
@@ -801,11 +802,11 @@ namespace TelleVel.Data
 				int num = ReadObject(0x2301, 0);
 				if ((num & 4) > 0)
 				{
-					return NanoJProgramStatus.WaitingForStartPosition;
+					return NanoJProgramStatus.StoppedWithError;
 				}
 				if ((num & 1) > 0)
 				{
-					return NanoJProgramStatus.AlreadyRunning;
+					return NanoJProgramStatus.AlreadyStarted;
 				}
 				WriteObject(0x2300, 0, 1);
 				Stopwatch stopwatch = new Stopwatch();
@@ -816,14 +817,14 @@ namespace TelleVel.Data
 					num = ReadObject(0x2301, 0);
 					if ((num & 4) > 0)
 					{
-						return NanoJProgramStatus.WaitingForStartPosition;
+						return NanoJProgramStatus.StoppedWithError;
 					}
 					if ((num & 1) > 0)
 					{
-						return NanoJProgramStatus.Success;
+						return NanoJProgramStatus.Started;
 					}
 				}
-				return NanoJProgramStatus.NanoJNotStarted;
+				return NanoJProgramStatus.StartFail;
 			}
 
 			public void FreeSampler()
@@ -1624,11 +1625,11 @@ namespace TelleVel.Data
 							// one group share index and subindex.
 							switch (dataType)
 							{
-							case ObjectEntryDataType.OctetString:
-							case ObjectEntryDataType.Domain:
+							case ObjectEntryDataType.OS:
+							case ObjectEntryDataType.DOMAIN:
 								value = ReadBytes(index, subIndex);
 								break;
-							case ObjectEntryDataType.VisibleString:
+							case ObjectEntryDataType.VS:
 								value = ReadString(index, subIndex);
 								break;
 							default:
@@ -1643,11 +1644,11 @@ namespace TelleVel.Data
 							{
 								switch (dataType)
 								{
-								case ObjectEntryDataType.OctetString:
-								case ObjectEntryDataType.Domain:
+								case ObjectEntryDataType.OS:
+								case ObjectEntryDataType.DOMAIN:
 									(entry as CommObjectEntry<byte[]>).Value = (byte[])value;
 									break;
-								case ObjectEntryDataType.VisibleString:
+								case ObjectEntryDataType.VS:
 									(entry as CommObjectEntry<string>).Value = (string)value;
 									break;
 								default:
@@ -1690,9 +1691,9 @@ namespace TelleVel.Data
 						{
 							switch (entry.DataType)
 							{
-							case ObjectEntryDataType.VisibleString:
-							case ObjectEntryDataType.OctetString:
-							case ObjectEntryDataType.Domain:
+							case ObjectEntryDataType.VS:
+							case ObjectEntryDataType.OS:
+							case ObjectEntryDataType.DOMAIN:
 								// String and byte types cannot be written here. The thrown
 								// exception is logged like a failed write, and the next entry is
 								// still written.

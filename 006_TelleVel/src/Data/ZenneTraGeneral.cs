@@ -11,16 +11,16 @@ namespace TelleVel.Data
         {
             var result = new List<string>();
 
-            result.Add(ObjectEntryDataType.Boolean.ToString());
-            result.Add(ObjectEntryDataType.Int8.ToString());
-            result.Add(ObjectEntryDataType.Int16.ToString());
-            result.Add(ObjectEntryDataType.Int32.ToString());
-            result.Add(ObjectEntryDataType.UInt8.ToString());
-            result.Add(ObjectEntryDataType.UInt16.ToString());
-            result.Add(ObjectEntryDataType.UInt32.ToString());
-            result.Add(ObjectEntryDataType.Real32.ToString());
+            result.Add(ObjectEntryDataType.Bool.ToString());
+            result.Add(ObjectEntryDataType.I8.ToString());
+            result.Add(ObjectEntryDataType.I16.ToString());
+            result.Add(ObjectEntryDataType.I32.ToString());
+            result.Add(ObjectEntryDataType.U8.ToString());
+            result.Add(ObjectEntryDataType.U16.ToString());
+            result.Add(ObjectEntryDataType.U32.ToString());
+            result.Add(ObjectEntryDataType.REAL32.ToString());
             result.Add(ObjectEntryDataType.Real64.ToString());
-            result.Add(ObjectEntryDataType.VisibleString.ToString());
+            result.Add(ObjectEntryDataType.VS.ToString());
             result.Add(ObjectEntryDataType.Int24.ToString());
             result.Add(ObjectEntryDataType.Int40.ToString());
             result.Add(ObjectEntryDataType.Int48.ToString());

@@ -33,7 +33,8 @@ namespace TelleVel.Enums
 		Disconnected = -1,
 		Idle = 0,
 		SystemRunning = 1,
-		SystemFault = 2
+		SystemFault = 2,
+		ReadOnly = 3
 	}
 
 	public enum DataEntryType
@@ -91,7 +92,11 @@ namespace TelleVel.Enums
         [System.Runtime.Serialization.EnumMember(Value = "ReadOnlyKeyValueList")]
         ReadOnlyKeyValueList,
         [System.Runtime.Serialization.EnumMember(Value = "MemoTextControl")]
-        MemoTextControl
+        MemoTextControl,
+        [System.Runtime.Serialization.EnumMember(Value = "PdoMappingControl")]
+        PdoMappingControl,
+        [System.Runtime.Serialization.EnumMember(Value = "ReadOnlyTableViewControl")]
+        ReadOnlyTableViewControl
     }
 
 	internal enum JogMode { AbsolutePosition, RelativePosition, Current, EngineSpeed };
@@ -116,7 +121,35 @@ namespace TelleVel.Enums
 		[Description("REAL32")]
 		REAL32,
 		[Description("REAL32Exp")]
-		REAL32Exp
+		REAL32Exp,
+		[Description("ASCII")]
+		ASCII,
+		[Description("BIN")]
+		Binary,
+		[Description("INT")]
+		Int,
+		[Description("DEC5")]
+		Dec5,
+		[Description("DEC6")]
+		Dec6,
+		[Description("HEX8")]
+		Hex8,
+		[Description("DP16S")]
+		Dp16s,
+		[Description("DP32S")]
+		Dp32s,
+		[Description("DPOS16S")]
+		DpOs16s,
+		[Description("DPOS32S")]
+		DpOs32s,
+		[Description("HEXDP16U")]
+		HexDp16u,
+		[Description("HEXDP32U")]
+		HexDp32u,
+		[Description("HEXDP32U1")]
+		HexDp32u1,
+		[Description("HEX ASCII")]
+		Hex_Multi_Ascii
 	}
 
 	public enum NanoJProgramStatus

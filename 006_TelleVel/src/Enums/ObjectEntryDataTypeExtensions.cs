@@ -8,19 +8,19 @@ namespace TelleVel.Enums
         {
             switch (value)
             {
-                case ObjectEntryDataType.UNSIGNED8:
+                case ObjectEntryDataType.U8:
                     return ValueTypes.U8;
-                case ObjectEntryDataType.UNSIGNED16:
+                case ObjectEntryDataType.U16:
                     return ValueTypes.U16;
-                case ObjectEntryDataType.UNSIGNED32:
+                case ObjectEntryDataType.U32:
                     return ValueTypes.U32;
-                case ObjectEntryDataType.INTEGER8:
+                case ObjectEntryDataType.I8:
                     return ValueTypes.I8;
-                case ObjectEntryDataType.INTEGER16:
+                case ObjectEntryDataType.I16:
                     return ValueTypes.I16;
-                case ObjectEntryDataType.INTEGER32:
+                case ObjectEntryDataType.I32:
                     return ValueTypes.I32;
-                case ObjectEntryDataType.VisibleString:
+                case ObjectEntryDataType.VS:
                     return ValueTypes.VS;
                 default:
                     return ValueTypes.I16;

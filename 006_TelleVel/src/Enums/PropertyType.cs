@@ -64,6 +64,48 @@ namespace TelleVel.Enums
         BitShift,
         [Description("Items list")]
         ItemsList,
+        [Description("Actual bit")]
+        ActualBit,
+        [Description("Auto import actual values")]
+        AutoImportActualValues,
+        [Description("Auto read object")]
+        AutoReadObject,
+        [Description("Bool value")]
+        BoolValue,
+        [Description("Boxes")]
+        Boxes,
+        [Description("Button")]
+        Button1,
+        [Description("Default color")]
+        DefaultColor,
+        [Description("Default text")]
+        DefaultText,
+        [Description("File content")]
+        IDLCodeEditorFileContent,
+        [Description("File path")]
+        IDLCodeEditorFilePath,
+        [Description("Code")]
+        IDLCodeEditorText,
+        [Description("Write protected")]
+        IsMechWriteProtected,
+        [Description("Mask value")]
+        MaskValue,
+        [Description("Max value")]
+        MaxValue,
+        [Description("Min value")]
+        MinValue,
+        [Description("Name")]
+        Name,
+        [Description("Object type")]
+        ObjectType,
+        [Description("Type")]
+        Type,
+        [Description("Unique identifier")]
+        UniqueIdentifier,
+        [Description("Unit")]
+        Unit,
+        [Description("Value")]
+        Value,
     }
 
     public enum PropertyTypeEnum
@@ -77,6 +119,8 @@ namespace TelleVel.Enums
         [Description("Button")]
         Button,
         [Description("Date picker")]
-        DatePicker
+        DatePicker,
+        [Description("Color picker")]
+        ColorPicker
     }
 }

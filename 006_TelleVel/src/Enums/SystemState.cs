@@ -8,5 +8,9 @@ namespace TelleVel.Enums
         MovingTest,
         FirmwareUpdate,
         NanoJ,
+        Busy,
+        Error,
+        RealTimeIntraNet,
+        RealTimeInterNet
     }
 }

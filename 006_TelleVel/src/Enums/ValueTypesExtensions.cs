@@ -9,21 +9,21 @@ namespace TelleVel.Enums
             switch (value)
             {
                 case ValueTypes.U8:
-                    return ObjectEntryDataType.UNSIGNED8;
+                    return ObjectEntryDataType.U8;
                 case ValueTypes.U16:
-                    return ObjectEntryDataType.UNSIGNED16;
+                    return ObjectEntryDataType.U16;
                 case ValueTypes.U32:
-                    return ObjectEntryDataType.UNSIGNED32;
+                    return ObjectEntryDataType.U32;
                 case ValueTypes.I8:
-                    return ObjectEntryDataType.INTEGER8;
+                    return ObjectEntryDataType.I8;
                 case ValueTypes.I16:
-                    return ObjectEntryDataType.INTEGER16;
+                    return ObjectEntryDataType.I16;
                 case ValueTypes.I32:
-                    return ObjectEntryDataType.INTEGER32;
+                    return ObjectEntryDataType.I32;
                 case ValueTypes.VS:
-                    return ObjectEntryDataType.VisibleString;
+                    return ObjectEntryDataType.VS;
                 default:
-                    return ObjectEntryDataType.INTEGER16;
+                    return ObjectEntryDataType.I16;
             }
         }
     }

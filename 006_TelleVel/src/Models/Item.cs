@@ -7,6 +7,7 @@ using TelleVel.Models.Interfaces;
 using TelleVel.Tree;
 using TelleVel.Tree.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 
 namespace TelleVel.Models
 {

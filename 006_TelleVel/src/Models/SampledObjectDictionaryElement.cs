@@ -23,14 +23,14 @@ namespace TelleVel.Models
             ulong signExpanded = 0;
             switch (dataType)
             {
-                case ObjectEntryDataType.Unsigned8:
+                case ObjectEntryDataType.U8:
                     if (value <= byte.MaxValue && value > sbyte.MaxValue)
                     {
                         signExpanded = 0xFFFF_FFFF_FFFF_FF00;
                     }
                     break;
-                case ObjectEntryDataType.Unsigned16:
-                case ObjectEntryDataType.Boolean:
+                case ObjectEntryDataType.U16:
+                case ObjectEntryDataType.Bool:
                 case ObjectEntryDataType.Unsigned24:
                 case ObjectEntryDataType.Boolean2:
                     if (value <= UInt16.MaxValue && value > Int16.MaxValue)
@@ -38,7 +38,7 @@ namespace TelleVel.Models
                         signExpanded = 0xFFFF_FFFF_FFFF_0000;
                     }
                     break;
-                case ObjectEntryDataType.Unsigned32:
+                case ObjectEntryDataType.U32:
                 case ObjectEntryDataType.Unsigned40:
                 case ObjectEntryDataType.Bit36:
                     if (value <= UInt32.MaxValue && value > Int32.MaxValue)

@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.Common;
 using TelleVel.Models;
 using TelleVel.Models.DataStructures;
@@ -110,15 +111,15 @@ namespace TelleVel.ViewModels
         {
             switch (this.ZenneTraActualValueModuleEntry.ControlType)
             {
-                case ActualValuesControlTypeEnum.StandardText:
+                case ActualValuesControlTypeEnum.StandardTextControl:
                     return new ActualValues.TextActualValuesControlViewModel(this.ModuleEntry as ZenneTraActualValueModuleEntry);
-                case ActualValuesControlTypeEnum.Led1:
+                case ActualValuesControlTypeEnum.Led1Control:
                     return new ActualValues.Led1ActualValuesControlViewModel(this.ModuleEntry as ZenneTraActualValueModuleEntry);
-                case ActualValuesControlTypeEnum.Led8:
+                case ActualValuesControlTypeEnum.Led8Control:
                     return new ActualValues.Led8ActualValuesControlViewModel(this.ModuleEntry as ZenneTraActualValueModuleEntry);
-                case ActualValuesControlTypeEnum.Monitor:
+                case ActualValuesControlTypeEnum.TextValuesControl:
                     return new ActualValues.MonitorTextValuesControlViewModel(this.ModuleEntry as ZenneTraActualValueModuleEntry);
-                case ActualValuesControlTypeEnum.Undefined:
+                case ActualValuesControlTypeEnum.Unknown:
                 default:
                     throw new ArgumentOutOfRangeException("Invalid Actual Value Control Type.");
             }

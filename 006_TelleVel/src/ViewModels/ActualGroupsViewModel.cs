@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.Models.DataEntries;
 using TelleVel.Models.DataStructures;
 using TelleVel.ViewModels.Dialogs;
@@ -128,7 +129,7 @@ namespace TelleVel.ViewModels
                         Index = 100,
                         Subindex = 0,
                         ControlType = controlType,
-                        Accessibility = UserRoles.user
+                        Accessibility = UserRoles.Mechanic
                     };
 
                     var newDataEntry = DataEntryFactory.CreateDataEntry(item as IObjectDictionaryElement, (item as IObjectDictionaryElement).ValueType);

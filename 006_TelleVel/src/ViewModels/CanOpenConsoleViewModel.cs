@@ -16,7 +16,6 @@ using Newtonsoft.Json;
 using lanbenia.pnds.model.console;
 using lanbenia.pnds.model.enums.console;
 using TelleVel.Data;
-using TelleVel.Environment;
 using TelleVel.Models;
 using TelleVel.Models.DataStructures;
 using TelleVel.Services.Scripting;
@@ -210,7 +209,7 @@ public class CanOpenConsoleViewModel : ViewModelBase
             // Without an adapter, a current system, or a device that is not DISCONNECTED, nothing
             // is sent and nothing goes into history.
             if (projectService.CommService.Adapter is not null && projectService.CurrentSystem is not null &&
-                projectService.CurrentSystem.SystemDevice.ConnectionState != DeviceConnectionState.DISCONNECTED)
+                projectService.CurrentSystem.SystemDevice.ConnectionState != Nlc.DeviceConnectionStateInfo.DeviceConnectedToNone)
             {
                 AddResponse(command);
             }

@@ -6,6 +6,7 @@ using TelleVel.Models.Helpers;
 using TelleVel.Properties;
 using TelleVel.Utils.ChmParser;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using DorlaDor;
 using System;
 using System.Collections.ObjectModel;

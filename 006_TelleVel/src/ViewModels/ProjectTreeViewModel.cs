@@ -27,6 +27,7 @@ namespace TelleVel.ViewModels
     using System.Windows;
     using LanbeniaCodeEditor.ViewModel;
     using lanbenia.pnds.model.enums;
+    using TelleVel.Enums;
     using TelleVel.Common;
     using TelleVel.Models.DataStructures;
     using TelleVel.ViewModels.ProjectTree;
@@ -83,7 +84,7 @@ namespace TelleVel.ViewModels
             IsProjectTreeEnabled = true;
             // Admin users start with the tab hidden, and every other user level starts with it
             // shown.
-            this.TabNanoJIsVisible = uiControlService.CurrentUserLevel == UserRoles.Admin ? false : true;
+            this.TabNanoJIsVisible = uiControlService.CurrentUserLevel == UserRoles.Expert ? false : true;
         }
 
         /// <summary>
@@ -854,13 +855,13 @@ namespace TelleVel.ViewModels
         {
             // Dragging is blocked while the project is online. Project is read without a null
             // check, so a project must be loaded.
-            return ProjectService.Project.State != ProjectState.Online;
+            return ProjectService.Project.State != ProjectState.SystemRunning;
         }
 
         private bool CanDropItem()
         {
             // Dropping uses the same online check as dragging, so DragOver and Drop agree.
-            return ProjectService.Project.State != ProjectState.Online;
+            return ProjectService.Project.State != ProjectState.SystemRunning;
         }
 
         /// <summary>

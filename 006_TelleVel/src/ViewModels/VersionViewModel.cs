@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.pnds.view.style;
 using TelleVel.Data;
 using TelleVel.Models.DataStructures;
@@ -119,7 +120,7 @@ namespace TelleVel.ViewModels
         {
             get
             {
-                return this.currentSystem == null || (this.currentSystem != null && ((this.currentSystem.State == SystemState.Stopped) || (int)this.currentSystem.State == -1));
+                return this.currentSystem == null || (this.currentSystem != null && ((this.currentSystem.State == SystemState.Idle) || (int)this.currentSystem.State == -1));
             }
         }
 
@@ -174,7 +175,7 @@ namespace TelleVel.ViewModels
         {
             get
             {
-                return this.IsConnected && (this.currentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.Connected) ?
+                return this.IsConnected && (this.currentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware) ?
                     this.currentSystem.SystemDevice.FirmwareBuildId : string.Empty;
             }
         }
@@ -185,7 +186,7 @@ namespace TelleVel.ViewModels
             {
                 try
                 {
-                    return this.IsConnected && (this.currentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.Connected) ?
+                    return this.IsConnected && (this.currentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware) ?
                         this.currentSystem.SystemDevice.SerialNumber : string.Empty;
                 }
                 catch

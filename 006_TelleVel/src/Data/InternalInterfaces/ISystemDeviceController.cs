@@ -1,4 +1,5 @@
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 
 namespace TelleVel.Data.InternalInterfaces
 {

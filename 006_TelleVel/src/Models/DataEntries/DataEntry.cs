@@ -1,6 +1,7 @@
 using DeviceObjectDictionary;
 using TelleVel.Models.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -104,17 +105,17 @@ namespace TelleVel.Models.DataEntries {
         /// <param name="dataFormat">The dataFormat of the string.</param>
         /// <returns>The value as string.</returns>
         public string GetValueAsString(ODFormatEnum dataFormat) {
-            if (ValueType == ObjectEntryDataType.OctetString) {
+            if (ValueType == ObjectEntryDataType.OS) {
                 return Value != null ? Value.ToString() : string.Empty;
             }
 
-            if (ValueType == ObjectEntryDataType.DomainData) {
+            if (ValueType == ObjectEntryDataType.DOMAIN) {
                 if (Value != null) {
                     try {
                         switch (dataFormat) {
-                            case ODFormatEnum.Hex:
+                            case ODFormatEnum.HEX:
                             case ODFormatEnum.Hex_Multi_Ascii:
-                            case ODFormatEnum.Hex_16Bit:
+                            case ODFormatEnum.HEX4:
                                 return BinaryConvertor.ByteArrayToHexString(
                                     (this as DataEntry<byte[]>).Value);
                             default:
@@ -129,14 +130,14 @@ namespace TelleVel.Models.DataEntries {
                 return string.Empty;
             }
 
-            if (dataFormat == ODFormatEnum.Float_G9 || dataFormat == ODFormatEnum.Float_E_00_2) {
+            if (dataFormat == ODFormatEnum.REAL32 || dataFormat == ODFormatEnum.REAL32Exp) {
                 try {
                     int intVal = GetValueAsInt();
                     if (intVal != 0) {
                         var germanCulture = CultureInfo.CreateSpecificCulture("de-DE");
                         byte[] bytes = BitConverter.GetBytes(intVal);
                         var val = BitConverter.ToSingle(bytes, 0);
-                        var format = dataFormat == ODFormatEnum.Float_G9
+                        var format = dataFormat == ODFormatEnum.REAL32
                             ? Properties.Resources.DataEntry_GetValueAsString_G9
                             : Properties.Resources.DataEntry_GetValueAsString__0__________E_00;
                         return val.ToString(format, germanCulture);
@@ -151,13 +152,13 @@ namespace TelleVel.Models.DataEntries {
                     int numericVal;
                     numericVal = GetValueAsInt();
                     switch (dataFormat) {
-                        case ODFormatEnum.Decimal:
+                        case ODFormatEnum.DEC:
                             return numericVal.ToString();
-                        case ODFormatEnum.Decimal_2_digit:
+                        case ODFormatEnum.DEC2:
                             return numericVal.ToString().PadLeft(2, '0');
-                        case ODFormatEnum.Decimal_4_digit:
+                        case ODFormatEnum.DEC4:
                             return numericVal.ToString().PadLeft(4, '0');
-                        case ODFormatEnum.Hex:
+                        case ODFormatEnum.HEX:
                             return string.Format(Properties.Resources.prepadded_hex_string__0x_0_,
                                 numericVal.ToString(Properties.Resources.String_Format_X).PadLeft(8, '0'));
                         case ODFormatEnum.Hex_Multi_Ascii:
@@ -165,7 +166,7 @@ namespace TelleVel.Models.DataEntries {
                             return string.Format(
                                 Properties.Resources.prepadded_hex_string__0x_0_,
                                 numericVal.ToString(Properties.Resources.String_Format_X).PadLeft(2, '0'));
-                        case ODFormatEnum.Hex_16Bit:
+                        case ODFormatEnum.HEX4:
                             numericVal = numericVal & 0xffff;
                             return string.Format(
                                 Properties.Resources.prepadded_hex_string__0x_0_,
@@ -183,18 +184,18 @@ namespace TelleVel.Models.DataEntries {
             int baseFormat = 0;
 
             switch (dataFormat) {
-                case ODFormatEnum.Decimal:
-                case ODFormatEnum.Decimal_2_digit:
-                case ODFormatEnum.Decimal_4_digit:
+                case ODFormatEnum.DEC:
+                case ODFormatEnum.DEC2:
+                case ODFormatEnum.DEC4:
                     baseFormat = 10;
                     break;
-                case ODFormatEnum.Hex:
+                case ODFormatEnum.HEX:
                 case ODFormatEnum.Hex_Multi_Ascii:
-                case ODFormatEnum.Hex_16Bit:
+                case ODFormatEnum.HEX4:
                     baseFormat = 16;
                     break;
-                case ODFormatEnum.Float_E_00_2:
-                case ODFormatEnum.Float_G9:
+                case ODFormatEnum.REAL32Exp:
+                case ODFormatEnum.REAL32:
                     if (Type.GetTypeCode(Value.GetType()) == TypeCode.Int32
                         || Type.GetTypeCode(Value.GetType()) == TypeCode.UInt32) {
                         bool valOk = float.TryParse(value, out float result);

@@ -1,5 +1,6 @@
 using DeviceObjectDictionary;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.techbase.general;
 using TelleVel.Models.Interfaces;
 using System;

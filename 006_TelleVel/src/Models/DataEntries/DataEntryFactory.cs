@@ -7,19 +7,19 @@ namespace TelleVel.Models.DataEntries
     {
         public static IObjectDictionaryElement GroupedODCollectionFactory(ObjectEntryDataType dataType) => dataType switch
         {
-            ObjectEntryDataType.UNSIGNED8 => new ObjectDictionaryListViewModel.GroupedODCollection<byte>(),
-            ObjectEntryDataType.UNSIGNED16 or ObjectEntryDataType.DOMAIN or ObjectEntryDataType.PDO_COMMUNICATION_PARAMETER => new ObjectDictionaryListViewModel.GroupedODCollection<ushort>(),
-            ObjectEntryDataType.UNSIGNED32 or ObjectEntryDataType.TIME_OF_DAY or ObjectEntryDataType.TIME_DIFFERENCE => new ObjectDictionaryListViewModel.GroupedODCollection<uint>(),
-            ObjectEntryDataType.INTEGER8 => new ObjectDictionaryListViewModel.GroupedODCollection<sbyte>(),
-            ObjectEntryDataType.INTEGER16 or ObjectEntryDataType.NX_SDO_COMMUNICATION_PARAMETER => new ObjectDictionaryListViewModel.GroupedODCollection<short>(),
-            ObjectEntryDataType.INTEGER32 or ObjectEntryDataType.NX_PDO_COMMUNICATION_PARAMETER => new ObjectDictionaryListViewModel.GroupedODCollection<int>(),
-            ObjectEntryDataType.VISIBLE_STRING => new ObjectDictionaryListViewModel.GroupedODCollection<string>()
+            ObjectEntryDataType.U8 => new ObjectDictionaryListViewModel.GroupedODCollection<byte>(),
+            ObjectEntryDataType.U16 or ObjectEntryDataType.DOMAIN or ObjectEntryDataType.PDO_COMMUNICATION_PARAMETER => new ObjectDictionaryListViewModel.GroupedODCollection<ushort>(),
+            ObjectEntryDataType.U32 or ObjectEntryDataType.TIME_OF_DAY or ObjectEntryDataType.TIME_DIFFERENCE => new ObjectDictionaryListViewModel.GroupedODCollection<uint>(),
+            ObjectEntryDataType.I8 => new ObjectDictionaryListViewModel.GroupedODCollection<sbyte>(),
+            ObjectEntryDataType.I16 or ObjectEntryDataType.NX_SDO_COMMUNICATION_PARAMETER => new ObjectDictionaryListViewModel.GroupedODCollection<short>(),
+            ObjectEntryDataType.I32 or ObjectEntryDataType.NX_PDO_COMMUNICATION_PARAMETER => new ObjectDictionaryListViewModel.GroupedODCollection<int>(),
+            ObjectEntryDataType.VS => new ObjectDictionaryListViewModel.GroupedODCollection<string>()
             {
                 Value = string.Empty,
                 LastReadValue = string.Empty,
                 TemplateValue = string.Empty
             },
-            ObjectEntryDataType.OCTET_STRING or ObjectEntryDataType.ARRAY => new ObjectDictionaryListViewModel.GroupedODCollection<byte[]>()
+            ObjectEntryDataType.OS or ObjectEntryDataType.ARRAY => new ObjectDictionaryListViewModel.GroupedODCollection<byte[]>()
             {
                 Value = new byte[] { },
                 LastReadValue = new byte[] { },
@@ -73,7 +73,7 @@ namespace TelleVel.Models.DataEntries
             {
                 switch (outputDataType.DataType)
                 {
-                    case ObjectEntryDataType.VISIBLE_STRING:
+                    case ObjectEntryDataType.VS:
                         ret = new ObjectDictionaryDataEntry<string>
                         {
                             Value = string.Empty,
@@ -81,7 +81,7 @@ namespace TelleVel.Models.DataEntries
                             TemplateValue = string.Empty
                         };
                         break;
-                    case ObjectEntryDataType.OCTET_STRING:
+                    case ObjectEntryDataType.OS:
                     case ObjectEntryDataType.ARRAY:
                         ret = new ObjectDictionaryDataEntry<byte[]>
                         {
@@ -90,11 +90,11 @@ namespace TelleVel.Models.DataEntries
                             TemplateValue = new byte[] { }
                         };
                         break;
-                    case ObjectEntryDataType.UNSIGNED8:
+                    case ObjectEntryDataType.U8:
                         ret = new ObjectDictionaryDataEntry<byte>();
                         break;
                     case ObjectEntryDataType.DOMAIN:
-                    case ObjectEntryDataType.UNSIGNED16:
+                    case ObjectEntryDataType.U16:
                     case ObjectEntryDataType.PDO_COMMUNICATION_PARAMETER:
                         ret = new ObjectDictionaryDataEntry<ushort>();
                         break;
@@ -102,18 +102,18 @@ namespace TelleVel.Models.DataEntries
                     case ObjectEntryDataType.TIME_DIFFERENCE:
                         ret = new ObjectDictionaryDataEntry<uint>();
                         break;
-                    case ObjectEntryDataType.INTEGER8:
+                    case ObjectEntryDataType.I8:
                         ret = new ObjectDictionaryDataEntry<sbyte>();
                         break;
-                    case ObjectEntryDataType.INTEGER16:
+                    case ObjectEntryDataType.I16:
                     case ObjectEntryDataType.NX_SDO_COMMUNICATION_PARAMETER:
                         ret = new ObjectDictionaryDataEntry<short>();
                         break;
-                    case ObjectEntryDataType.INTEGER32:
+                    case ObjectEntryDataType.I32:
                     case ObjectEntryDataType.NX_PDO_COMMUNICATION_PARAMETER:
                         ret = new ObjectDictionaryDataEntry<int>();
                         break;
-                    case ObjectEntryDataType.UNSIGNED32:
+                    case ObjectEntryDataType.U32:
                         ret = new ObjectDictionaryDataEntry<uint>();
                         break;
                 }
@@ -181,7 +181,7 @@ namespace TelleVel.Models.DataEntries
             {
                 switch (outputDataType)
                 {
-                    case ObjectEntryDataType.VISIBLE_STRING:
+                    case ObjectEntryDataType.VS:
                         ret = new ObjectDictionaryDataEntry<string>
                         {
                             Value = string.Empty,
@@ -189,7 +189,7 @@ namespace TelleVel.Models.DataEntries
                             TemplateValue = string.Empty
                         };
                         break;
-                    case ObjectEntryDataType.OCTET_STRING:
+                    case ObjectEntryDataType.OS:
                     case ObjectEntryDataType.ARRAY:
                         ret = new ObjectDictionaryDataEntry<byte[]>
                         {
@@ -198,11 +198,11 @@ namespace TelleVel.Models.DataEntries
                             TemplateValue = new byte[] { }
                         };
                         break;
-                    case ObjectEntryDataType.UNSIGNED8:
+                    case ObjectEntryDataType.U8:
                         ret = new ObjectDictionaryDataEntry<byte>();
                         break;
                     case ObjectEntryDataType.DOMAIN:
-                    case ObjectEntryDataType.UNSIGNED16:
+                    case ObjectEntryDataType.U16:
                     case ObjectEntryDataType.PDO_COMMUNICATION_PARAMETER:
                         ret = new ObjectDictionaryDataEntry<ushort>();
                         break;
@@ -210,18 +210,18 @@ namespace TelleVel.Models.DataEntries
                     case ObjectEntryDataType.TIME_DIFFERENCE:
                         ret = new ObjectDictionaryDataEntry<uint>();
                         break;
-                    case ObjectEntryDataType.INTEGER8:
+                    case ObjectEntryDataType.I8:
                         ret = new ObjectDictionaryDataEntry<sbyte>();
                         break;
-                    case ObjectEntryDataType.INTEGER16:
+                    case ObjectEntryDataType.I16:
                     case ObjectEntryDataType.NX_SDO_COMMUNICATION_PARAMETER:
                         ret = new ObjectDictionaryDataEntry<short>();
                         break;
-                    case ObjectEntryDataType.INTEGER32:
+                    case ObjectEntryDataType.I32:
                     case ObjectEntryDataType.NX_PDO_COMMUNICATION_PARAMETER:
                         ret = new ObjectDictionaryDataEntry<int>();
                         break;
-                    case ObjectEntryDataType.UNSIGNED32:
+                    case ObjectEntryDataType.U32:
                         ret = new ObjectDictionaryDataEntry<uint>();
                         break;
                 }
@@ -257,7 +257,7 @@ namespace TelleVel.Models.DataEntries
             IObjectDictionaryElement ret = null;            
             switch (outputDataType)
             {
-                case ObjectEntryDataType.UNSIGNED8:
+                case ObjectEntryDataType.U8:
                     ret = new ObjectDictionaryDataEntry<byte>
                     {
                         TemplateValue = (byte)source.TemplateValue,
@@ -265,7 +265,7 @@ namespace TelleVel.Models.DataEntries
                     };
                     break;
                 case ObjectEntryDataType.DOMAIN:
-                case ObjectEntryDataType.UNSIGNED16:
+                case ObjectEntryDataType.U16:
                 case ObjectEntryDataType.PDO_COMMUNICATION_PARAMETER:
                     ret = new ObjectDictionaryDataEntry<ushort>
                     {
@@ -273,7 +273,7 @@ namespace TelleVel.Models.DataEntries
                         Value = (ushort)source.Value
                     };
                     break;
-                case ObjectEntryDataType.UNSIGNED32:
+                case ObjectEntryDataType.U32:
                 case ObjectEntryDataType.TIME_OF_DAY:
                 case ObjectEntryDataType.TIME_DIFFERENCE:
                     ret = new ObjectDictionaryDataEntry<uint>
@@ -282,14 +282,14 @@ namespace TelleVel.Models.DataEntries
                         Value = (uint)source.Value
                     };
                     break;
-                case ObjectEntryDataType.INTEGER8:
+                case ObjectEntryDataType.I8:
                     ret = new ObjectDictionaryDataEntry<sbyte>
                     {
                         TemplateValue = (sbyte)source.TemplateValue,
                         Value = (sbyte)source.Value
                     };
                     break;
-                case ObjectEntryDataType.INTEGER16:
+                case ObjectEntryDataType.I16:
                 case ObjectEntryDataType.NX_SDO_COMMUNICATION_PARAMETER :
                     ret = new ObjectDictionaryDataEntry<short>
                     {
@@ -297,7 +297,7 @@ namespace TelleVel.Models.DataEntries
                         Value = (short)source.Value
                     };
                     break;
-                case ObjectEntryDataType.INTEGER32:
+                case ObjectEntryDataType.I32:
                 case ObjectEntryDataType.NX_PDO_COMMUNICATION_PARAMETER:
                     ret = new ObjectDictionaryDataEntry<int>
                     {
@@ -305,7 +305,7 @@ namespace TelleVel.Models.DataEntries
                         Value = source.Value
                     };
                     break;
-                case ObjectEntryDataType.VISIBLE_STRING:
+                case ObjectEntryDataType.VS:
                     ret = new ObjectDictionaryDataEntry<string>
                     {
                         TemplateValue = source.TemplateValue.ToString(),
@@ -313,7 +313,7 @@ namespace TelleVel.Models.DataEntries
                         LastReadValue = string.Empty
                     };
                     break;
-                case ObjectEntryDataType.OCTET_STRING:
+                case ObjectEntryDataType.OS:
                 case ObjectEntryDataType.ARRAY:
                     ret = new ObjectDictionaryDataEntry<byte[]>()
                     {

@@ -65,6 +65,22 @@ namespace TelleVel.Models.DataEntries
             return true;
         }
 
+        /// <summary>The address of the device, as the uint of its IPv4 bytes.</summary>
+        public override int GetValueAsInt()
+        {
+            return ConvertIpv4ToUint(out var ipv4, _ip) ? (int)ipv4 : 0;
+        }
+
+        public override void SetValueFromInt(int value)
+        {
+            IP = CastUintToIpIpv4((uint)value);
+        }
+
+        public override void SetValueFromString(string value)
+        {
+            IP = value;
+        }
+
         public override Item Clone(Item item = null, bool newID = false)
         {
             var ethernetSettings = (EthernetSettingsDataEntry)item ?? new EthernetSettingsDataEntry();

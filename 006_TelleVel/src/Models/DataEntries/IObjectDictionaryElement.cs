@@ -1,5 +1,6 @@
 using TelleVel.Tree.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using DeviceObjectDictionary;
 using TelleVel.Models.Interfaces;
 

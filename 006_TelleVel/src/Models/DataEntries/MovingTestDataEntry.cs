@@ -82,7 +82,23 @@ namespace TelleVel.Models.DataEntries
 		}
 		private int pause;
 
-		public override lanbenia.pnds.model.Item Clone(lanbenia.pnds.model.Item item = null, bool newID = true)
+		/// <summary>The value of a step is its target position.</summary>
+		public override int GetValueAsInt()
+		{
+			return this.Position;
+		}
+
+		public override void SetValueFromInt(int value)
+		{
+			this.Position = value;
+		}
+
+		public override void SetValueFromString(string value)
+		{
+			this.Position = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		public override Item Clone(Item item = null, bool newID = true)
 		{
 			MovingTestDataEntry clonedItem = (MovingTestDataEntry)item ?? new MovingTestDataEntry();
 

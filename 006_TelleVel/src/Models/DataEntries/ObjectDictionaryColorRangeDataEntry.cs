@@ -1,4 +1,3 @@
-using TelleVel.Models.Compiler;
 using TelleVel.Models.DataEntries.Interfaces;
 using TelleVel.Models.Helpers;
 using TelleVel.Models.Interfaces;

@@ -1,4 +1,3 @@
-using TelleVel.Models.Compiler;
 using TelleVel.Models.DataStructures;
 using TelleVel.Models.Interfaces;
 using TelleVel.Tree;

@@ -1,4 +1,3 @@
-using TelleVel.Helpers;
 using TelleVel.Models.DataEntries.Interfaces;
 using TelleVel.Models.Interfaces;
 using TelleVel.Properties;

@@ -5,7 +5,6 @@ using TelleVel.Models.DataEntries.Interfaces;
 using TelleVel.Models.DataEntries.Helpers;
 using TelleVel.Models.DataStructures;
 using TelleVel.Models.DataStructures.Interfaces;
-using TelleVel.Tree.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -642,25 +641,25 @@ namespace TelleVel.Models.DataEntries
 		{
 			switch ( objectEntryDataType )
 			{
-				case ObjectEntryDataType.BOOLEAN:
+				case ObjectEntryDataType.Bool:
 					return 1;
 
 				// 8-bit types
-				case ObjectEntryDataType.INTEGER8:
-				case ObjectEntryDataType.UNSIGNED8:
+				case ObjectEntryDataType.I8:
+				case ObjectEntryDataType.U8:
 					return 8;
 
 				// 16-bit types
-				case ObjectEntryDataType.INTEGER16:
-				case ObjectEntryDataType.UNSIGNED16:
+				case ObjectEntryDataType.I16:
+				case ObjectEntryDataType.U16:
 				case ObjectEntryDataType.DEVICE_ASSIGNMENT:  // UNSIGNED16
 				case ObjectEntryDataType.LANGUAGE_CODE_ISO_ENCODED:  // UNSIGNED16
 				case ObjectEntryDataType.MODULAR_VENDOR_ASSIGNMENT: // UNSIGNED16
 					return 16;
 				
 				// 32-bit types
-				case ObjectEntryDataType.INTEGER32:
-				case ObjectEntryDataType.UNSIGNED32:
+				case ObjectEntryDataType.I32:
+				case ObjectEntryDataType.U32:
 				case ObjectEntryDataType.IEC_61131_3_TIME:
 				case ObjectEntryDataType.MODULE_SERIAL_NUMBER:
 				case ObjectEntryDataType.SOFTLOAD_RESTART:
@@ -684,24 +683,24 @@ namespace TelleVel.Models.DataEntries
 
 			switch ( objectEntryDataType )
 			{
-				case ObjectEntryDataType.BOOLEAN:
+				case ObjectEntryDataType.Bool:
 					low = 0;
 					high = 1;
 					break;
 
 				// 8-bit types
-				case ObjectEntryDataType.UNSIGNED8:
+				case ObjectEntryDataType.U8:
 					low = 0;
 					high = 0xFF;
 					break;
 
-				case ObjectEntryDataType.INTEGER8:
+				case ObjectEntryDataType.I8:
 					low = SByte.MinValue;
 					high = SByte.MaxValue;
 					break;
 
 				// 16-bit types
-				case ObjectEntryDataType.UNSIGNED16:
+				case ObjectEntryDataType.U16:
 				case ObjectEntryDataType.DEVICE_ASSIGNMENT:  // UNSIGNED16
 				case ObjectEntryDataType.LANGUAGE_CODE_ISO_ENCODED:  // UNSIGNED16
 				case ObjectEntryDataType.MODULAR_VENDOR_ASSIGNMENT: // UNSIGNED16
@@ -709,13 +708,13 @@ namespace TelleVel.Models.DataEntries
 					high = ushort.MaxValue;
 					break;
 
-				case ObjectEntryDataType.INTEGER16:
+				case ObjectEntryDataType.I16:
 					low = Int16.MinValue;
 					high = Int16.MaxValue;
 					break;
 
 				// 32-bit types
-				case ObjectEntryDataType.UNSIGNED32:
+				case ObjectEntryDataType.U32:
 				case ObjectEntryDataType.IEC_61131_3_TIME:
 				case ObjectEntryDataType.MODULE_SERIAL_NUMBER:
 				case ObjectEntryDataType.SOFTLOAD_RESTART:
@@ -723,7 +722,7 @@ namespace TelleVel.Models.DataEntries
 					high = UInt32.MaxValue;
 					break;
 
-				case ObjectEntryDataType.INTEGER32:
+				case ObjectEntryDataType.I32:
 					low = Int32.MinValue;
 					high = Int32.MaxValue;
 					break;
@@ -744,25 +743,25 @@ namespace TelleVel.Models.DataEntries
 
 			switch ( objectEntryDataType )
 			{
-				case ObjectEntryDataType.BOOLEAN:
+				case ObjectEntryDataType.Bool:
 					high = 0;
 					break;
 
-				case ObjectEntryDataType.UNSIGNED8:
-				case ObjectEntryDataType.INTEGER8:
+				case ObjectEntryDataType.U8:
+				case ObjectEntryDataType.I8:
 					high = HighBitIndex( sizeof( byte ) );
 					break;
 
-				case ObjectEntryDataType.UNSIGNED16:
-				case ObjectEntryDataType.INTEGER16:
+				case ObjectEntryDataType.U16:
+				case ObjectEntryDataType.I16:
 				case ObjectEntryDataType.DEVICE_ASSIGNMENT:  // UNSIGNED16
 				case ObjectEntryDataType.LANGUAGE_CODE_ISO_ENCODED:  // UNSIGNED16
 				case ObjectEntryDataType.MODULAR_VENDOR_ASSIGNMENT: // UNSIGNED16
 					high = HighBitIndex( sizeof( short ) );
 					break;
 
-				case ObjectEntryDataType.UNSIGNED32:
-				case ObjectEntryDataType.INTEGER32:
+				case ObjectEntryDataType.U32:
+				case ObjectEntryDataType.I32:
 				case ObjectEntryDataType.IEC_61131_3_TIME:
 				case ObjectEntryDataType.MODULE_SERIAL_NUMBER:
 				case ObjectEntryDataType.SOFTLOAD_RESTART:

@@ -1,5 +1,6 @@
 using DeviceObjectDictionary;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.Models.DataEntries.Interfaces;
 using TelleVel.Models.DataStructures;
 using TelleVel.Tree.Interfaces;

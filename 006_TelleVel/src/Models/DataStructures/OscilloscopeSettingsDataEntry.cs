@@ -970,7 +970,7 @@ public class OscilloscopeSettingsDataEntry : ZenneTraProjectDataStructure, IOsci
                         // If realtime, just check if the device already exists and if it supports the realtime sampler
                         var systemDevice = channel.GetDevice();
 
-                        if (systemDevice != null && systemDevice.ConnectionState == DeviceConnectionStateInfo.Known)
+                        if (systemDevice != null && systemDevice.ConnectionState == DeviceConnectionStateInfo.DeviceConnectedToFirmware)
                         {
                             // Realtime sampling started and not supported, the oscilloscope can't validate and must be disabled
                             if (!systemDevice.FirmwareSamplerSupported)

@@ -1,9 +1,7 @@
 using GalaSoft.MvvmLight;
 using TelleVel.Data;
-using TelleVel.Models.Conditions;
 using TelleVel.Models.Interfaces;
 using TelleVel.Properties;
-using TelleVel.Serializers;
 using TelleVel.Tree;
 using TelleVel.Tree.Interfaces;
 using System;

@@ -4,6 +4,7 @@ using TelleVel.Models.DataEntries;
 using TelleVel.ViewModels.ProjectComponents;
 using lanbenia.pnds.viewmodel.ModuleEntries;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 
 namespace TelleVel.Models.DataStructures
 {
@@ -35,7 +36,7 @@ namespace TelleVel.Models.DataStructures
       this.Index = (this.DataEntry as IObjectDictionaryElement).Index;
       this.Subindex = (this.DataEntry as IObjectDictionaryElement).SubIndex;
 
-      this.ControlType = ActualValuesControlTypeEnum.Entry;
+      this.ControlType = ActualValuesControlTypeEnum.StandardTextControl;
     }
 
     private int index;

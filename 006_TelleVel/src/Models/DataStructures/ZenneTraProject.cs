@@ -1,5 +1,6 @@
 using GalaSoft.MvvmLight;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.pnds.viewmodel.ModuleEntries;
 using TelleVel.Common;
 using TelleVel.Data.Descriptors;
@@ -431,7 +432,7 @@ namespace TelleVel.Models.DataStructures
         public void SetProjectState(ZenneTraSystem system, TelleVel.ViewModels.ProjectComponents.ComplexModuleEntry moduleEntry = null)
         {
             TelleVel.ViewModels.ViewModelLocator locator = new TelleVel.ViewModels.ViewModelLocator();
-            this.State = ProjectState.Default;
+            this.State = ProjectState.Idle;
 
             for (int i = 0; i < locator.UIControlService.ActivatedModuleEntry.Count; i++)
             {
@@ -450,16 +451,16 @@ namespace TelleVel.Models.DataStructures
 
             foreach (ZenneTraSystem item in this.Systems)
             {
-                if (item.State == SystemState.Default || (int)item.State == -1)
+                if (item.State == SystemState.Idle || (int)item.State == -1)
                 {
                     continue;
                 }
 
-                this.State = ProjectState.Error;
+                this.State = ProjectState.SystemRunning;
 
                 if (item.DeviceIsInError)
                 {
-                    this.State = ProjectState.DeviceError;
+                    this.State = ProjectState.SystemFault;
 
                     locator.UIControlService.IsSystemFault = true;
 

@@ -1,4 +1,4 @@
-using TelleVel.Data;
+
 using TelleVel.Models.Enums;
 using TelleVel.Tree.Interfaces;
 

@@ -2,7 +2,7 @@ namespace TelleVel.Tree.Interfaces
 {
     using System.Collections.Generic;
 
-    public interface ITree : ITreeNode, INode, IDataStructure
+    public interface ITree<T> : ITreeNode<T>, INode<T>, IDataStructure<T>
     {
         /// <summary>
         /// Gets the structure level of a item
@@ -10,9 +10,9 @@ namespace TelleVel.Tree.Interfaces
         /// <param name="node">The item</param>
         /// <param name="root">The root item</param>
         /// <returns>The structure level as a list which one contains all items until the root item</returns>
-        ICollection<ITreeNode> GetPath(ITreeNode node, ITreeNode root = null);
+        IReadOnlyCollection<ITreeNode<T>> GetPath(ITreeNode<T> node, ITreeNode<T> root = null);
 
-        ICollection<ITreeNode> GetAllTreeNodesFromLevel(int level, ITreeNode root = null);
+        IReadOnlyCollection<ITreeNode<T>> GetAllTreeNodesFromLevel(int level, ITreeNode<T> root = null);
 
         List<ParentChildRelationshipEntity> GetRelationships();
 
@@ -21,6 +21,6 @@ namespace TelleVel.Tree.Interfaces
         /// </summary>
         /// <param name="node">Item to relocate</param>
         /// <param name="newParent">The new parent item of the item</param>
-        void RelocateNode(ITreeNode node, ITreeNode newParent);
+        void RelocateNode(ITreeNode<T> node, ITreeNode<T> newParent);
     }
 }

@@ -17,6 +17,7 @@ using TelleVel.ViewModels.Widgets;
 using lanbenia.techbase.general;
 using TelleVel.Utils.ChmParser;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using DeviceObjectDictionary;
 using TelleVel.Controls.Dialogs;
 using TelleVel.ViewModels.DlgService;
@@ -192,8 +193,8 @@ namespace TelleVel.ViewModels.ActualValues
             // fails on null, so only row edits on a masked-bit entry are handled.
             if (propertyChanged is KeyValuePair && DataEntry is ObjectDictionaryMaskedBitDataEntry odDataEntry)
             {
-                if (PropertiesType.Index.GetDescription() == propertyChanged.Key ||
-                    PropertiesType.SubIndex.GetDescription() == propertyChanged.Key)
+                if (PropertiesType.ODEntryIndex.GetDescription() == propertyChanged.Key ||
+                    PropertiesType.ODEntrySubIndex.GetDescription() == propertyChanged.Key)
                 {
                     // A new index or sub-index names another object, so the description for the
                     // current bit is looked up again.
@@ -265,7 +266,7 @@ namespace TelleVel.ViewModels.ActualValues
 
         private byte GetSelectedOdLen()
         {
-            var value = ModuleEntry.Properties.FirstOrDefault((i) => i.Key == PropertiesType.DataType.GetDescription());
+            var value = ModuleEntry.Properties.FirstOrDefault((i) => i.Key == PropertiesType.ODType.GetDescription());
             // No DataType row gives 0, which makes the bit number check reject the edit.
             if (value == null)
             {

@@ -1,4 +1,5 @@
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using System;
 using System.Linq;
 using System.Windows;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.CommandWpf;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.techbase.general;
 using TelleVel.Controls.Dialogs;
 using TelleVel.Models.DataEntries;
@@ -128,7 +129,7 @@ namespace TelleVel.ViewModels.ActualValues
                 {
                     if (ModuleEntry.Properties[index] is ButtonPropertyKeyValuePair propertyDataItem)
                     {
-                        propertyDataItem.PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.ButtonRow);
+                        propertyDataItem.PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.Button);
                         propertyDataItem.Value = editItemsButtonCaption;
                     }
                 }
@@ -141,7 +142,7 @@ namespace TelleVel.ViewModels.ActualValues
                     {
                         Key = key,
                         Value = value,
-                        PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.ButtonRow)
+                        PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.Button)
                     });
                 }
             }

@@ -12,6 +12,7 @@ using TelleVel.ViewModels.Bus;
 using TelleVel.ViewModels.Messages;
 using TelleVel.ViewModels.Tabs;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using DorlaDor;
 
 namespace TelleVel.ViewModels.BusSettings {
@@ -52,7 +53,7 @@ namespace TelleVel.ViewModels.BusSettings {
       get {
         return UIControlService.AdapterConnected
                && currentSystem.SystemDevice.SystemConnectionState != SystemConnectionState.Disconnecting
-               && (currentSystem.State == SystemState.BootUnknown || currentSystem.State == SystemState.Bootloader);
+               && (currentSystem.State == SystemState.FirmwareUpdate || currentSystem.State == SystemState.FirmwareUpdate);
       }
     }
     public string ConnectionButonCaption {

@@ -9,6 +9,7 @@ using System.Windows.Input;
 using CommonServiceLocator;
 using DeviceObjectDictionary;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.wpfbase.dialogs;
 using TelleVel.Models.DataEntries;
 using TelleVel.ViewModels.DlgService;
@@ -89,7 +90,7 @@ public class ActualValuesWizardViewModel : ViewModelBase, IDialogRequestClose, I
     {
         get
         {
-            var isVisible = this.DataEntryCollection.ToList().Find(x => x.ValueType == ObjectEntryDataType.OCTET_STRING) == null;
+            var isVisible = this.DataEntryCollection.ToList().Find(x => x.ValueType == ObjectEntryDataType.OS) == null;
             return isVisible;
         }
     }
@@ -112,18 +113,18 @@ public class ActualValuesWizardViewModel : ViewModelBase, IDialogRequestClose, I
             switch (this.SelectedComplexControl.Name)
             {
                 case "TextActualValues":
-                    return ActualValuesControlTypeEnum.TextActualValues;
+                    return ActualValuesControlTypeEnum.StandardTextControl;
 
                 case "Led1ActualValues":
-                    return ActualValuesControlTypeEnum.Led1ActualValues;
+                    return ActualValuesControlTypeEnum.Led1Control;
 
                 case "Led8ActualValues":
-                    return ActualValuesControlTypeEnum.Led8ActualValues;
+                    return ActualValuesControlTypeEnum.Led8Control;
 
                 case "MonitorTextValuesControl":
-                    return ActualValuesControlTypeEnum.MonitorTextValuesControl;
+                    return ActualValuesControlTypeEnum.TextValuesControl;
 
-                default: return ActualValuesControlTypeEnum.None;
+                default: return ActualValuesControlTypeEnum.Unknown;
             }
         }
     }

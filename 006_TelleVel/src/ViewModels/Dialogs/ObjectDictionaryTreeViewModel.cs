@@ -8,6 +8,7 @@ namespace TelleVel.ViewModels.Dialogs
     using TelleVel.Models.DataEntries;
     using TelleVel.Properties;
     using lanbenia.pnds.model.enums;
+    using TelleVel.Enums;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -273,8 +274,8 @@ namespace TelleVel.ViewModels.Dialogs
             this.DataEntry.Name = this.SubEntry.Name;
             this.DataEntry.IsVisible = true;
             this.DataEntry.IsEditable = true;
-            this.DataEntry.Accessibility = UserRoles.Administrator;
-            this.DataEntry.Editability = UserRoles.Administrator;
+            this.DataEntry.Accessibility = UserRoles.Expert;
+            this.DataEntry.Editability = UserRoles.Expert;
             this.DataEntry.ValueType = this.SubEntry.DataType;
             (this.DataEntry as IObjectDictionaryElement).Index = this.Entry.Index;
             this.DataEntry.DataEntryType = default(DataEntryType);

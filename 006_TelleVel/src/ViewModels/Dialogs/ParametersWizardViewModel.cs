@@ -3,6 +3,7 @@ using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using TelleVel.Models.DataEntries;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.ViewModels.DlgService;
 using TelleVel.ViewModels.Widgets.Interfaces;
 using System;
@@ -223,27 +224,27 @@ namespace TelleVel.ViewModels.Dialogs
                         bRetVal = true;
                         break;
                     case "UCTextBox":
-                        ModuleType = ModuleEntryType.Edit;
+                        ModuleType = ModuleEntryType.TextBox;
                         bRetVal = true;
                         break;
                     case "UCBitControl":
-                        ModuleType = ModuleEntryType.BitEdit;
+                        ModuleType = ModuleEntryType.BitControl;
                         bRetVal = true;
                         break;
                     case "UCListBoxMaskControl":
-                        ModuleType = ModuleEntryType.ListBox;
+                        ModuleType = ModuleEntryType.ListBoxMaskControl;
                         bRetVal = true;
                         break;
                     case "UCReadOnly":
-                        ModuleType = ModuleEntryType.ReadOnly;
+                        ModuleType = ModuleEntryType.SimpleTextBox;
                         bRetVal = true;
                         break;
                     case "UCReadOnlyKeyValueListControl":
-                        ModuleType = ModuleEntryType.ReadOnlyList;
+                        ModuleType = ModuleEntryType.ReadOnlyKeyValueList;
                         bRetVal = true;
                         break;
                     case "UCColoredKeyValueListControl":
-                        ModuleType = ModuleEntryType.ReadOnlyListColored;
+                        ModuleType = ModuleEntryType.ReadOnlyTableViewControl;
                         bRetVal = true;
                         break;
                     default:

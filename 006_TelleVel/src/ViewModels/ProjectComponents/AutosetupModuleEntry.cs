@@ -2,6 +2,7 @@ using System.Xml.Serialization;
 using TelleVel.Common;
 using TelleVel.Models;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 
 namespace TelleVel.ViewModels.ProjectComponents;
 
@@ -17,7 +18,7 @@ public class AutosetupModuleEntry : ComplexModuleEntry, IEmergencyStoppable
 
     public override void CreateDefaultDataEntries()
     {
-        Type = ModuleEntryType.AutominimumSetup;
+        Type = ModuleEntryType.Autosetup;
     }
 
     public override Item Clone(Item item = null, bool newID = false)

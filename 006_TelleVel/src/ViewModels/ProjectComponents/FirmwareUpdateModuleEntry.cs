@@ -2,6 +2,7 @@ using System.Xml.Serialization;
 using TelleVel.Models;
 using TelleVel.Models.DataEntries;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.ViewModels;
 using TelleVel.Tree.Interfaces;
 
@@ -35,13 +36,13 @@ public class FirmwareUpdateModuleEntry : ComplexModuleEntry, IInitiiable
         {
             Name = "FW file",
             Value = null,
-            Unit = Unit.None
+            Unit = Unit.Dimensionless
         });
         AddDataEntry(new BlobDataEntry
         {
             Name = "Bin file",
             Value = null,
-            Unit = Unit.None
+            Unit = Unit.Dimensionless
         });
     }
 

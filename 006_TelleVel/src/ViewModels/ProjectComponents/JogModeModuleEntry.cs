@@ -1,5 +1,6 @@
 using TelleVel.Models.DataEntries;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.Models;
 using System;
 using System.Xml.Serialization;
@@ -11,7 +12,7 @@ namespace TelleVel.ViewModels.ProjectComponents
     {
         public JogModeModuleEntry()
         {
-            Type = lanbenia.pnds.model.enums.ModuleEntryType.JOG_MODE;
+            Type = TelleVel.Enums.ModuleEntryType.JogMode;
         }
         public DataEntry<uint> TargetVelocity
         {
@@ -57,7 +58,7 @@ namespace TelleVel.ViewModels.ProjectComponents
         {
             AddDataEntry(new DataEntry<uint> { Name =  TelleVel.Properties.Resources.JogModeModuleEntry_CreateDefaultDataEntries_Velocity_Default_Data_Entry, Value = 100, Unit = Unit.RevolutionsPerMinute });
             AddDataEntry(new DataEntry<uint> { Name = TelleVel.Properties.Resources.JogModeModuleEntry_CreateDefaultDataEntries_Velocity_Default_Data_Entry, Value = 50, Unit = Unit.RevolutionsPerMinute });
-            AddDataEntry(new DataEntry<int> { Name =  TelleVel.Properties.Resources.JogModeModuleEntry_CreateDefaultDataEntries_Position_Default_Data_Entry, Value = 24, Unit = Unit.Angular });
+            AddDataEntry(new DataEntry<int> { Name =  TelleVel.Properties.Resources.JogModeModuleEntry_CreateDefaultDataEntries_Position_Default_Data_Entry, Value = 24, Unit = Unit.Degree });
         }
 
         public override Item Clone(Item item = null, bool newID = false)

@@ -3,6 +3,7 @@ using TelleVel.Models;
 using TelleVel.Models.DataEntries;
 using TelleVel.Properties;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.ViewModels;
 
 namespace TelleVel.ViewModels.ProjectComponents;
@@ -22,7 +23,7 @@ public class MemoTextModuleEntry : ModuleEntry
 
         string str =locator.GlobalRandGenerator_4.ToString(CultureInfo.InvariantCulture);
 
-        Type = ModuleEntryType.MemoText;
+        Type = ModuleEntryType.MemoTextControl;
         AddDataEntry(new DataEntry<string>
         {
             Name = string.Format(Resources.MemoTextModuleEntry_MemoTextModuleEntry_MemoText__0_, str)

@@ -23,6 +23,7 @@ using System.Xml.Serialization;
 using lanbenia.pnds;
 using lanbenia.pnds.model;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.pnds.model.odformat;
 using lanbenia.pnds.service.Helpers;
 using lanbenia.techbase.general;
@@ -39,7 +40,7 @@ namespace TelleVel.ViewModels.ProjectComponents
         private string description;
         private ObservableCollection<KeyValuePair> properties = new ObservableCollection<KeyValuePair>();
         private DataEntryBase dataEntry;
-        private string odFormat = EnumHelper.GetDescription(ODFormatEnum.Hex);
+        private string odFormat = EnumHelper.GetDescription(ODFormatEnum.HEX);
         private string convertedValue;
         private string helpTopicIndex = string.Empty;
         private bool autoRefresh;
@@ -58,14 +59,14 @@ namespace TelleVel.ViewModels.ProjectComponents
         {
             Name = name;
             DataEntry = null;
-            Type = ModuleEntryType.ModuleEntry;
+            Type = ModuleEntryType.Empty;
         }
 
         public ModuleEntry(string name, DataEntryBase dataEntry) : this(name)
         {
             Name = name;
             this.AddDataEntry(dataEntry);
-            Type = ModuleEntryType.ModuleEntry;
+            Type = ModuleEntryType.Empty;
         }
 
         public ModuleEntry(string name, DataEntryBase dataEntry, ModuleEntryType type)
@@ -168,7 +169,7 @@ namespace TelleVel.ViewModels.ProjectComponents
                 IObjectDictionaryElement dataEntry = this.DataEntry as IObjectDictionaryElement;
                 if (dataEntry != null)
                 {
-                    string odFormat = this.Properties.FirstOrDefault(i => i.Key == EnumHelper.GetDescription(PropertiesType.ObjectDictionaryFormat))?.Value;
+                    string odFormat = this.Properties.FirstOrDefault(i => i.Key == EnumHelper.GetDescription(PropertiesType.ODFormat))?.Value;
                     try
                     {
                         dataEntry.SetValueFromString(value, odFormat.GetValueFromDescription< ODFormatEnum >());
@@ -404,7 +405,7 @@ namespace TelleVel.ViewModels.ProjectComponents
                 }
             }
 
-            return DeviceConnectionStateInfo.DeviceConnectingFailed;
+            return DeviceConnectionStateInfo.DeviceConnectedToNone;
         }
 
         public SystemConnectionState GetSystemDeviceSystemConnectionState()
@@ -523,8 +524,8 @@ namespace TelleVel.ViewModels.ProjectComponents
         public string CreateHelpIndex()
         {
             var str = new StringBuilder(Resources.ModuleEntry_CreateHelpIndex_od_);
-            var index = this.Properties.ToList().FirstOrDefault(x => x.Key == EnumHelper.GetDescription(PropertiesType.ObjectDictionaryIndex));
-            var subIndex = this.Properties.FirstOrDefault(x => x.Key == EnumHelper.GetDescription(PropertiesType.ObjectDictionarySubIndex));
+            var index = this.Properties.ToList().FirstOrDefault(x => x.Key == EnumHelper.GetDescription(PropertiesType.ODEntryIndex));
+            var subIndex = this.Properties.FirstOrDefault(x => x.Key == EnumHelper.GetDescription(PropertiesType.ODEntrySubIndex));
             str.Append(index?.Value.Remove(0, 2));
             str.Append("_");
             str.Append(subIndex?.Value.Remove(0, 2));
@@ -614,8 +615,8 @@ namespace TelleVel.ViewModels.ProjectComponents
             IObjectDictionaryElement dataEntry = this.DataEntry as IObjectDictionaryElement;
             if (dataEntry != null)
             {
-                KeyValuePair formatProperty = this.Properties.FirstOrDefault(i => i.Key == EnumHelper.GetDescription(PropertiesType.ObjectDictionaryFormat));
-                ODFormatEnum format = formatProperty != null ? formatProperty.Value.GetValueFromDescription< ODFormatEnum >() : ODFormatEnum.Hex;
+                KeyValuePair formatProperty = this.Properties.FirstOrDefault(i => i.Key == EnumHelper.GetDescription(PropertiesType.ODFormat));
+                ODFormatEnum format = formatProperty != null ? formatProperty.Value.GetValueFromDescription< ODFormatEnum >() : ODFormatEnum.HEX;
                 this.convertedValue = dataEntry.GetValueAsString(format);
             }
             else

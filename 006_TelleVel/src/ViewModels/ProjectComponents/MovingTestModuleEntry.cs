@@ -5,6 +5,7 @@ using TelleVel.Models.DataEntries;
 using TelleVel.Models.DataEntries.MovingTest;
 using TelleVel.Properties;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 
 namespace TelleVel.ViewModels.ProjectComponents;
 
@@ -16,7 +17,7 @@ public class MovingTestModuleEntry : ComplexModuleEntry, IEmergencyStoppable
 {
     public MovingTestModuleEntry()
     {
-        Type = ModuleEntryType.MotorMovingTest;
+        Type = ModuleEntryType.MovingTest;
         ClassVersion = 2;
     }
 

@@ -12,6 +12,7 @@ using TelleVel.Tree.Interfaces;
 using Newtonsoft.Json;
 using lanbenia.pnds.model.dto;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.pnds.viewmodel;
 using lanbenia.pnds.viewmodel.InMessageHandlers.Slave;
 using lanbenia.techbase.filesystem;
@@ -125,10 +126,10 @@ namespace TelleVel.ViewModels.ProjectComponents
 
         public override void CreateDefaultDataEntries()
         {
-            SourceCodeDataEntry = new BlobDataEntry { Name = Resources.NanoJModuleEntry_AddDataEntry_Project, Value = null, Unit = Unit.SampleRate };
-            BinaryDataEntry = new BlobDataEntry { Name = Resources.NanoJModuleEntry_AddDataEntry_Binary, Value = null, Unit = Unit.SampleRate };
-            ConfigurationsDataEntry = new BlobDataEntry { Name = Resources.NanoJModuleEntry_AddDataEntry_Application_configuration, Value = null, Unit = Unit.SampleRate };
-            NanoJProjectStatus = NanoJProjectStatusEnum.NONE;
+            SourceCodeDataEntry = new BlobDataEntry { Name = Resources.NanoJModuleEntry_AddDataEntry_Project, Value = null, Unit = Unit.Hertz };
+            BinaryDataEntry = new BlobDataEntry { Name = Resources.NanoJModuleEntry_AddDataEntry_Binary, Value = null, Unit = Unit.Hertz };
+            ConfigurationsDataEntry = new BlobDataEntry { Name = Resources.NanoJModuleEntry_AddDataEntry_Application_configuration, Value = null, Unit = Unit.Hertz };
+            NanoJProjectStatus = NanoJProjectStatusEnum.New;
             AddDataEntry(SourceCodeDataEntry);
             AddDataEntry(BinaryDataEntry);
             AddDataEntry(ConfigurationsDataEntry);
@@ -218,11 +219,11 @@ namespace TelleVel.ViewModels.ProjectComponents
             {
                 if (sender is ZenneTraProject || sender is ZenneTraSystem)
                 {
-                    NanoJProjectStatus = NanoJProjectStatusEnum.PUBLISHED;
+                    NanoJProjectStatus = NanoJProjectStatusEnum.Published;
                 }
                 else
                 {
-                    NanoJProjectStatus = NanoJProjectStatusEnum.PUBLISHED_NOT_BUILDED;
+                    NanoJProjectStatus = NanoJProjectStatusEnum.PublishedUnderDevelopment;
                     SourceCodeDataEntry.Value = null;
                 }
             }
@@ -273,7 +274,7 @@ namespace TelleVel.ViewModels.ProjectComponents
         {
             if (SourceCodeDataEntry == null)
             {
-                SourceCodeDataEntry = new BlobDataEntry { Name = Resources.NanoJModuleEntry_AddDataEntry_Project, Value = null, Unit = Unit.SampleRate };
+                SourceCodeDataEntry = new BlobDataEntry { Name = Resources.NanoJModuleEntry_AddDataEntry_Project, Value = null, Unit = Unit.Hertz };
                 AddDataEntry(SourceCodeDataEntry);
             }
         }
@@ -282,7 +283,7 @@ namespace TelleVel.ViewModels.ProjectComponents
         {
             if (BinaryDataEntry == null)
             {
-                BinaryDataEntry = new BlobDataEntry { Name = Resources.NanoJModuleEntry_AddDataEntry_Binary, Value = null, Unit = Unit.SampleRate };
+                BinaryDataEntry = new BlobDataEntry { Name = Resources.NanoJModuleEntry_AddDataEntry_Binary, Value = null, Unit = Unit.Hertz };
                 AddDataEntry(BinaryDataEntry);
             }
         }
@@ -291,7 +292,7 @@ namespace TelleVel.ViewModels.ProjectComponents
         {
             if (ConfigurationsDataEntry == null)
             {
-                ConfigurationsDataEntry = new BlobDataEntry { Name = Resources.NanoJModuleEntry_AddDataEntry_Application_configuration, Value = null, Unit = Unit.SampleRate };
+                ConfigurationsDataEntry = new BlobDataEntry { Name = Resources.NanoJModuleEntry_AddDataEntry_Application_configuration, Value = null, Unit = Unit.Hertz };
                 AddDataEntry(ConfigurationsDataEntry);
             }
         }

@@ -1,5 +1,6 @@
 using TelleVel.Models;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.Models.DataEntries;
 using TelleVel.Models.DataStructures;
 using TelleVel.Tree;
@@ -21,7 +22,7 @@ namespace TelleVel.ViewModels.ProjectComponents
 
         public OscilloscopeModuleEntry() : base()
         {
-            Type=ModuleEntryType.OSCILLOSCOPE;
+            Type=ModuleEntryType.Oscilloscope;
             NumberOfViews = 1;
             Duration = 10000;
         }

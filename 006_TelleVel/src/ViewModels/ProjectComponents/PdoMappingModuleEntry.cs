@@ -15,6 +15,7 @@ using TelleVel.Tree;
 using TelleVel.Tree.Interfaces;
 using TelleVel.Tree.Nodes;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.ViewModels;
 
 namespace TelleVel.ViewModels.ProjectComponents;
@@ -33,7 +34,7 @@ public class PdoMappingModuleEntry : ComplexModuleEntry
 
     public PdoMappingModuleEntry()
     {
-        Type = ModuleEntryType.NetworkPDOMapping;
+        Type = ModuleEntryType.PdoMappingControl;
         RxPdos = Array.AsReadOnly(rxPdos);
         TxPdos = Array.AsReadOnly(txPdos);
     }

@@ -9,6 +9,7 @@ using TelleVel.ViewModels.Widgets.DeviceSettingsViewModels;
 using TelleVel.ViewModels.Widgets.Interfaces;
 using TelleVel.ViewModels.Widgets.PdoMappingViewModels;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using CommunityToolkit.Mvvm.ComponentModel;
 using GalaSoft.MvvmLight.Messaging;
 using IDataObject = System.Windows.IDataObject;
@@ -34,27 +35,27 @@ namespace TelleVel.ViewModels.ProjectTree
                     ModuleEntryControl = new UCComboBoxViewModel(ModuleEntry, this);
                     break;
 
-                case ModuleEntryType.Slider:
+                case ModuleEntryType.SliderBox:
                     ModuleEntryControl = new UCSliderViewModel(ModuleEntry, this);
                     break;
 
-                case ModuleEntryType.RadioButton:
+                case ModuleEntryType.YesNoRadioBox:
                     ModuleEntryControl = new UCYesNoRadioGroupViewModel(ModuleEntry, this);
                     break;
 
                 case ModuleEntryType.TextBox:
                     ModuleEntryControl = new UCTextBoxViewModel(ModuleEntry, this);
                     break;
-                case ModuleEntryType.ReadOnly:
+                case ModuleEntryType.SimpleTextBox:
                     ModuleEntryControl = new UCReadOnlyViewModel(ModuleEntry, this);
                     break;
-                case ModuleEntryType.YesNoRadioGroup:
+                case ModuleEntryType.YesNoCheckBox:
                     ModuleEntryControl = new UCYesNoRadioGroupViewModel(ModuleEntry, this);
                     break;
-                case ModuleEntryType.Memo:
+                case ModuleEntryType.MemoTextControl:
                     ModuleEntryControl = new UCMemoViewModel(ModuleEntry, this);
                     break;
-                case ModuleEntryType.JogModeControl:
+                case ModuleEntryType.JogMode:
                     ModuleEntryControl = new UCJogModeViewModel((JogModeModuleEntry)ModuleEntry, this);
                     break;
                 case ModuleEntryType.Autosetup:
@@ -66,16 +67,16 @@ namespace TelleVel.ViewModels.ProjectTree
                 case ModuleEntryType.FirmwareUpdate:
                     ModuleEntryControl = new UCFirmwareUpdateViewModel((FirmwareUpdateModuleEntry)ModuleEntry, this);
                     break;
-                case ModuleEntryType.ChangeControlSpecific:
+                case ModuleEntryType.NanoJ:
                     ModuleEntryControl = new UCNanoJViewModel((NanoJModuleEntry)ModuleEntry, this);
                     break;
-                case ModuleEntryType.CanSettingsControl:
+                case ModuleEntryType.CanSettings:
                     ModuleEntryControl = new UCCanSettingsViewModel((CanSettingsModuleEntry)ModuleEntry, this);
                     break;
-                case ModuleEntryType.ModbusRtuSettingsControl:
+                case ModuleEntryType.ModbusRTUSettings:
                     ModuleEntryControl = new UCModbusRtuSettingsViewModel((ModbusRtuSettingsModuleEntry)ModuleEntry, this);
                     break;
-                case ModuleEntryType.EthernetControl:
+                case ModuleEntryType.ModbusTCPSettings:
                     ModuleEntryControl = new UCEthernetSettingsViewModel((EthernetSettingsControlEntry)ModuleEntry, this);
                     break;
                

@@ -33,6 +33,7 @@ namespace TelleVel.ViewModels.ProjectTree
     using TelleVel.Views.Dialogs;
 
     using lanbenia.pnds.model.enums;
+    using TelleVel.Enums;
     using lanbenia.techbase.general;
     using lanbenia.wpfbase.dialogs;
 
@@ -86,7 +87,7 @@ namespace TelleVel.ViewModels.ProjectTree
 
             // Each call overwrites a matching property entry or appends a new one, so reopening a
             // module never duplicates keys.
-            UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.BPName), Module.Name);
+            UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ModuleName), Module.Name);
             UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Version), Module.Version);
             UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Description), Module.Description);
             // The flag is stored as bool.ToString(), that is "True" or "False", which
@@ -333,8 +334,8 @@ namespace TelleVel.ViewModels.ProjectTree
             // group that is already part of the model.
             ZenneTraPropertiesGroup newGroup = new ZenneTraPropertiesGroup(Resources.ModuleTreeViewModel_OnAddControlGroupCommand_New_control_group)
             {
-                Accessibility = UserRoles.Group7,
-                Editability = UserRoles.Group7,
+                Accessibility = UserRoles.Engineer,
+                Editability = UserRoles.Engineer,
             };
 
             ProjectService.AddControlsGroup(this.Module, newGroup);
@@ -463,7 +464,7 @@ namespace TelleVel.ViewModels.ProjectTree
             // -1 marks a module with no system. Removal is allowed either when the module has no
             // system or when its system is PreOperational; every other state disables the command.
             SystemState systemState = this.Module.GetZenneTraSystem() != null ? this.Module.GetZenneTraSystem().State : (SystemState)(-1);
-            return systemState == SystemState.PreOperational || systemState == (SystemState)(-1);
+            return systemState == SystemState.Idle || systemState == (SystemState)(-1);
         }
 
         /// <summary>
@@ -523,7 +524,7 @@ namespace TelleVel.ViewModels.ProjectTree
             if (sender is KeyValuePair item)
             {
                 ProjectService.HasChanged = true;
-                if (EnumHelper.GetDescription(PropertiesType.BPName) == item.Key)
+                if (EnumHelper.GetDescription(PropertiesType.ModuleName) == item.Key)
                 {
                     ProjectService.CurrentModule.Name = item.Value;
                 }

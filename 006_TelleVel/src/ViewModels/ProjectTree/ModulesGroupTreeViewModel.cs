@@ -1,6 +1,7 @@
 using TelleVel.Models.DataStructures;
 using TelleVel.Models.Helpers;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.Properties;
 using lanbenia.techbase.general;
 using System;
@@ -54,8 +55,8 @@ namespace TelleVel.ViewModels.ProjectTree
             ModGroup.Modules.Where(x => !(x is ZenneTraMonitoringModule)).ToList().ForEach(x => ModuleTreeItems.Add(new ModuleTreeViewModel(x, this)));
             ProjectTreeItemName = ModGroup.Name;
             UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ModuleGroupName), ModGroup.Name);
-            UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.VersionOfModuleGroup), ModGroup.Version);
-            UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.DescriprionOfModuleGroup), ModGroup.Description);
+            UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Version), ModGroup.Version);
+            UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Description), ModGroup.Description);
             ModelessDialogService.Register<ModulesGroupTreeViewModel, PropertiesDialogView>();
             UIControlService.PropertyChanged += SetEnableDisableControlsState;
             modulesGroup.PropertyChanged += OnModuleGroupPropertyChanged;
@@ -254,8 +255,8 @@ namespace TelleVel.ViewModels.ProjectTree
             var module = new ZenneTraModule
             {
                 Name = Resources.ModulesGroupTreeViewModel_OnAddModuleToGroupCommand_New_Module,
-                Accessibility = UserRoles.Constructor,
-                Editability = UserRoles.Constructor,
+                Accessibility = UserRoles.Engineer,
+                Editability = UserRoles.Engineer,
                 IsEditable = true,
             };
             var moduleTreeItem = new ModuleTreeViewModel(module, this)
@@ -296,7 +297,7 @@ namespace TelleVel.ViewModels.ProjectTree
                 return true;
 
             var systemState = system.State;
-            return IsAddModuleEnabled() && (systemState == SystemState.Offline || systemState == SystemState.aborted);
+            return IsAddModuleEnabled() && (systemState == SystemState.Disconnected || systemState == SystemState.Idle);
         }
 
         /// <summary>
@@ -345,11 +346,11 @@ namespace TelleVel.ViewModels.ProjectTree
                 {
                     ProjectService.CurrentModuleGroup.Name = p.Value;
                 }
-                if (EnumHelper.GetDescription(PropertiesType.VersionOfModuleGroup) == p.Key)
+                if (EnumHelper.GetDescription(PropertiesType.Version) == p.Key)
                 {
                     ProjectService.CurrentModuleGroup.Version = p.Value;
                 }
-                if (EnumHelper.GetDescription(PropertiesType.DescriprionOfModuleGroup) == p.Key)
+                if (EnumHelper.GetDescription(PropertiesType.Description) == p.Key)
                 {
                     ProjectService.CurrentModuleGroup.Description = p.Value;
                 }

@@ -20,6 +20,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.techbase.general;
 using lanbenia.wpfbase.dialogs;
 using TelleVel.Models.DataStructures;
@@ -65,8 +66,8 @@ namespace TelleVel.ViewModels.ProjectTree
             // The user role has no project field of its own. Its value is read from any existing
             // entry whose key matches ignoring case, or is null when there is none;
             // UpdatePropertyValueByKey turns null into the basic user role for a new entry.
-            UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.UserRoles), Project.Properties
-                .FirstOrDefault(p => p.Key.Equals(EnumHelper.GetDescription(PropertiesType.UserRoles),
+            UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ProjectUserLevel), Project.Properties
+                .FirstOrDefault(p => p.Key.Equals(EnumHelper.GetDescription(PropertiesType.ProjectUserLevel),
                     StringComparison.OrdinalIgnoreCase))?.Value);
             // bool.ToString gives "True" or "False", the text that OnCheckCommand later converts
             // back with Convert.ToBoolean.
@@ -229,8 +230,8 @@ namespace TelleVel.ViewModels.ProjectTree
             var system = new ZenneTraSystem
             {
                 Name = Resources.ProjectsTreeViewModel_OnAddSystemCommand_New_System,
-                Accessibility = UserRoles.ExpertUser,
-                Editability = UserRoles.ExpertUser,
+                Accessibility = UserRoles.Expert,
+                Editability = UserRoles.Expert,
                 IsEditable = true
             };
             ProjectService.AddSystem(system);
@@ -313,10 +314,10 @@ namespace TelleVel.ViewModels.ProjectTree
                 // An existing user role entry is cast to ComboBoxPropertyKeyValuePair, its options
                 // are reset to the names of the UserRoles enum, and it is enabled before its value
                 // is set.
-                if (key == EnumHelper.GetDescription(PropertiesType.UserRoles))
+                if (key == EnumHelper.GetDescription(PropertiesType.ProjectUserLevel))
                 {
                     (Project.Properties[index] as ComboBoxPropertyKeyValuePair).PropertyType = EnumHelper
-                        .GetDescription(PropertyTypeEnum.ComboBoxItem);
+                        .GetDescription(PropertyTypeEnum.ComboBox);
                     (Project.Properties[index] as ComboBoxPropertyKeyValuePair).PropertyValue = Enum
                         .GetNames(typeof( UserRoles )).ToList();
                     (Project.Properties[index] as ComboBoxPropertyKeyValuePair).IsControlEnabled = true;
@@ -329,7 +330,7 @@ namespace TelleVel.ViewModels.ProjectTree
                     if (Project.Properties[index] is DateTimePropertyKeyValuePair dateTimePropertyKeyValuePair)
                     {
                         dateTimePropertyKeyValuePair.PropertyType = EnumHelper
-                            .GetDescription(PropertyTypeEnum.DateTime);
+                            .GetDescription(PropertyTypeEnum.DatePicker);
                         dateTimePropertyKeyValuePair.Value =
                             DateTime.Parse(value, CultureInfo.CurrentCulture).ToString(Resources.ProjectsTreeViewModel_UpdatePropertyValueByKey_yyyy_MM_dd);
                     }
@@ -344,7 +345,7 @@ namespace TelleVel.ViewModels.ProjectTree
                         {
                             Key = key,
                             Value = parts?[0] ?? DateTime.Now.ToString(),
-                            PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.DateTime)
+                            PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.DatePicker)
                         });
                     }
                 }
@@ -366,15 +367,15 @@ namespace TelleVel.ViewModels.ProjectTree
             {
                 // A missing user role entry gets the description of BasicUser when no value is
                 // known.
-                if (key == EnumHelper.GetDescription(PropertiesType.UserRoles))
+                if (key == EnumHelper.GetDescription(PropertiesType.ProjectUserLevel))
                 {
                     Project.Properties.Add(new ComboBoxPropertyKeyValuePair()
                     {
                         Key = key,
                         Value = value == null
-                            ? EnumHelper.GetDescription(UserRoles.BasicUser)
+                            ? EnumHelper.GetDescription(UserRoles.Mechanic)
                             : value,
-                        PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.ComboBoxItem),
+                        PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.ComboBox),
                         PropertyValue = Enum.GetNames(typeof(UserRoles)).ToList(),
                         IsControlEnabled = true,
                     });
@@ -387,7 +388,7 @@ namespace TelleVel.ViewModels.ProjectTree
                     {
                         Key = key,
                         Value = DateTime.Now.ToString(),
-                        PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.DateTime)
+                        PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.DatePicker)
                     });
                 }
                 else if (key == EnumHelper.GetDescription(PropertiesType.IsMechWriteProtected))

@@ -19,6 +19,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.pnds.service.zennetra;
 using lanbenia.techbase.general;
 using lanbenia.wpfbase.dialogs;
@@ -102,7 +103,7 @@ namespace TelleVel.ViewModels.ProjectTree
             // turns the edited text back into a UserRoles value with
             // EnumHelper.GetValueFromDescription, so these descriptions must map back to exactly
             // one role.
-            UpdatePropertyValueByKey(((PropertiesType)PropertiesType.Accessibility).GetDescription(), ((UserRoles)PropertiesGroup.Accessibility).GetDescription());
+            UpdatePropertyValueByKey(((PropertiesType)PropertiesType.Visibility).GetDescription(), ((UserRoles)PropertiesGroup.Accessibility).GetDescription());
             UpdatePropertyValueByKey(((PropertiesType)PropertiesType.Editability).GetDescription(), ((UserRoles)PropertiesGroup.Editability).GetDescription());
 
             // Initialize the visibility context
@@ -675,7 +676,7 @@ namespace TelleVel.ViewModels.ProjectTree
                     newEntry.AddDataEntry(odE as DataEntryBase, this.PropertiesGroup.GetZenneTraSystem().SystemDevice.DeviceDictionary);
                     // Entries of type OCTET_STRING get the ASCII display format; all other types
                     // keep their default format.
-                    if (newEntry.DataEntry != null && newEntry.DataEntry.ValueType == DeviceObjectDictionary.ObjectEntryDataType.OCTET_STRING)
+                    if (newEntry.DataEntry != null && newEntry.DataEntry.ValueType == DeviceObjectDictionary.ObjectEntryDataType.OS)
                     {
                         newEntry.ODFormat = ODFormatEnum.ASCII.ToString();
                     }
@@ -710,7 +711,7 @@ namespace TelleVel.ViewModels.ProjectTree
             // is sent.
             if (CommService.IsAdapterConnected)
             {
-                if (ProjectService.CurrentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.connected_and_ready)
+                if (ProjectService.CurrentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware)
                 {
                     // Writes go one entry at a time in tree order; children whose control does not
                     // implement IWriteValue are skipped without notice.
@@ -745,7 +746,7 @@ namespace TelleVel.ViewModels.ProjectTree
             // that is not ready.
             if (CommService.IsAdapterConnected)
             {
-                if (ProjectService.CurrentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.connected_and_ready)
+                if (ProjectService.CurrentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware)
                 {
                     foreach (var item in this.ModuleTreeItems)
                     {
@@ -1045,9 +1046,9 @@ namespace TelleVel.ViewModels.ProjectTree
                 var position = PropertiesGroup.Properties.IndexOf(item);
                 // An existing user-role row that is a combo box has its type, option list of all
                 // UserRoles names and enabled state refreshed before its value is set.
-                if ((key == ((PropertiesType)PropertiesType.Accessibility).GetDescription() || key == ((PropertiesType)PropertiesType.Editability).GetDescription()) && PropertiesGroup.Properties[position] is ComboBoxPropertyKeyValuePair)
+                if ((key == ((PropertiesType)PropertiesType.Visibility).GetDescription() || key == ((PropertiesType)PropertiesType.Editability).GetDescription()) && PropertiesGroup.Properties[position] is ComboBoxPropertyKeyValuePair)
                 {
-                    (PropertiesGroup.Properties[position] as ComboBoxPropertyKeyValuePair).PropertyType = ((PropertyTypeEnum)PropertyTypeEnum.Combobox).GetDescription();
+                    (PropertiesGroup.Properties[position] as ComboBoxPropertyKeyValuePair).PropertyType = ((PropertyTypeEnum)PropertyTypeEnum.ComboBox).GetDescription();
                     (PropertiesGroup.Properties[position] as ComboBoxPropertyKeyValuePair).PropertyValue = Enum.GetNames(typeof(UserRoles)).ToList();
                     (PropertiesGroup.Properties[position] as ComboBoxPropertyKeyValuePair).IsControlEnabled = true;
                     (PropertiesGroup.Properties[position] as ComboBoxPropertyKeyValuePair).Value = value;
@@ -1063,13 +1064,13 @@ namespace TelleVel.ViewModels.ProjectTree
             {
                 // Missing user-role rows are created as combo boxes listing every UserRoles name,
                 // while any other missing key becomes a plain key-value row.
-                if (key == ((PropertiesType)PropertiesType.Accessibility).GetDescription() || key == ((PropertiesType)PropertiesType.Editability).GetDescription())
+                if (key == ((PropertiesType)PropertiesType.Visibility).GetDescription() || key == ((PropertiesType)PropertiesType.Editability).GetDescription())
                 {
                     PropertiesGroup.Properties.Add(new ComboBoxPropertyKeyValuePair()
                     {
                         Key = key,
                         Value = value,
-                        PropertyType = ((PropertyTypeEnum)PropertyTypeEnum.Combobox).GetDescription(),
+                        PropertyType = ((PropertyTypeEnum)PropertyTypeEnum.ComboBox).GetDescription(),
                         PropertyValue = Enum.GetNames(typeof(UserRoles)).ToList(),
                         IsControlEnabled = true,
                     });
@@ -1127,7 +1128,7 @@ namespace TelleVel.ViewModels.ProjectTree
                     PropertiesGroup.Description = item.Value;
                 }
 
-                if (((PropertiesType)PropertiesType.Accessibility).GetDescription() == item.Key)
+                if (((PropertiesType)PropertiesType.Visibility).GetDescription() == item.Key)
                 {
                     // The edited description is turned back into a UserRoles value; only
                     // visibility is checked again, because accessibility does not affect editing

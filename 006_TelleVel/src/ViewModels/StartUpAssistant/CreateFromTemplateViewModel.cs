@@ -42,7 +42,7 @@ public class CreateFromTemplateViewModel : ObservableRecipient, IRecipient<Templ
 
         TemplateManagementService templateManagementService = ServiceLocator.Current.GetInstance<TemplateManagementService>();
         FilesList = templateManagementService.GetTemplateList();
-        string value = Settings.Default.LastUsedCreateFromTemplateFolder;
+        string value = TelleVel.Properties.Settings.Default.LastUsedCreateFromTemplateFolder;
     }
 
     #endregion

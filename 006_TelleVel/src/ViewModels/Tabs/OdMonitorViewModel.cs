@@ -133,7 +133,7 @@ namespace TelleVel.ViewModels.Tabs {
             if (e.PropertyName == "ConnectionState") {
                 this.IsReadButtonEnabled =
                     this.currentSystem.SystemDevice.ConnectionState ==
-                    Nlc.DeviceConnectionStateInfo.Connected;
+                    Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware;
             }
         }
 
@@ -154,7 +154,7 @@ namespace TelleVel.ViewModels.Tabs {
 
         private void OnReadOdValuesCommand()
         {
-            if (this.currentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.Connected)
+            if (this.currentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware)
             {
                 var subEntryList = OdSubEntries
                     .ToList();
@@ -192,15 +192,15 @@ namespace TelleVel.ViewModels.Tabs {
 
                         switch (odValue.DataType)
                         {
-                            case ObjectEntryDataType.UnSigned8:
-                            case ObjectEntryDataType.UnSigned16:
-                            case ObjectEntryDataType.UnSigned32:
-                            case ObjectEntryDataType.Integer8:
-                            case ObjectEntryDataType.Integer16:
-                            case ObjectEntryDataType.Integer32:
+                            case ObjectEntryDataType.U8:
+                            case ObjectEntryDataType.U16:
+                            case ObjectEntryDataType.U32:
+                            case ObjectEntryDataType.I8:
+                            case ObjectEntryDataType.I16:
+                            case ObjectEntryDataType.I32:
                                 odValue.SetValueFromInt(this.currentSystem.SystemDevice.ReadObject((ushort)odValue.Index, odValue.SubIndex));
                                 return odValue.Value.ToString();
-                            case ObjectEntryDataType.VisibleStr:
+                            case ObjectEntryDataType.VS:
                                 return this.currentSystem.SystemDevice.ReadString((ushort)odValue.Index, odValue.SubIndex);
 
                             case ObjectEntryDataType.UnSigned64:

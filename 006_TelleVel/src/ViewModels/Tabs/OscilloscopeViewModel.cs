@@ -473,7 +473,7 @@ public class OscilloscopeViewModel : BaseDetachableViewModel, IEmergencyStoppabl
             if (_projectService.CommService.Adapter == null || _projectService.CurrentSystem == null)
                 return false;
 
-            if (_projectService.CurrentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.Disconnected)
+            if (_projectService.CurrentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.DeviceConnectedToNone)
                 return false;
 
             return true;

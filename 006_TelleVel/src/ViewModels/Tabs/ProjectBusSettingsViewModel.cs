@@ -12,6 +12,7 @@ using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.VisualElementsManagement;
 using TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using Nlc;
 using DorlaDor;
 using System;
@@ -524,7 +525,7 @@ namespace TelleVel.ViewModels.Tabs
       if (this.ProjectService.Project != null && this.ProjectService.Project.Systems != null)
         foreach (Models.DataStructures.ZenneTraSystem system in this.ProjectService.Project.Systems)
         {
-          isAnySystemInternalWork = isAnySystemInternalWork || system.State == SystemState.InternalWork;
+          isAnySystemInternalWork = isAnySystemInternalWork || system.State == SystemState.Busy;
         }
       this.IsScanButonEnabled = !isAnySystemInternalWork;
 

@@ -19,6 +19,7 @@ namespace TelleVel.ViewModels.Tabs
     using Properties;
     using ProjectTree;
     using lanbenia.pnds.model.enums;
+    using TelleVel.Enums;
 
     /// <summary>
     /// The view model for the Properties panel
@@ -255,7 +256,7 @@ namespace TelleVel.ViewModels.Tabs
                         {
                             var moduleEntryTreeViewModel = item as ModuleEntryTreeViewModel;
                             if (moduleEntryTreeViewModel != null && !moduleEntryTreeViewModel.ModuleEntry.AutoRefresh &&
-                                moduleEntryTreeViewModel.ModuleEntry.DataEntry?.DataEntryType == DataEntryType.Data)
+                                moduleEntryTreeViewModel.ModuleEntry.DataEntry?.DataEntryType == DataEntryType.General)
                             {
 
                                 newDataEntryList.Add(moduleEntryTreeViewModel.ModuleEntry.DataEntry);

@@ -2,6 +2,7 @@ using TelleVel.Data;
 using TelleVel.Models;
 using TelleVel.ViewModels.VisualElementsManagement.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using Serilog;
 
 namespace TelleVel.ViewModels.VisualElementsManagement
@@ -24,7 +25,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement
         /// <summary>
         /// Current application mode.
         /// </summary>
-        readonly ApplicationMode applicationMode = ApplicationMode.Normal;
+        readonly ApplicationMode applicationMode = ApplicationMode.ConfigurationMode;
 
         /// <summary>
         /// Current project service.
@@ -54,7 +55,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement
             this.projectService = projectService;
             this.systemState = this.projectService.CurrentSystem != null
                     ? this.projectService.CurrentSystem.State
-                    : SystemState.Undefined;
+                    : SystemState.Disconnected;
         }
 
         /// <summary>
@@ -74,7 +75,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement
         {
             this.systemState = this.projectService.CurrentSystem != null
                                 ? this.projectService.CurrentSystem.State
-                                : SystemState.Undefined;
+                                : SystemState.Disconnected;
 
             return this.editabilityStrategy.CheckEditability(
                 this.item, this.userLevelService, this.systemState, this.applicationMode);
@@ -89,7 +90,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement
         {
             this.systemState = this.projectService.CurrentSystem != null
                                     ? this.projectService.CurrentSystem.State
-                                    : SystemState.Undefined;
+                                    : SystemState.Disconnected;
 
             return this.editabilityStrategy.CheckEditability(
                 this.item, userRole, this.systemState, this.applicationMode);

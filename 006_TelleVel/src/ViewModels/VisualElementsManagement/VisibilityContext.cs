@@ -2,6 +2,7 @@ using TelleVel.Data;
 using TelleVel.Models;
 using TelleVel.ViewModels.VisualElementsManagement.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 
 namespace TelleVel.ViewModels.VisualElementsManagement
 {

@@ -11,6 +11,7 @@ using CommonServiceLocator;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.pnds.service.help;
 using lanbenia.techbase.communication.interfaces;
 using lanbenia.techbase.general;
@@ -479,8 +480,8 @@ namespace TelleVel.ViewModels.Widgets
 				// Address edits are parsed as hexadecimal. If the address actually changes, the
 				// element is re-resolved against the device dictionary; when no object is found
 				// there, it is marked as an unknown parameter.
-				if (EnumHelper.GetDescription(PropertiesType.DatadictionaryAddress) == cell.Key ||
-					EnumHelper.GetDescription(PropertiesType.DatadictionarySubAddress) == cell.Key)
+				if (EnumHelper.GetDescription(PropertiesType.ODEntryIndex) == cell.Key ||
+					EnumHelper.GetDescription(PropertiesType.ODEntrySubIndex) == cell.Key)
 				{
 					var objectElement = DataEntry as IObjectDictionaryElement;
 					if (objectElement != null)
@@ -488,7 +489,7 @@ namespace TelleVel.ViewModels.Widgets
 						bool isElementChanged = false;
 						try
 						{
-							if (EnumHelper.GetDescription(PropertiesType.DatadictionaryAddress) == cell.Key)
+							if (EnumHelper.GetDescription(PropertiesType.ODEntryIndex) == cell.Key)
 							{
 								if (!string.IsNullOrEmpty(cell.Value))
 								{
@@ -512,7 +513,7 @@ namespace TelleVel.ViewModels.Widgets
 								}
 							}
 
-							if (EnumHelper.GetDescription(PropertiesType.DatadictionarySubAddress) == cell.Key)
+							if (EnumHelper.GetDescription(PropertiesType.ODEntrySubIndex) == cell.Key)
 							{
 								if (!string.IsNullOrEmpty(cell.Value))
 								{
@@ -568,9 +569,9 @@ namespace TelleVel.ViewModels.Widgets
 									// IsPropertyEnabled into the combo, so the explicit toggle two
 									// lines down is what actually disables the data type, which
 									// the dictionary now dictates.
-									this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Datatype), objectElement.ValueType.ToString());
+									this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ODType), objectElement.ValueType.ToString());
 									this.IsPropertyEnabled = false;
-									this.ToggleEditabilityOfComboBox(EnumHelper.GetDescription(PropertiesType.Datatype), false);
+									this.ToggleEditabilityOfComboBox(EnumHelper.GetDescription(PropertiesType.ODType), false);
 
                                     // The help index is built from the new index and sub-index
                                     // through resource format strings. It is stored on the module
@@ -579,7 +580,7 @@ namespace TelleVel.ViewModels.Widgets
                                     var helpIndex = string.Format(TelleVel.Properties.Resources.ActualBaseControlsViewModel_OnCurrentCellChanged_od__0___1_, objectElement.Index.ToString(TelleVel.Properties.Resources.String_Format_X), objectElement.SubIndex.ToString(TelleVel.Properties.Resources.UCComboBoxViewModel_LastReadValue_X2));
 
                                     this.ModuleEntry.HelpTopicIndex = helpIndex;
-                                    this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.AssignedHelptopic), helpIndex);
+                                    this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.HelpTopicIndex), helpIndex);
 
                                     if (_helpService.AutoRefreshHelp)
                                     {
@@ -606,7 +607,7 @@ namespace TelleVel.ViewModels.Widgets
 							// type combo is enabled so the user can choose a type by hand.
 							objectElement.Name = string.Format(CultureInfo.CurrentCulture, TelleVel.Properties.Resources.ActualBaseControlsViewModel_OnCurrentCellChanged_Unknown_parameter__0_____1_, objectElement.IndexAsHex, objectElement.SubindexAsHex);
 							this.IsPropertyEnabled = true;
-							this.ToggleEditabilityOfComboBox(EnumHelper.GetDescription(PropertiesType.Datatype), true);
+							this.ToggleEditabilityOfComboBox(EnumHelper.GetDescription(PropertiesType.ODType), true);
 						}
 
 						if (isElementChanged)
@@ -621,7 +622,7 @@ namespace TelleVel.ViewModels.Widgets
 						// check.
 						objectElement.DataEntryToOdCheck(this.ModuleEntry.GetZenneTraSystem().SystemDevice.DeviceDictionary);
 						this.RaisePropertyChanged("ErrorToolTipMessage");
-						this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ElementName), objectElement.Name);
+						this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.DataEntryName), objectElement.Name);
 					}
 
 					this.RaisePropertyChanged("EntryName");
@@ -634,7 +635,7 @@ namespace TelleVel.ViewModels.Widgets
 					this.RefreshProjectProperties();
 				}
 
-				if (EnumHelper.GetDescription(PropertiesType.ElementName) == cell.Key && this.DataEntry.Name != cell.Value)
+				if (EnumHelper.GetDescription(PropertiesType.DataEntryName) == cell.Key && this.DataEntry.Name != cell.Value)
 				{
 					if (!string.IsNullOrEmpty(cell.Value))
 					{
@@ -651,7 +652,7 @@ namespace TelleVel.ViewModels.Widgets
 
 				// A changed help topic is stored on the module and, when AutoRefreshHelp is set,
 				// sent straight to the help viewer.
-				if (EnumHelper.GetDescription(PropertiesType.AssignedHelptopic) == cell.Key && this.ModuleEntry.HelpTopicIndex != cell.Value)
+				if (EnumHelper.GetDescription(PropertiesType.HelpTopicIndex) == cell.Key && this.ModuleEntry.HelpTopicIndex != cell.Value)
 				{
 					this.ModuleEntry.HelpTopicIndex = cell.Value;
 					ProjectService.HasChanged = true;
@@ -662,7 +663,7 @@ namespace TelleVel.ViewModels.Widgets
 					}
 				}
 
-				if (EnumHelper.GetDescription(PropertiesType.Datatype) == cell.Key)
+				if (EnumHelper.GetDescription(PropertiesType.ODType) == cell.Key)
 				{
 					if (EnumHelper.GetDescription(this.DataEntry.ValueType) != cell.Value)
 					{
@@ -706,7 +707,7 @@ namespace TelleVel.ViewModels.Widgets
 			{
 				// The module stays editable only when the system is Offline or OnLine; a null or
 				// any other state makes it read-only.
-				this.ModuleEntry.IsEditable = systemState == SystemState.Offline || systemState == SystemState.OnLine;
+				this.ModuleEntry.IsEditable = systemState == SystemState.Disconnected || systemState == SystemState.Idle;
 			}
 		}
 
@@ -719,7 +720,7 @@ namespace TelleVel.ViewModels.Widgets
 			// UpdatePropertyValueByKey, which creates each missing row with the control type it
 			// needs.
 			this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Description), this.ModuleEntry.Description);
-			this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ElementName), this.DataEntry.Name);
+			this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.DataEntryName), this.DataEntry.Name);
 
 			var odElement = DataEntry as IObjectDictionaryElement;
 
@@ -727,15 +728,15 @@ namespace TelleVel.ViewModels.Widgets
 			{
 				// The address rows are filled only for dictionary elements; other entries have no
 				// address rows added here.
-				this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.DatadictionaryAddress), odElement.IndexAsHex.ToString());
-				this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.DatadictionarySubAddress), odElement.SubindexAsHex.ToString());
+				this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ODEntryIndex), odElement.IndexAsHex.ToString());
+				this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ODEntrySubIndex), odElement.SubindexAsHex.ToString());
 			}
 
-            this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Format), this.ModuleEntry.ODFormat);
-			this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Datatype), this.DataEntry.ValueType.ToString());
+            this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ODFormat), this.ModuleEntry.ODFormat);
+			this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ODType), this.DataEntry.ValueType.ToString());
 			// When no help topic row exists yet, UpdatePropertyValueByKey ignores this value and
 			// creates a fresh help index instead.
-			this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.AssignedHelptopic), this.ModuleEntry.HelpTopicIndex);
+			this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.HelpTopicIndex), this.ModuleEntry.HelpTopicIndex);
 			this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.AutoReadObject), this.ModuleEntry.AutoRefresh.ToString());
 			this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Visibility), EnumHelper.GetDescription(this.ModuleEntry.Accessibility));
         }
@@ -756,7 +757,7 @@ namespace TelleVel.ViewModels.Widgets
 
 				// A Datatype row that is not a ComboBoxPropertyKeyValuePair is left untouched; the
 				// same holds for the AutoRead and Visibility branches with their row types.
-				if (key == EnumHelper.GetDescription(PropertiesType.Datatype))
+				if (key == EnumHelper.GetDescription(PropertiesType.ODType))
 				{
 					if (this.ModuleEntry.Properties[index] is ComboBoxPropertyKeyValuePair dataTypeComboBoxKeyValuePair)
 					{
@@ -765,7 +766,7 @@ namespace TelleVel.ViewModels.Widgets
 						dataTypeComboBoxKeyValuePair.Value = value;
 					}
 				}
-				else if (key == EnumHelper.GetDescription(PropertiesType.ElementName))
+				else if (key == EnumHelper.GetDescription(PropertiesType.DataEntryName))
 				{
 					// The name row is always replaced by a fresh read-only text box, which the
 					// ObservableCollection reports as a replace of that index.
@@ -778,7 +779,7 @@ namespace TelleVel.ViewModels.Widgets
 						IsControlReadOnly = true
 					};
 				}
-				else if (key == EnumHelper.GetDescription(PropertiesType.Format))
+				else if (key == EnumHelper.GetDescription(PropertiesType.ODFormat))
 				{
 					if (this.ModuleEntry.Properties[index] is ComboBoxPropertyKeyValuePair odFormatComboBoxKeyValuePair)
 					{
@@ -794,7 +795,7 @@ namespace TelleVel.ViewModels.Widgets
 						this.ModuleEntry.Properties[index] = new ComboBoxPropertyKeyValuePair()
 						{
 							Key = key,
-							Value = EnumHelper.GetDescription(ODFormatEnum.DefaultDec),
+							Value = EnumHelper.GetDescription(ODFormatEnum.DEC),
 							PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.ComboBox),
 							PropertyValue = Enum.GetNames(typeof(ODFormatEnum)).ToList(),
 							IsControlEnabled = true
@@ -830,7 +831,7 @@ namespace TelleVel.ViewModels.Widgets
 			{
 				// No row with this key exists yet, so one is appended, with the control type
 				// chosen by key.
-				if (key == EnumHelper.GetDescription(PropertiesType.Datatype))
+				if (key == EnumHelper.GetDescription(PropertiesType.ODType))
 				{
 					List<string> dataTypeArray = ZenneTraGeneral.GetSupportedOdTypesStringList();
 					this.ModuleEntry.Properties.Add(new ComboBoxPropertyKeyValuePair()
@@ -842,7 +843,7 @@ namespace TelleVel.ViewModels.Widgets
 						IsControlEnabled = this.IsPropertyEnabled
 					});
 				}
-				else if (key == EnumHelper.GetDescription(PropertiesType.ElementName))
+				else if (key == EnumHelper.GetDescription(PropertiesType.DataEntryName))
 				{
 					this.ModuleEntry.Properties.Add(new TextBoxPropertyKeyValuePair()
 					{
@@ -853,7 +854,7 @@ namespace TelleVel.ViewModels.Widgets
 						IsControlReadOnly = true
 					});
 				}
-				else if (key == EnumHelper.GetDescription(PropertiesType.Format))
+				else if (key == EnumHelper.GetDescription(PropertiesType.ODFormat))
 				{
 					ModuleEntry.Properties.Add(new ComboBoxPropertyKeyValuePair
 					{
@@ -880,7 +881,7 @@ namespace TelleVel.ViewModels.Widgets
 						IsControlEnabled = true
 					});
 				}
-				else if (key == EnumHelper.GetDescription(PropertiesType.AssignedHelptopic))
+				else if (key == EnumHelper.GetDescription(PropertiesType.HelpTopicIndex))
 				{
 					// The passed value is not used; a new index from ModuleEntry.CreateHelpIndex
 					// becomes both the row value and the module's HelpTopicIndex.
@@ -912,7 +913,7 @@ namespace TelleVel.ViewModels.Widgets
 				// Values that are not ODFormatEnum names, such as role names, fail TryParse and
 				// leave the format unchanged.
 				this.ParseODFormat(item.Value);
-				if (item.Key == EnumHelper.GetDescription(PropertiesType.Format))
+				if (item.Key == EnumHelper.GetDescription(PropertiesType.ODFormat))
 				{
 					this.ModuleEntry.ODFormat = item.Value;
 				}
@@ -986,15 +987,15 @@ namespace TelleVel.ViewModels.Widgets
 				{
 					switch (result)
 					{
-						case ODFormatEnum.DefaultDec:
+						case ODFormatEnum.DEC:
 							this.FormatIsDecimal = true;
 							this.FormatLength = 0;
 							break;
-						case ODFormatEnum.Dec2:
+						case ODFormatEnum.DEC2:
 							this.FormatIsDecimal = true;
 							this.FormatLength = 2;
 							break;
-						case ODFormatEnum.Dec4:
+						case ODFormatEnum.DEC4:
 							this.FormatIsDecimal = true;
 							this.FormatLength = 4;
 							break;
@@ -1002,11 +1003,11 @@ namespace TelleVel.ViewModels.Widgets
 							this.FormatIsDecimal = false;
 							this.FormatLength = 8;
 							break;
-						case ODFormatEnum.Hex2:
+						case ODFormatEnum.HEX2:
 							this.FormatIsDecimal = false;
 							this.FormatLength = 2;
 							break;
-						case ODFormatEnum.Hex4:
+						case ODFormatEnum.HEX4:
 							this.FormatIsDecimal = false;
 							this.FormatLength = 4;
 							break;

@@ -15,6 +15,7 @@ using TelleVel.ViewModels.Base;
 using TelleVel.ViewModels.DlgService;
 using TelleVel.ViewModels.Dialogs;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.techbase.general;
 using lanbenia.wpfbase.dialogs;
 

@@ -8,13 +8,13 @@
  * about 20 seconds.
  */
 using GalaSoft.MvvmLight.Command;
-using TelleVel.Models.Nlc;
 using TelleVel.Properties;
 using TelleVel.ViewModels.BaseControlViewModels.Interface;
 using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.VisualElementsManagement;
 using TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.wpfbase.dialogs;
 using Serilog;
 using System;
@@ -54,7 +54,7 @@ namespace TelleVel.ViewModels.Widgets
             IsEnabled = autoSetupEditabilityContext.CheckEditability();
             // The menu is locked while the system is Running, which Autosetup sets for the length
             // of a run.
-            IsContextMenuEditable = !(moduleEntry.GetZenneTraSystem().State == SystemState.Running);
+            IsContextMenuEditable = !(moduleEntry.GetZenneTraSystem().State == SystemState.Autosetup);
         }
 
         public override void Detach()
@@ -126,7 +126,7 @@ namespace TelleVel.ViewModels.Widgets
 
             if(modEntry == moduleEntry && moduleEntry != null)
             {
-                IsContextMenuEditable = !(moduleEntry.GetZenneTraSystem().State == SystemState.Running);
+                IsContextMenuEditable = !(moduleEntry.GetZenneTraSystem().State == SystemState.Autosetup);
             }
 
             base.SetEnableDisableControlsState(sender, e);
@@ -147,15 +147,15 @@ namespace TelleVel.ViewModels.Widgets
 
             // Stays WasNotConnected when the connection check fails, and then nothing is sent to
             // the device.
-            AutosetupResult autosetupResult = AutosetupResult.WasNotConnected;
+            AutosetupResult autosetupResult = AutosetupResult.DeviceNotConnected;
 
-            if (ModuleEntry.GetSystemDeviceConnectionState() == Nlc.DeviceConnectionStateInfo.Connected)
+            if (ModuleEntry.GetSystemDeviceConnectionState() == Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware)
             {
                 try
                 {
                     // Marking the system Running is what lets BreakAutosetup act, because it only
                     // stops a Running system.
-                    moduleEntry.GetZenneTraSystem().SetSystemState(AutosetupModuleEntry, SystemState.Running);
+                    moduleEntry.GetZenneTraSystem().SetSystemState(AutosetupModuleEntry, SystemState.Autosetup);
                     IsAutosetupEnabled = false;
                     RaisePropertyChanged(nameof(AutosetupButtonTooltip));
 
@@ -171,7 +171,7 @@ namespace TelleVel.ViewModels.Widgets
                         // BreakAutosetup sets this flag and has already marked the system Stopped
                         // and re-enabled the button, so the method returns without doing either.
                         if (isEmergencyStopPressed)
-                            return AutosetupResult.InterruptedByEmergencyStop;
+                            return AutosetupResult.Stopped;
 
                         await Task.Delay(50);
 
@@ -183,7 +183,7 @@ namespace TelleVel.ViewModels.Widgets
                         if (!ModuleEntry.GetZenneTraSystem().SystemDevice.IsConnectedAny)
                         {
                             IsAutosetupEnabled = true;
-                            moduleEntry.GetZenneTraSystem().SetSystemState(AutosetupModuleEntry, SystemState.Stopped);
+                            moduleEntry.GetZenneTraSystem().SetSystemState(AutosetupModuleEntry, SystemState.Idle);
                         }
                     }
 
@@ -216,7 +216,7 @@ namespace TelleVel.ViewModels.Widgets
 
                                 ModuleEntry.GetZenneTraSystem().SystemDevice.Connect();
                             }
-                            autosetupResult = AutosetupResult.CompletedSuccessfully;
+                            autosetupResult = AutosetupResult.Done;
                         }
                         catch (Exception error)
                         {
@@ -235,12 +235,12 @@ namespace TelleVel.ViewModels.Widgets
                     // Runs after both the Yes and No paths. The outer catch repeats these two
                     // steps for failures.
                     IsAutosetupEnabled = true;
-                    moduleEntry.GetZenneTraSystem().SetSystemState(AutosetupModuleEntry, SystemState.Stopped);
+                    moduleEntry.GetZenneTraSystem().SetSystemState(AutosetupModuleEntry, SystemState.Idle);
                 }
                 catch (Exception error)
                 {
                     IsAutosetupEnabled = true;
-                    moduleEntry.GetZenneTraSystem().SetSystemState(AutosetupModuleEntry, SystemState.Stopped);
+                    moduleEntry.GetZenneTraSystem().SetSystemState(AutosetupModuleEntry, SystemState.Idle);
                     Log.Error(error, Resources.UCAutosetupViewModel_Autosetup_Autosetup_error);
                     autosetupResult = AutosetupResult.Error;
                 }
@@ -262,16 +262,16 @@ namespace TelleVel.ViewModels.Widgets
 
             switch (result)
             {
-                case AutosetupResult.CompletedSuccessfully:
+                case AutosetupResult.Done:
                     MessageBoxHelper.Show(Resources.UCAutosetupViewModel_Autosetup_Start_Autosetup_completed_, "");
                     break;
-                case AutosetupResult.WasNotConnected:
+                case AutosetupResult.DeviceNotConnected:
                     MessageBoxHelper.Show(Resources.UCAutosetupViewModel_Autosetup_Start_Device_not_connected_, "");
                     break;
                 case AutosetupResult.Error:
                     _ = MessageBoxHelper.Show(Resources.UCAutosetupViewModel_Autosetup_Start_, "");
                     break;
-                case AutosetupResult.InterruptedByEmergencyStop:
+                case AutosetupResult.Stopped:
                     _ = MessageBoxHelper.Show(Resources.UCAutosetupViewModel_Autosetup_Start_Auto_setup_was_interrupted_by_Emergency_stop_, "");
                     break;
             }
@@ -282,7 +282,7 @@ namespace TelleVel.ViewModels.Widgets
         {
             // Acts only while a device is connected and the system is Running, so an emergency
             // stop outside a run changes nothing.
-            if (ModuleEntry.GetZenneTraSystem().SystemDevice.IsConnectedAny && ModuleEntry.GetZenneTraSystem().State == SystemState.Running)
+            if (ModuleEntry.GetZenneTraSystem().SystemDevice.IsConnectedAny && ModuleEntry.GetZenneTraSystem().State == SystemState.Autosetup)
             {
                 // Sends this write to the device first, then sets the flag. The poll loop sees the
                 // flag on its next 50 ms pass and returns InterruptedByEmergencyStop.
@@ -290,7 +290,7 @@ namespace TelleVel.ViewModels.Widgets
                 isEmergencyStopPressed = true;
 
                 IsAutosetupEnabled = true;
-                moduleEntry.GetZenneTraSystem().SetSystemState(AutosetupModuleEntry, SystemState.Stopped);
+                moduleEntry.GetZenneTraSystem().SetSystemState(AutosetupModuleEntry, SystemState.Idle);
             }
         }
     }

@@ -17,6 +17,7 @@ using System.Reflection;
 using System.Windows;
 using DeviceObjectDictionary;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.pnds.service.help;
 using lanbenia.techbase.general;
 using TelleVel.Data;
@@ -177,7 +178,7 @@ namespace TelleVel.ViewModels.Widgets
                 {
                     ZenneTraSystem zenneTraSystem = moduleEntry.GetZenneTraSystem();
                     if ((zenneTraSystem != null ? zenneTraSystem.SystemDevice?.ConnectionState : null) ==
-                        Nlc.DeviceConnectionStateInfo.Connected)
+                        Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware)
                     {
                         flag = !DataEntry.HasLocalWarning(ZenneTraWarningType.DeviceOdDoesNotExist);
                         return flag;
@@ -430,15 +431,15 @@ namespace TelleVel.ViewModels.Widgets
 
                 // Index and subindex are edited as hex text and trigger a lookup in the connected
                 // device's dictionary.
-                if (EnumHelper.GetDescription(PropertiesType.Index) == sender2.Key ||
-                    EnumHelper.GetDescription(PropertiesType.Subindex) == sender2.Key)
+                if (EnumHelper.GetDescription(PropertiesType.ODEntryIndex) == sender2.Key ||
+                    EnumHelper.GetDescription(PropertiesType.ODEntrySubIndex) == sender2.Key)
                 {
                     if (DataEntry is IObjectDictionaryElement objectDictionaryElement)
                     {
                         var isInvalidateRequired = false;
                         try
                         {
-                            if (EnumHelper.GetDescription(PropertiesType.Index) == sender2.Key)
+                            if (EnumHelper.GetDescription(PropertiesType.ODEntryIndex) == sender2.Key)
                             {
                                 if (!string.IsNullOrEmpty(sender2.Value))
                                 {
@@ -462,7 +463,7 @@ namespace TelleVel.ViewModels.Widgets
                                 }
                             }
 
-                            if (EnumHelper.GetDescription(PropertiesType.Subindex) == sender2.Key)
+                            if (EnumHelper.GetDescription(PropertiesType.ODEntrySubIndex) == sender2.Key)
                             {
                                 if (!string.IsNullOrEmpty(sender2.Value))
                                 {
@@ -594,7 +595,7 @@ namespace TelleVel.ViewModels.Widgets
                     this.ProjectService.HasChanged = true;
                 }
 
-                if (EnumHelper.GetDescription(PropertiesType.Accessibility) == sender2.Key)
+                if (EnumHelper.GetDescription(PropertiesType.Visibility) == sender2.Key)
                 {
                     // The displayed description is mapped back to a UserRoles value.
                     // CheckLevelState may then hide the widget and close its dialogs.
@@ -645,9 +646,9 @@ namespace TelleVel.ViewModels.Widgets
             {
                 // Index and subindex cells appear only for object dictionary entries and are shown
                 // in hex.
-                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Index),
+                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ODEntryIndex),
                     objectDictionaryElement.IndexAsHex.ToString());
-                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Subindex),
+                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ODEntrySubIndex),
                     objectDictionaryElement.SubindexAsHex.ToString());
             }
 
@@ -656,8 +657,8 @@ namespace TelleVel.ViewModels.Widgets
             // When no HelpTopicIndex cell exists yet, UpdatePropertyValueByKey ignores this value
             // and generates a fresh index instead.
             UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.HelpTopicIndex), ModuleEntry.HelpTopicIndex);
-            UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Autorefresh), ModuleEntry.AutoRefresh.ToString());
-            UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Accessibility),EnumHelper.GetDescription(ModuleEntry.Accessibility));
+            UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.AutoRefresh), ModuleEntry.AutoRefresh.ToString());
+            UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Visibility),EnumHelper.GetDescription(ModuleEntry.Accessibility));
             UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Editability), EnumHelper.GetDescription(ModuleEntry.Editability));
         }
 
@@ -713,14 +714,14 @@ namespace TelleVel.ViewModels.Widgets
                             new ComboBoxPropertyKeyValuePair()
                             {
                                 Key = key,
-                                Value = EnumHelper.GetDescription(ODFormatEnum.Decimal),
+                                Value = EnumHelper.GetDescription(ODFormatEnum.DEC),
                                 PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.ComboBox),
                                 PropertyValue = Enum.GetNames(typeof(ODFormatEnum)).ToList(),
                                 IsControlEnabled = true
                             };
                     }
                 }
-                else if (key == EnumHelper.GetDescription(PropertiesType.Autorefresh))
+                else if (key == EnumHelper.GetDescription(PropertiesType.AutoRefresh))
                 {
                     // A found Autorefresh cell that is not a CheckBoxPropertyKeyValuePair is left
                     // unchanged.
@@ -730,7 +731,7 @@ namespace TelleVel.ViewModels.Widgets
                         autorefresh.Value = value;
                     }
                 }
-                else if (key == EnumHelper.GetDescription(PropertiesType.Accessibility) ||
+                else if (key == EnumHelper.GetDescription(PropertiesType.Visibility) ||
                          key == EnumHelper.GetDescription(PropertiesType.Editability))
                 {
                     if (ModuleEntry.Properties[foundElemIndex] is ComboBoxPropertyKeyValuePair accessibility)
@@ -783,7 +784,7 @@ namespace TelleVel.ViewModels.Widgets
                         IsControlEnabled = true
                     });
                 }
-                else if (key == EnumHelper.GetDescription(PropertiesType.Autorefresh))
+                else if (key == EnumHelper.GetDescription(PropertiesType.AutoRefresh))
                 {
                     ModuleEntry.Properties.Add(new CheckBoxPropertyKeyValuePair()
                     {
@@ -792,7 +793,7 @@ namespace TelleVel.ViewModels.Widgets
                         PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.CheckBox)
                     });
                 }
-                else if (key == EnumHelper.GetDescription(PropertiesType.Accessibility) ||
+                else if (key == EnumHelper.GetDescription(PropertiesType.Visibility) ||
                          key == EnumHelper.GetDescription(PropertiesType.Editability))
                 {
                     List<string> listUserRoles = Enum.GetNames(typeof(UserRoles)).ToList().ToList();
@@ -953,7 +954,7 @@ namespace TelleVel.ViewModels.Widgets
         {
             if (sender is KeyValuePair sender2)
             {
-                if (EnumHelper.GetDescription(PropertiesType.Autorefresh) == sender2.Key &&
+                if (EnumHelper.GetDescription(PropertiesType.AutoRefresh) == sender2.Key &&
                     ModuleEntry.AutoRefresh.ToString().ToUpper(CultureInfo.InvariantCulture) !=
                     sender2.Value.ToUpper(CultureInfo.InvariantCulture))
                 {
@@ -993,7 +994,7 @@ namespace TelleVel.ViewModels.Widgets
                 {
                     // Each case sets the decimal or hex flag and a length value, both read by the
                     // view.
-                    case ODFormatEnum.Decimal:
+                    case ODFormatEnum.DEC:
                         FormatIsDecimal = true;
                         FormatLength = 0;
                         break;

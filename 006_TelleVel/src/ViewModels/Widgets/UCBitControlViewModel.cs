@@ -9,6 +9,7 @@ using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.ProjectTree;
 using TelleVel.ViewModels.Widgets.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.techbase.general;
 using System;
 using System.Linq;
@@ -148,7 +149,7 @@ namespace TelleVel.ViewModels.Widgets
                     RefreshProjectProperties();
                 }
             }
-            else if (pair.Key == EnumHelper.GetDescription(PropertiesType.BitIndex))
+            else if (pair.Key == EnumHelper.GetDescription(PropertiesType.BitNumber))
             {
                 var index = Convert.ToInt32(pair.Value, System.Globalization.CultureInfo.InvariantCulture);
                 if (currentDataEntry.BitIndex != index)
@@ -173,13 +174,13 @@ namespace TelleVel.ViewModels.Widgets
                 ProjectService.HasChanged = true;
                 RaisePropertyChanged(nameof(Description));
             }
-            else if (pair.Key == EnumHelper.GetDescription(PropertiesType.BitFalseLabel)
+            else if (pair.Key == EnumHelper.GetDescription(PropertiesType.BitFalseText)
                      && currentDataEntry.FalseBitLabel != pair.Value)
             {
                 currentDataEntry.FalseBitLabel = pair.Value;
                 ProjectService.HasChanged = true;
             }
-            else if (pair.Key == EnumHelper.GetDescription(PropertiesType.BitTrueLabel)
+            else if (pair.Key == EnumHelper.GetDescription(PropertiesType.BitTrueText)
                      && currentDataEntry.TrueBitLabel != pair.Value)
             {
                 currentDataEntry.TrueBitLabel = pair.Value;
@@ -195,16 +196,16 @@ namespace TelleVel.ViewModels.Widgets
             {
                 UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Description), data.BitDescription);
                 UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Name), DataEntry.Name);
-                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Index), data.IndexAsHex.ToString());
-                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Subindex), data.SubindexAsHex.ToString());
+                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ODEntryIndex), data.IndexAsHex.ToString());
+                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ODEntrySubIndex), data.SubindexAsHex.ToString());
                 UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Type), DataEntry.ValueType.ToString());
-                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.ObjectDictionaryHelpIndex), ModuleEntry.HelpTopicIndex);
+                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.HelpTopicIndex), ModuleEntry.HelpTopicIndex);
                 UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.AutoRefresh), ModuleEntry.AutoRefresh.ToString());
-                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Accessibility), EnumHelper.GetDescription(ModuleEntry.Accessibility));
+                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Visibility), EnumHelper.GetDescription(ModuleEntry.Accessibility));
                 UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Editability), EnumHelper.GetDescription(ModuleEntry.Editability));
-                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.BitIndex), data.BitIndex.ToString(System.Globalization.CultureInfo.InvariantCulture));
-                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.BitTrueLabel), data.TrueBitLabel);
-                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.BitFalseLabel), data.FalseBitLabel);
+                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.BitNumber), data.BitIndex.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.BitTrueText), data.TrueBitLabel);
+                UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.BitFalseText), data.FalseBitLabel);
 
                 // We remove unit property, not used for bit widget
                 _ = ModuleEntry.Properties.Remove(ModuleEntry.Properties.FirstOrDefault(x => x.Key ==
@@ -236,7 +237,7 @@ namespace TelleVel.ViewModels.Widgets
 
         public void OnWriteValueCommand()
         {
-            if (ModuleEntry.GetSystemDeviceConnectionState() == Nlc.DeviceConnectionStateInfo.connected)
+            if (ModuleEntry.GetSystemDeviceConnectionState() == Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware)
             {
                 if (DataEntry is ObjectDictionaryBitDataEntry data)
                 {

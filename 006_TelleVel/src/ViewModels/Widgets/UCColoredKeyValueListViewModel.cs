@@ -7,6 +7,7 @@ using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.ProjectTree;
 using lanbenia.pnds.model;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.pnds.view.style;
 using lanbenia.techbase.general;
 using System.Collections.Generic;
@@ -188,7 +189,7 @@ namespace TelleVel.ViewModels.Widgets
             {
                 UpdatePropertyValueByKey(PropertiesType.DefaultText.GetDescription(), dataEntry.DefaultText);
                 UpdatePropertyValueByKey(PropertiesType.DefaultColor.GetDescription(), dataEntry.DefaultColor.Name);
-                UpdatePropertyValueByKey(PropertiesType.DefineValues.GetDescription(), editItemsButtonCaption);
+                UpdatePropertyValueByKey(PropertiesType.ItemsList.GetDescription(), editItemsButtonCaption);
             }
         }
 
@@ -212,7 +213,7 @@ namespace TelleVel.ViewModels.Widgets
                         }
 
                     }
-                    else if (key == PropertiesType.DefineValues.GetDescription())
+                    else if (key == PropertiesType.ItemsList.GetDescription())
                     {
                         if (ModuleEntry.Properties[index] is ButtonPropertyKeyValuePair helper)
                         {
@@ -227,7 +228,7 @@ namespace TelleVel.ViewModels.Widgets
                     {
                         ModuleEntry.Properties.Add(new ColorRangeProperty { Key = key, Value = dataEntry.DefaultColor.ToString(), RangeColor = dataEntry.DefaultColor, PropertyType = PropertyTypeEnum.ColorPicker.GetDescription() });
                     }
-                    else if (key == PropertiesType.DefineValues.GetDescription())
+                    else if (key == PropertiesType.ItemsList.GetDescription())
                     {
                         ModuleEntry.Properties.Add(new ButtonPropertyKeyValuePair { Key = key, Value = value, PropertyType = PropertyTypeEnum.Button.GetDescription() });
                     }
@@ -292,7 +293,7 @@ namespace TelleVel.ViewModels.Widgets
             var stringParameter = parameter as string;
             if (stringParameter != null)
             {
-                if (stringParameter == PropertiesType.DefineValues.GetDescription())
+                if (stringParameter == PropertiesType.ItemsList.GetDescription())
                 {
                     var result = dialogService.ShowDialog<UCColoredKeyValueListViewModel>(this);
                     if (result != null && DataEntry is ObjectDictionaryColorRangeDataEntry)
@@ -305,7 +306,7 @@ namespace TelleVel.ViewModels.Widgets
 
         private void DetermineRangeHexDecFormat()
         {
-            var format = ModuleEntry.Properties.First(i => i.Key == PropertiesType.Format.GetDescription());
+            var format = ModuleEntry.Properties.First(i => i.Key == PropertiesType.ODFormat.GetDescription());
             IsHexFormated = format.Value.IsHexNumber();
             IsDecFormated = !IsHexFormated;
         }

@@ -29,6 +29,7 @@ using System.Windows.Documents;
 using lanbenia.pnds.core.ISystemDevices;
 using lanbenia.pnds.core.ISystemDevices.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.techbase.general;
 using Nlc;
 
@@ -112,18 +113,18 @@ namespace TelleVel.ViewModels.Widgets
 			        var valueType = (DataEntry as IObjectDictionaryElement).ValueType;
 			        string explanatoryText = string.Empty;
 			        var numberFormat = ModuleEntry.Properties.First(i => i.Key ==
-						(EnumHelper.GetDescription(PropertiesType.NumberDisplayFormat))).Value;
+						(EnumHelper.GetDescription(PropertiesType.ODFormat))).Value;
 
 					var odDisplayFormat = EnumHelper.GetValueFromDescription<ODFormatEnum>(numberFormat);
 			        switch (odDisplayFormat)
 			        {
-						case ODFormatEnum.Hexadecimal_8bit:
+						case ODFormatEnum.HEX2:
 							explanatoryText = Resources.UCComboBoxViewModel_LastReadValue_X8;
 							break;
-				        case ODFormatEnum.Hexadecimal_16bit:
+				        case ODFormatEnum.HEX4:
 					        explanatoryText = Resources.UCComboBoxViewModel_LastReadValue_X2;
 							break;
-				        case ODFormatEnum.Hexadecimal_32bit:
+				        case ODFormatEnum.Hex8:
 					        explanatoryText = Resources.UCComboBoxViewModel_LastReadValue_X4;
 							break;
 				        default:
@@ -132,28 +133,28 @@ namespace TelleVel.ViewModels.Widgets
 			        }
 			        switch (valueType)
 			        {
-				        case DeviceObjectDictionary.ObjectEntryDataType.UNSIGNED8:
+				        case DeviceObjectDictionary.ObjectEntryDataType.U8:
 					        stVauleStringToParse = ((Byte)(DataEntry as IObjectDictionaryElement).GetLastReadValueAsInt()).ToString(explanatoryText);
 					        break;
-				        case DeviceObjectDictionary.ObjectEntryDataType.UNSIGNED16:
+				        case DeviceObjectDictionary.ObjectEntryDataType.U16:
 					        stVauleStringToParse = ((UInt16)(DataEntry as IObjectDictionaryElement).GetLastReadValueAsInt()).ToString(explanatoryText);
 					        break;
-				        case DeviceObjectDictionary.ObjectEntryDataType.UNSIGNED32:
+				        case DeviceObjectDictionary.ObjectEntryDataType.U32:
 					        stVauleStringToParse = ((UInt32)(DataEntry as IObjectDictionaryElement).GetLastReadValueAsInt()).ToString(explanatoryText);
 					        break;
-				        case DeviceObjectDictionary.ObjectEntryDataType.INTEGER8:
+				        case DeviceObjectDictionary.ObjectEntryDataType.I8:
 					        stVauleStringToParse = ((SByte)(DataEntry as IObjectDictionaryElement).GetLastReadValueAsInt()).ToString(explanatoryText);
 					        break;
-				        case DeviceObjectDictionary.ObjectEntryDataType.INTEGER16:
+				        case DeviceObjectDictionary.ObjectEntryDataType.I16:
 					        stVauleStringToParse = ((Int16)(DataEntry as IObjectDictionaryElement).GetLastReadValueAsInt()).ToString(explanatoryText);
 					        break;
-				        case DeviceObjectDictionary.ObjectEntryDataType.INTEGER32:
+				        case DeviceObjectDictionary.ObjectEntryDataType.I32:
 					        stVauleStringToParse = ((DataEntry as IObjectDictionaryElement).GetLastReadValueAsInt()).ToString(explanatoryText);
 					        break;
 				        case DeviceObjectDictionary.ObjectEntryDataType.REAL32:
 					        stVauleStringToParse = ((DataEntry as IObjectDictionaryElement).GetLastReadValueAsInt()).ToString(explanatoryText);
 					        break;
-						case DeviceObjectDictionary.ObjectEntryDataType.VISIBLE_STRING:
+						case DeviceObjectDictionary.ObjectEntryDataType.VS:
 							stVauleStringToParse = (DataEntry as IObjectDictionaryElement).GetValueAsString();
 							break;
 						default:
@@ -209,7 +210,7 @@ namespace TelleVel.ViewModels.Widgets
                     var btnprop = ModuleEntry.Properties[descriptionIndex] as ButtonPropertyKeyValuePair;
                     if (btnprop != null)
                     {
-                        btnprop.PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.ButtonAction);
+                        btnprop.PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.Button);
                         btnprop.Value = editItemsButtonCaption;
                     }
                 }
@@ -223,7 +224,7 @@ namespace TelleVel.ViewModels.Widgets
 	                {
 		                Key = key,
 		                Value = value,
-		                PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.ButtonAction)
+		                PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.Button)
 	                });
                 }
             }
@@ -241,7 +242,7 @@ namespace TelleVel.ViewModels.Widgets
             var keyValue = sender as KeyValuePair;
             if (keyValue != null)
             {
-                if (EnumHelper.GetDescription(PropertiesType.NumberDisplayFormat) == (keyValue).Key)
+                if (EnumHelper.GetDescription(PropertiesType.ODFormat) == (keyValue).Key)
                 {
                     RaisePropertyChanged("LastReadValue");
                 }
@@ -259,7 +260,7 @@ namespace TelleVel.ViewModels.Widgets
 
         public void OnWriteValueCommand()
         {
-	        if (ProjectService.CurrentSystem.SystemDevice.ConnectionState == DeviceConnectionStateInfo.Connected)
+	        if (ProjectService.CurrentSystem.SystemDevice.ConnectionState == DeviceConnectionStateInfo.DeviceConnectedToFirmware)
 	        {
 					if (DataEntry is ObjectDictionaryListDataEntry)
                     {   // we have a combobox

@@ -37,7 +37,7 @@ namespace TelleVel.ViewModels.Widgets {
             _targetVelocitySlow = JogModeModuleEntry.TargetVelocitySlow.Value;
             jogEditabilityContext = new JogEditabilityContext(ModuleEntry, UserLevelService);
             jogEditabilityContext.SetEditabilityStrategy(new StandardJogEditabilityStrategy());
-            IsJogButtonsEnabled = moduleEntry.GetZenneTraSystem().State == lanbenia.pnds.model.enums.SystemState.CSTARTUP;
+            IsJogButtonsEnabled = moduleEntry.GetZenneTraSystem().State == TelleVel.Enums.SystemState.Idle;
         }
 
         bool isEnabled;
@@ -141,8 +141,8 @@ namespace TelleVel.ViewModels.Widgets {
             // system or device makes a comparison false; for example, DeviceIsInError evaluating
             // to null fails the == false test, so the buttons are disabled.
             IsJogButtonsEnabled = moduleEntry.GetZenneTraSystem()?.SystemDevice?.ConnectionState
-                  == DeviceConnectionStateInfo.CONNECTION_STATE_CONNECTED &&
-                  moduleEntry.GetZenneTraSystem()?.State == lanbenia.pnds.model.enums.SystemState.CSTARTUP &&
+                  == DeviceConnectionStateInfo.DeviceConnectedToFirmware &&
+                  moduleEntry.GetZenneTraSystem()?.State == TelleVel.Enums.SystemState.Idle &&
                   moduleEntry.GetZenneTraSystem()?.DeviceIsInError == false;
             base.SetEnableDisableControlsState(sender, e);
         }
@@ -164,7 +164,7 @@ namespace TelleVel.ViewModels.Widgets {
         void OnStopJogCommand(MouseEventArgs obj) {
             // The stop is sent only to a connected device; otherwise the flag and the event are
             // left unchanged.
-            if (ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.CONNECTION_STATE_CONNECTED) {
+            if (ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.DeviceConnectedToFirmware) {
                 ModuleEntry.GetZenneTraSystem().SystemDevice.MotorQuickStop();
                 jogActive = false;
                 obj.Handled = true;
@@ -177,7 +177,7 @@ namespace TelleVel.ViewModels.Widgets {
         /// </summary>
         void OnCounterclockwiseMouseLeftDownCommand(MouseEventArgs obj) {
             if (CheckFastSlowVelocities()) {
-                if (!jogActive && ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.CONNECTION_STATE_CONNECTED) {
+                if (!jogActive && ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.DeviceConnectedToFirmware) {
                     Messenger.Default.Send(new NotificationMessage(Properties.Resources.UCJogModeViewModel_OnCounterclockwiseMouseLeftDownCommand_Moving_started));
                     jogActive = true;
                     MoveMotor(-(int)TargetVelocity);
@@ -192,7 +192,7 @@ namespace TelleVel.ViewModels.Widgets {
         /// </summary>
         void OnClockwiseMouseLeftDownCommand(MouseEventArgs obj) {
             if (CheckFastSlowVelocities()) {
-                if (!jogActive && ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.CONNECTION_STATE_CONNECTED) {
+                if (!jogActive && ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.DeviceConnectedToFirmware) {
                     Messenger.Default.Send(new NotificationMessage(Properties.Resources.UCJogModeViewModel_OnCounterclockwiseMouseLeftDownCommand_Moving_started));
                     jogActive = true;
                     MoveMotor((int)TargetVelocity);
@@ -206,7 +206,7 @@ namespace TelleVel.ViewModels.Widgets {
         /// </summary>
         void OnCounterclockwiseSlowMouseLeftDownCommand(MouseEventArgs obj) {
             if (CheckFastSlowVelocities()) {
-                if (!jogActive && ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.CONNECTION_STATE_CONNECTED) {
+                if (!jogActive && ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.DeviceConnectedToFirmware) {
                     Messenger.Default.Send(new NotificationMessage(Properties.Resources.UCJogModeViewModel_OnCounterclockwiseMouseLeftDownCommand_Moving_started));
                     jogActive = true;
                     MoveMotor(-(int)TargetVelocitySlow);
@@ -217,7 +217,7 @@ namespace TelleVel.ViewModels.Widgets {
 
         void OnClockwiseSlowMouseLeftDownCommand(MouseEventArgs obj) {
             if (CheckFastSlowVelocities()) {
-                if (!jogActive && ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.CONNECTION_STATE_CONNECTED) {
+                if (!jogActive && ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.DeviceConnectedToFirmware) {
                     Messenger.Default.Send(new NotificationMessage(Properties.Resources.UCJogModeViewModel_OnCounterclockwiseMouseLeftDownCommand_Moving_started));
                     jogActive = true;
                     MoveMotor((int)TargetVelocitySlow);

@@ -15,6 +15,7 @@ using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.ProjectTree;
 using TelleVel.ViewModels.Widgets.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.pnds.service.TraceService;
 using System;
 using System.Collections.Generic;
@@ -149,7 +150,7 @@ namespace TelleVel.ViewModels.Widgets
       get
       {
         if (_projectService.CommService.Adapter == null || _projectService.CurrentSystem == null) return false;
-        if (_projectService.CurrentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.Disconnected)
+        if (_projectService.CurrentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.DeviceConnectedToNone)
           return false;
         return true;
       }
@@ -200,12 +201,12 @@ namespace TelleVel.ViewModels.Widgets
 
           var format = string.Empty;
           var prefix = string.Empty;
-          var formatEnumDescription = this.ModuleEntry.Properties.First(i => i.Key == (EnumHelper.GetDescription(PropertiesType.Format)))
+          var formatEnumDescription = this.ModuleEntry.Properties.First(i => i.Key == (EnumHelper.GetDescription(PropertiesType.ODFormat)))
             .Value;
           var propertyOd = EnumHelper.GetValueFromDescription<ODFormatEnum>(formatEnumDescription);
           switch (propertyOd)
           {
-            case ODFormatEnum.Hex:
+            case ODFormatEnum.HEX:
               format = formatInt_X8;
               break;
             case ODFormatEnum.Binary:
@@ -222,15 +223,15 @@ namespace TelleVel.ViewModels.Widgets
           switch ((ObjectEntryDataType)dataType)
           {
 
-            case ObjectEntryDataType.Int8:
-            case ObjectEntryDataType.Int16:
-            case ObjectEntryDataType.Int32:
-            case ObjectEntryDataType.UInt8:
-            case ObjectEntryDataType.UInt16:
-            case ObjectEntryDataType.UInt32:
+            case ObjectEntryDataType.I8:
+            case ObjectEntryDataType.I16:
+            case ObjectEntryDataType.I32:
+            case ObjectEntryDataType.U8:
+            case ObjectEntryDataType.U16:
+            case ObjectEntryDataType.U32:
               safeLastReadValue = ((((ObjectDictionaryMaskedListDataEntry)DataEntry).GetLastReadValueAsInt() & Convert.ToUInt32(this.BitMask, 16) << ((ObjectDictionaryMaskedListDataEntry)DataEntry).BitShift) >> ((ObjectDictionaryMaskedListDataEntry)DataEntry).BitShift).ToString();
               break;
-            case ObjectEntryDataType.VariableString:
+            case ObjectEntryDataType.VS:
               safeLastReadValue = (DataEntry as IObjectDictionaryElement).GetValueAsString();
               break;
             default:
@@ -308,7 +309,7 @@ namespace TelleVel.ViewModels.Widgets
           var buttonProperty = this.ModuleEntry.Properties[propertyIndex] as ButtonPropertyKeyValuePair;
           if (buttonProperty != null)
           {
-            buttonProperty.PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.ButtonProperty);
+            buttonProperty.PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.Button);
             buttonProperty.Value = BaseControlViewModel.editItemsButtonCaption;
           }
         }
@@ -321,7 +322,7 @@ namespace TelleVel.ViewModels.Widgets
           {
             Key = key,
             Value = value,
-            PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.ButtonProperty)
+            PropertyType = EnumHelper.GetDescription(PropertyTypeEnum.Button)
           });
         }
       }
@@ -381,7 +382,7 @@ namespace TelleVel.ViewModels.Widgets
             RaisePropertyChanged("LastReadValue");
           }
 
-          if (EnumHelper.GetDescription(PropertiesType.Format) == (changedProperyKeyValue.Key))
+          if (EnumHelper.GetDescription(PropertiesType.ODFormat) == (changedProperyKeyValue.Key))
           {
             RaisePropertyChanged("LastReadValue");
           }
@@ -392,7 +393,7 @@ namespace TelleVel.ViewModels.Widgets
 
     public void OnWriteValueCommand()
     {
-      if (ModuleEntry.GetSystemDeviceConnectionState() == Nlc.DeviceConnectionStateInfo.Connected)
+      if (ModuleEntry.GetSystemDeviceConnectionState() == Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware)
       {
         if (DataEntry is ObjectDictionaryMaskedListDataEntry)
         {

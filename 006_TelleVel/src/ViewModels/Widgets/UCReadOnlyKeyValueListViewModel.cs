@@ -8,6 +8,7 @@ using TelleVel.ViewModels.DlgService;
 using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.ProjectTree;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.pnds.view.style;
 using lanbenia.techbase.general;
 using System.Collections.Generic;
@@ -100,7 +101,7 @@ namespace TelleVel.ViewModels.Widgets
         public override void RefreshProjectProperties()
         {
             base.RefreshProjectProperties();
-            UpdatePropertyValueByKey(PropertiesType.DefineValues.GetDescription(), editItemsButtonCaption);
+            UpdatePropertyValueByKey(PropertiesType.ItemsList.GetDescription(), editItemsButtonCaption);
         }
 
         public override void UpdatePropertyValueByKey(string key, string value)
@@ -111,7 +112,7 @@ namespace TelleVel.ViewModels.Widgets
             {
                 var index = ModuleEntry.Properties.IndexOf(property);
 
-                if (key == PropertiesType.DefineValues.GetDescription())
+                if (key == PropertiesType.ItemsList.GetDescription())
                 {
                     if (ModuleEntry.Properties[index] is ButtonPropertyKeyValuePair helper)
                     {
@@ -122,7 +123,7 @@ namespace TelleVel.ViewModels.Widgets
             }
             else
             {
-                if (key == PropertiesType.DefineValues.GetDescription())
+                if (key == PropertiesType.ItemsList.GetDescription())
                 {
                     ModuleEntry.Properties.Add(new ButtonPropertyKeyValuePair { Key = key, Value = value, PropertyType = PropertyTypeEnum.Button.GetDescription() });
                 }
@@ -170,7 +171,7 @@ namespace TelleVel.ViewModels.Widgets
             var stringParameter = parameter as string;
             if (stringParameter != null)
             {
-                if (stringParameter == PropertiesType.DefineValues.GetDescription())
+                if (stringParameter == PropertiesType.ItemsList.GetDescription())
                 {
                     var result = dialogService.ShowDialog<UCReadOnlyKeyValueListViewModel>(this);
                     if (result != null && DataEntry is ObjectDictionaryListDataEntry)

@@ -22,7 +22,7 @@ namespace TelleVel.ViewModels.Widgets {
 
         public void OnWriteValueCommand() {
             // Any connection state other than ONLINE shows a warning and writes nothing.
-            if (ModuleEntry.GetSystemDeviceConnectionState() == Nlc.DeviceConnectionStateInfo.ONLINE) {
+            if (ModuleEntry.GetSystemDeviceConnectionState() == Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware) {
                 if (DataEntry is IObjectDictionaryElement oe) {
                     // Writes only to writable entries with no warnings and no local input value
                     // error; otherwise nothing is sent and the project is not marked changed.

@@ -1,4 +1,5 @@
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.techbase.general;
 using lanbenia.wpfbase.controls;
 using TelleVel.Models.Helpers;

@@ -4,6 +4,7 @@ using TelleVel.Models.Interfaces;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 
 namespace TelleVel.Models.DataStructures.Interfaces
 {

@@ -1,4 +1,4 @@
-namespace TelleVel.ViewModels.BaseControlViewModel.Interface
+namespace TelleVel.ViewModels.BaseControlViewModels.Interface
 {
     using TelleVel.ViewModels.ProjectComponents;
     using TelleVel.ViewModels.Widgets.Interfaces;

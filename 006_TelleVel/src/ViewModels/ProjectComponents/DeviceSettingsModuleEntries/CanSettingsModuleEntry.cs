@@ -7,6 +7,7 @@ using TelleVel.Models;
 using TelleVel.Properties;
 using TelleVel.Tree.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using lanbenia.pnds.service;
 using lanbenia.pnds.service.Helpers;
 using lanbenia.techbase.general;
@@ -28,7 +29,7 @@ namespace TelleVel.ViewModels.ProjectComponents.DeviceSettingsModuleEntries
         /// </summary>
         public CanSettingsModuleEntry()
         {
-            Type = ModuleEntryType.CanSettingsEntry;
+            Type = ModuleEntryType.CanSettings;
             PropertyChanged -= RaisePropertyChanged;
             PropertyChanged += RaisePropertyChanged;
         }
@@ -70,8 +71,8 @@ namespace TelleVel.ViewModels.ProjectComponents.DeviceSettingsModuleEntries
         /// </summary>
         public override void CreateDefaultDataEntries()
         {
-            AddDataEntry(new DataEntry<uint> { Name = Resources.CanSettingsModuleEntry_CreateDefaultDataEntries_Device_ID, Value = 127, Unit = Unit.None });
-            AddDataEntry(new DataEntry<int> { Name = Resources.CanSettingsModuleEntry_CreateDefaultDataEntries_Baudrate, Value = 0, Unit = Unit.None});
+            AddDataEntry(new DataEntry<uint> { Name = Resources.CanSettingsModuleEntry_CreateDefaultDataEntries_Device_ID, Value = 127, Unit = Unit.Dimensionless });
+            AddDataEntry(new DataEntry<int> { Name = Resources.CanSettingsModuleEntry_CreateDefaultDataEntries_Baudrate, Value = 0, Unit = Unit.Dimensionless});
             DeviceID = 127;
             CanBusBaudrate = CanBusBaudrate.Baud_1000;
         }

@@ -8,6 +8,7 @@ using DeviceObjectDictionary;
 using TelleVel.Models.DataEntries;
 using TelleVel.Models.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.Models;
 
 #endregion
@@ -21,7 +22,7 @@ namespace TelleVel.ViewModels.ProjectComponents.DeviceSettingsModuleEntries
 
         public EthernetSettingsControlEntry()
         {
-            Type = ModuleEntryType.EthernetSettingsEntry;
+            Type = ModuleEntryType.ModbusTCPSettings;
             DataEntry = new EthernetSettingsDataEntry();
         }
 

@@ -14,6 +14,7 @@ using TelleVel.Models;
 using TelleVel.Models.DataEntries;
 using TelleVel.Tree.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.Properties;
 using DorlaDor;
 
@@ -52,7 +53,7 @@ namespace TelleVel.ViewModels.ProjectComponents.DeviceSettingsModuleEntries
             // The entry subscribes to its own PropertyChanged so every property change is mirrored
             // into the matching data entry; the removal just before the subscription leaves at
             // most one subscription.
-            Type = ModuleEntryType.Modbus;
+            Type = ModuleEntryType.ModbusRTUSettings;
             PropertyChanged -= RaisePropertyChanged;
             PropertyChanged += RaisePropertyChanged;
         }
@@ -168,19 +169,19 @@ namespace TelleVel.ViewModels.ProjectComponents.DeviceSettingsModuleEntries
             {
                 Name = Resources.CanSettingsModuleEntry_CreateDefaultDataEntries_Device_ID,
                 Value = 127,
-                Unit = Unit.None
+                Unit = Unit.Dimensionless
             });
             AddDataEntry(new DataEntry<int>
             {
                 Name = Resources.CanSettingsModuleEntry_CreateDefaultDataEntries_Baudrate,
                 Value = (int) BusAdapterModbusRtu.defaultBaudrate,
-                Unit = Unit.None
+                Unit = Unit.Dimensionless
             });
             AddDataEntry(new DataEntry<int>
             {
                 Name = Resources.ModbusRtuSettingsModuleEntry_CreateDefaultDataEntries_Parity,
                 Value = (int) BusAdapterModbusRtu.defaultParity,
-                Unit = Unit.None
+                Unit = Unit.Dimensionless
             });
 
             // Set after the entries exist so the handler finds three entries. Baud rate and parity

@@ -35,7 +35,7 @@ namespace TelleVel.ViewModels.Widgets.DeviceSettingsViewModels
             SelectedBaudrate = (int)(ModuleEntry as CanSettingsModuleEntry).CanBusBaudrate; 
 
             // Read once here; SetEnableDisableControlsState refreshes it later.
-            IsDeviceAccessable = ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.CONNECTED;
+            IsDeviceAccessable = ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.DeviceConnectedToFirmware;
         }
 
         public bool IsDeviceAccessable
@@ -88,7 +88,7 @@ namespace TelleVel.ViewModels.Widgets.DeviceSettingsViewModels
         public override void SetEnableDisableControlsState(object sender, PropertyChangedEventArgs e)
         {
             // Recomputed on every call, before the base handler runs.
-            IsDeviceAccessable = ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.CONNECTED;
+            IsDeviceAccessable = ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.DeviceConnectedToFirmware;
             base.SetEnableDisableControlsState(sender, e);
         }
         
@@ -102,7 +102,7 @@ namespace TelleVel.ViewModels.Widgets.DeviceSettingsViewModels
         private void SetParams()
         {
             // When the device is not connected, the command does nothing and shows no message.
-            if(ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.CONNECTED)
+            if(ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.DeviceConnectedToFirmware)
             {
                 // Starts at 0x88, so any member not listed below gets the same code as Can10k. For
                 // example, Can250k maps to 0x84.

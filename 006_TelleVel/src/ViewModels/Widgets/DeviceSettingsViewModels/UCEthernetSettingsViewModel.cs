@@ -673,7 +673,7 @@ namespace TelleVel.ViewModels.Widgets.DeviceSettingsViewModels
                 return;
             if (!(sys.SystemDevice is ISystemDevice device))
                 return;
-            if (device.ConnectionState != Nlc.DeviceConnectionStateInfo.FirmwareMode)
+            if (device.ConnectionState != Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware)
                 return;
 
             _compatibleDevice = true;
@@ -714,10 +714,10 @@ namespace TelleVel.ViewModels.Widgets.DeviceSettingsViewModels
                 return;
 
             Nlc.DeviceConnectionStateInfo deviceState = device.ConnectionState;
-            if (deviceState != Nlc.DeviceConnectionStateInfo.FirmwareMode)
+            if (deviceState != Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware)
             {
                 string name = sys.Name;
-                string text = (deviceState == Nlc.DeviceConnectionStateInfo.BootMode) ?
+                string text = (deviceState == Nlc.DeviceConnectionStateInfo.DeviceConnectedToBootloader) ?
                     string.Format(Resources.SystemSamplingContext_Configure_The_device_associated_with_the__0__system_is_not_in_firmware_mode_, name) :
                     string.Format(Resources.SystemSamplingContext_Configure_The_device_associated_with_the__0__system_is_not_connected_, name);
                 throw new InvalidOperationException(text);

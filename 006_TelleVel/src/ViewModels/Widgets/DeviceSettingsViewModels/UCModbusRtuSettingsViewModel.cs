@@ -38,7 +38,7 @@ namespace TelleVel.ViewModels.Widgets.DeviceSettingsViewModels
         /// </summary>
         public bool IsDeviceAccessable
         {
-            get => ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.Opened;
+            get => ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.DeviceConnectedToFirmware;
         }
         #endregion IsDeviceAccessable
 
@@ -134,7 +134,7 @@ namespace TelleVel.ViewModels.Widgets.DeviceSettingsViewModels
         private void SetParams()
         {
             // When the connection is not open, nothing is written and no message is shown.
-            if (ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.Opened)
+            if (ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.DeviceConnectedToFirmware)
             {
                 // Set Parametes            
                 moduleEntry.GetZenneTraSystem().SystemDevice.WriteObject(8232, 0, (int)ModbusRtuSettingsModuleEntry.DeviceID); // 0x2028 DeviceID

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Linq;
 using GalaSoft.MvvmLight.CommandWpf;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.Models.Enums;
 using TelleVel.Models.Other;
 using TelleVel.Properties;
@@ -127,9 +128,9 @@ namespace TelleVel.ViewModels.Widgets.PdoMappingViewModels
             get
             {
                 return moduleEntry.GetZenneTraSystem() != null
-                       && moduleEntry.GetZenneTraSystem().State != SystemState.Bootloader
-                       && moduleEntry.GetZenneTraSystem().State != SystemState.BootloaderWithErrors
-                       && moduleEntry.GetZenneTraSystem().SystemDevice?.ConnectionState == Nlc.DeviceConnectionStateInfo.Connected
+                       && moduleEntry.GetZenneTraSystem().State != SystemState.FirmwareUpdate
+                       && moduleEntry.GetZenneTraSystem().State != SystemState.FirmwareUpdate
+                       && moduleEntry.GetZenneTraSystem().SystemDevice?.ConnectionState == Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware
                        && (moduleEntry as PdoMappingModuleEntry).Validate()
                        && !(moduleEntry as PdoMappingModuleEntry).HasErrors;
             }
@@ -140,9 +141,9 @@ namespace TelleVel.ViewModels.Widgets.PdoMappingViewModels
             get
             {
                 return moduleEntry.GetZenneTraSystem() != null
-                       && moduleEntry.GetZenneTraSystem().State != SystemState.Bootloader
-                       && moduleEntry.GetZenneTraSystem().State != SystemState.BootloaderWithErrors
-                       && moduleEntry.GetZenneTraSystem().SystemDevice?.ConnectionState == Nlc.DeviceConnectionStateInfo.Connected;
+                       && moduleEntry.GetZenneTraSystem().State != SystemState.FirmwareUpdate
+                       && moduleEntry.GetZenneTraSystem().State != SystemState.FirmwareUpdate
+                       && moduleEntry.GetZenneTraSystem().SystemDevice?.ConnectionState == Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware;
             }
         }
 

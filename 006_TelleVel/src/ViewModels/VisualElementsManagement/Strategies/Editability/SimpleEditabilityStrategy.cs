@@ -3,6 +3,7 @@ using TelleVel.Data;
 using TelleVel.Models;
 using TelleVel.ViewModels.VisualElementsManagement.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 #endregion //Using Directives
 
 
@@ -26,7 +27,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
 		/// </summary>
 		public bool CheckEditability(Item item, UserRoles userRole, SystemState systemState, ApplicationMode applicationMode)
 		{
-            return userRole.CompareTo(item.Editability) <= 0 && systemState != SystemState.Ready;
+            return userRole.CompareTo(item.Editability) <= 0 && systemState != SystemState.Idle;
 		}
 		#endregion //Public Methods
 	}

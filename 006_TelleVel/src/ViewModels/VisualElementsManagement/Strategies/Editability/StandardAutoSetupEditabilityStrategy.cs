@@ -3,6 +3,7 @@ using TelleVel.Data;
 using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.VisualElementsManagement.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using Nlc;
 #endregion //Using Directives
 
@@ -19,8 +20,8 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckEditability(ModuleEntry moduleEntry, IUserLevelService userLevelService, SystemState systemState)
         {
-            return moduleEntry.GetZenneTraSystem()?.SystemDevice?.ConnectionState == DeviceConnectionStateInfo.DCSI_connected
-                && systemState == SystemState.Ready
+            return moduleEntry.GetZenneTraSystem()?.SystemDevice?.ConnectionState == DeviceConnectionStateInfo.DeviceConnectedToFirmware
+                && systemState == SystemState.Idle
                 && moduleEntry.GetZenneTraSystem().DeviceIsInError == false;
         }
 
@@ -29,7 +30,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckContextMenuEditability(ModuleEntry moduleEntry, IUserLevelService userLevelService, SystemState systemState)
         {
-            return systemState == SystemState.Ready || systemState == SystemState.Undefined;
+            return systemState == SystemState.Idle || systemState == SystemState.Disconnected;
         }
         #endregion //Public Methods
     }

@@ -3,6 +3,7 @@ using TelleVel.Data;
 using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.VisualElementsManagement.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 #endregion //Using Directives
 
 namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
@@ -32,7 +33,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckUpdateDeviceButtonEditability(ModuleEntry moduleEntry, IUserLevelService userLevelService, SystemState systemState)
         {
-            return moduleEntry.GetZenneTraSystem()?.SystemDevice?.IsConnectedAny == true && systemState == SystemState.Ready;
+            return moduleEntry.GetZenneTraSystem()?.SystemDevice?.IsConnectedAny == true && systemState == SystemState.Idle;
         }
         #endregion //Public Methods
     }

@@ -3,6 +3,7 @@ using TelleVel.Data;
 using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.VisualElementsManagement.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 #endregion //Using Directives
 
 namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
@@ -18,7 +19,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckEditability(ModuleEntry moduleEntry, IUserLevelService userLevelService, SystemState systemState)
         {
-            return systemState == SystemState.Ready && moduleEntry.GetZenneTraSystem().DeviceIsInError == false;
+            return systemState == SystemState.Idle && moduleEntry.GetZenneTraSystem().DeviceIsInError == false;
         }
         #endregion //Public Methods
     }

@@ -6,6 +6,7 @@ using TelleVel.Models.DataStructures;
 using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.VisualElementsManagement.Interfaces;
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 
 using Nlc;
 #endregion //Using Directives
@@ -25,8 +26,8 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         {
             return systemState switch
             {
-                SystemState.Ready => !IsModuleEntrySystemDeviceInError(moduleEntry),
-                SystemState.Moving => false,
+                SystemState.Idle => !IsModuleEntrySystemDeviceInError(moduleEntry),
+                SystemState.MovingTest => false,
                 _ => !IsModuleEntrySystemDeviceInError(moduleEntry),
             };
         }
@@ -36,7 +37,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckEndlessRadioButtonEditability(ModuleEntry moduleEntry, UIControlService controlService, SystemState systemState)
         {
-            return (systemState == SystemState.Ready || systemState == SystemState.Undefined) && !IsModuleEntrySystemDeviceInError(moduleEntry);
+            return (systemState == SystemState.Idle || systemState == SystemState.Disconnected) && !IsModuleEntrySystemDeviceInError(moduleEntry);
         }
 
         /// <summary>
@@ -44,7 +45,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckCyclesRadioButtonEditability(ModuleEntry moduleEntry, UIControlService controlService, SystemState systemState)
         {
-            return (systemState == SystemState.Ready || systemState == SystemState.Undefined) && !IsModuleEntrySystemDeviceInError(moduleEntry);
+            return (systemState == SystemState.Idle || systemState == SystemState.Disconnected) && !IsModuleEntrySystemDeviceInError(moduleEntry);
         }
 
         /// <summary>
@@ -54,8 +55,8 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         {
             return systemState switch
             {
-                SystemState.Ready => !IsModuleEntrySystemDeviceInError(moduleEntry),
-                SystemState.Moving => false,
+                SystemState.Idle => !IsModuleEntrySystemDeviceInError(moduleEntry),
+                SystemState.MovingTest => false,
                 _ => !IsModuleEntrySystemDeviceInError(moduleEntry),
             };
         }
@@ -72,7 +73,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
                 return true;
             }
 
-            return system.State == SystemState.Ready && (system.SystemDevice.SupportedModes & (byte)MotionModes.PositionAbsolute) != 0;
+            return system.State == SystemState.Idle && (system.SystemDevice.SupportedModes & (byte)MotionModes.PositionAbsolute) != 0;
         }
 
         /// <summary>
@@ -87,7 +88,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
                 return true;
             }
 
-            return system.State == SystemState.Ready && (system.SystemDevice.SupportedModes & (byte)MotionModes.PositionAbsolute) != 0;
+            return system.State == SystemState.Idle && (system.SystemDevice.SupportedModes & (byte)MotionModes.PositionAbsolute) != 0;
         }
 
         /// <summary>
@@ -102,7 +103,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
                 return true;
             }
 
-            return system.State == SystemState.Ready && (system.SystemDevice.SupportedModes & (byte)MotionModes.Speed) != 0;
+            return system.State == SystemState.Idle && (system.SystemDevice.SupportedModes & (byte)MotionModes.Speed) != 0;
         }
 
         /// <summary>
@@ -117,7 +118,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
                 return true;
             }
 
-            return system.State == SystemState.Ready && (system.SystemDevice.SupportedModes & (byte)MotionModes.Torq) != 0;
+            return system.State == SystemState.Idle && (system.SystemDevice.SupportedModes & (byte)MotionModes.Torq) != 0;
         }
 
         /// <summary>
@@ -125,8 +126,8 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckStartButtonEditability(ModuleEntry moduleEntry, UIControlService controlService, SystemState systemState)
         {
-            return moduleEntry.GetZenneTraSystem()?.SystemDevice?.ConnectionState == DeviceConnectionStateInfo.DCSI_connected
-                && systemState == SystemState.Ready
+            return moduleEntry.GetZenneTraSystem()?.SystemDevice?.ConnectionState == DeviceConnectionStateInfo.DeviceConnectedToFirmware
+                && systemState == SystemState.Idle
                 && !IsModuleEntrySystemDeviceInError(moduleEntry);
         }
 
@@ -137,7 +138,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         {
             ModuleEntry activeModuleEntry = controlService.ActivatedModuleEntry.ToList()?.FirstOrDefault(x => x?.GetZenneTraSystem() == system);
 
-            return system.State == SystemState.Moving
+            return system.State == SystemState.MovingTest
                 && activeModuleEntry == moduleEntry
                 && !IsModuleEntrySystemDeviceInError(moduleEntry);
         }
@@ -155,7 +156,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckSetPositionButtonEditability(ModuleEntry moduleEntry, UIControlService controlService, SystemState systemState)
         {
-            return systemState == SystemState.Ready && !IsModuleEntrySystemDeviceInError(moduleEntry);
+            return systemState == SystemState.Idle && !IsModuleEntrySystemDeviceInError(moduleEntry);
         }
 
         /// <summary>
@@ -163,7 +164,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckSetPositionTextBoxEditability(ModuleEntry moduleEntry, UIControlService controlService, SystemState systemState)
         {
-            return systemState != SystemState.Moving && !IsModuleEntrySystemDeviceInError(moduleEntry);
+            return systemState != SystemState.MovingTest && !IsModuleEntrySystemDeviceInError(moduleEntry);
         }
 
         /// <summary>
@@ -171,7 +172,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckDataGridEditability(ModuleEntry moduleEntry, UIControlService controlService, SystemState systemState)
         {
-            return (systemState == SystemState.Ready || systemState == SystemState.Undefined) || !IsModuleEntrySystemDeviceInError(moduleEntry);
+            return (systemState == SystemState.Idle || systemState == SystemState.Disconnected) || !IsModuleEntrySystemDeviceInError(moduleEntry);
         }
 
         /// <summary>
@@ -179,8 +180,8 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckDataGridRunButonsEditability(ModuleEntry moduleEntry, UIControlService controlService, SystemState systemState)
         {
-            return moduleEntry.GetZenneTraSystem()?.SystemDevice?.ConnectionState == DeviceConnectionStateInfo.DCSI_connected
-                && systemState == SystemState.Ready
+            return moduleEntry.GetZenneTraSystem()?.SystemDevice?.ConnectionState == DeviceConnectionStateInfo.DeviceConnectedToFirmware
+                && systemState == SystemState.Idle
                 && !IsModuleEntrySystemDeviceInError(moduleEntry);
         }
 
@@ -189,7 +190,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckContextMenuEditability(ModuleEntry moduleEntry, UIControlService controlService, SystemState systemState)
         {
-            return systemState != SystemState.Moving || IsModuleEntrySystemDeviceInError(moduleEntry);
+            return systemState != SystemState.MovingTest || IsModuleEntrySystemDeviceInError(moduleEntry);
         }
 
         #endregion //Public Methods

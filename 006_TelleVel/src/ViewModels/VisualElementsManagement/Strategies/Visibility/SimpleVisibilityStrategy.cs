@@ -1,4 +1,5 @@
 using lanbenia.pnds.model.enums;
+using TelleVel.Enums;
 using TelleVel.Data;
 using TelleVel.Models;
 using TelleVel.ViewModels.VisualElementsManagement.Interfaces;

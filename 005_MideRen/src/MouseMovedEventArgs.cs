@@ -1,0 +1,11 @@
+using System;
+
+namespace MideRen
+{
+    /// <summary>
+    /// Arguments of <see cref="MouseMovedEventHandler" />: the mouse moved over a view.
+    /// </summary>
+    internal class MouseMovedEventArgs : EventArgs
+    {
+    }
+}

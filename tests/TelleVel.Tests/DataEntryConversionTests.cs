@@ -1,0 +1,46 @@
+using DeviceObjectDictionary;
+using TelleVel.Enums;
+using TelleVel.Models.DataEntries;
+using Xunit;
+
+namespace TelleVel.Tests
+{
+    public class DataEntryConversionTests
+    {
+        [Fact]
+        public void ValueIsReadAndShownInTheFormatOfTheEntry()
+        {
+            var entry = new DataEntry<ushort> { ValueType = ObjectEntryDataType.U16 };
+
+            entry.SetValueFromString("1A2B", ODFormatEnum.HEX);
+            Assert.Equal(0x1A2B, entry.Value);
+            Assert.Equal("0x00001A2B", entry.GetValueAsString(ODFormatEnum.HEX));
+            Assert.Equal("0x1A2B", entry.GetValueAsString(ODFormatEnum.HEX4));
+
+            entry.SetValueFromString("7", ODFormatEnum.DEC);
+            Assert.Equal("0007", entry.GetValueAsString(ODFormatEnum.DEC4));
+        }
+
+        [Fact]
+        public void Real32FormatsStoreTheFloatBitsInAnIntegerEntry()
+        {
+            var entry = new DataEntry<int> { ValueType = ObjectEntryDataType.I32 };
+
+            entry.SetValueFromString("1.5", ODFormatEnum.REAL32);
+
+            Assert.Equal(0x3FC00000, entry.GetValueAsInt());
+            Assert.Equal("1,5", entry.GetValueAsString(ODFormatEnum.REAL32));
+        }
+
+        [Fact]
+        public void IntegerValuesAreSetByTheTypeOfTheEntry()
+        {
+            var signed = new DataEntry<sbyte>();
+            signed.SetValueFromInt(-5);
+            Assert.Equal(-5, signed.GetValueAsInt());
+
+            var text = new DataEntry<string> { Value = "abc" };
+            Assert.Equal(0, text.GetValueAsInt());
+        }
+    }
+}
