@@ -66,6 +66,43 @@ namespace DeviceObjectDictionary
         X2 = 0x007B,
         [Description("X4")]
         X4 = 0x007C,
+        // Further CANopen types that TelleVel's data entries, oscilloscope channels and type lists name.
+        [Description("TIME_OF_DAY")]
+        TIME_OF_DAY = 0x000C,
+        [Description("TIME_DIFFERENCE")]
+        TIME_DIFFERENCE = 0x000D,
+        [Description("Int24")]
+        Int24 = 0x0010,
+        [Description("Real64")]
+        Real64 = 0x0011,
+        [Description("Int40")]
+        Int40 = 0x0012,
+        [Description("Int48")]
+        Int48 = 0x0013,
+        [Description("UInt24")]
+        UInt24 = 0x0016,
+        [Description("UInt40")]
+        UInt40 = 0x0018,
+        [Description("PDO_COMMUNICATION_PARAMETER")]
+        PDO_COMMUNICATION_PARAMETER = 0x0020,
+        [Description("ARRAY")]
+        ARRAY = 0x0101,
+        [Description("NX_SDO_COMMUNICATION_PARAMETER")]
+        NX_SDO_COMMUNICATION_PARAMETER = 0x0102,
+        [Description("NX_PDO_COMMUNICATION_PARAMETER")]
+        NX_PDO_COMMUNICATION_PARAMETER = 0x0103,
+        [Description("DEVICE_ASSIGNMENT")]
+        DEVICE_ASSIGNMENT = 0x0104,
+        [Description("LANGUAGE_CODE_ISO_ENCODED")]
+        LANGUAGE_CODE_ISO_ENCODED = 0x0105,
+        [Description("MODULAR_VENDOR_ASSIGNMENT")]
+        MODULAR_VENDOR_ASSIGNMENT = 0x0106,
+        [Description("IEC_61131_3_TIME")]
+        IEC_61131_3_TIME = 0x0107,
+        [Description("MODULE_SERIAL_NUMBER")]
+        MODULE_SERIAL_NUMBER = 0x0108,
+        [Description("SOFTLOAD_RESTART")]
+        SOFTLOAD_RESTART = 0x0109,
         /// <summary>
         /// GetObjectDataType returns this for a missing object, and ConvertDataType returns it for
         /// an unmapped type. BitLength gives 0 for it.

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using lanbenia.pnds.model.enums;
 using lanbenia.pnds.view.style;
 using TelleVel.Models.Helpers;
-using TelleVel.Models.TransferModels.Module;
 using TelleVel.Properties;
 using TelleVel.ViewModels.ProjectTree;
 
@@ -22,13 +21,13 @@ namespace TelleVel.Converters
             {
                 switch (objectAccess)
                 {
-                    case ObjectAccess.NotAvailable:
+                    case ObjectAccess.NoAccess:
                         return Resources.AccessToStringConverter_Convert_N_A;
-                    case ObjectAccess.Read:
+                    case ObjectAccess.ReadOnly:
                         return Resources.AccessToStringConverter_Convert_R;
                     case ObjectAccess.ReadWrite:
                         return Resources.AccessToStringConverter_Convert_R_W;
-                    case ObjectAccess.Write:
+                    case ObjectAccess.WriteOnly:
                         return Resources.AccessToStringConverter_Convert_W;
                     default:
                         return string.Empty;
@@ -53,13 +52,13 @@ namespace TelleVel.Converters
             {
                 switch (objectAccess)
                 {
-                    case ObjectAccess.NotAvailable:
+                    case ObjectAccess.NoAccess:
                         return GenericResources.ReferencePrimaryBrush;
-                    case ObjectAccess.Read:
+                    case ObjectAccess.ReadOnly:
                         return GenericResources.ReferenceErrorBrush;
                     case ObjectAccess.ReadWrite:
                         return GenericResources.ReferenceSuccessBrush;
-                    case ObjectAccess.Write:
+                    case ObjectAccess.WriteOnly:
                         return GenericResources.ReferenceHighlightBrush;
                     default:
                         return Brushes.Transparent;

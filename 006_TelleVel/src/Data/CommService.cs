@@ -56,7 +56,7 @@ namespace TelleVel.Data
 		/// </summary>
 		private readonly DispatcherTimer reconnectTimer;
 
-		private BusType selectedBusType = BusType.Canopen;
+		private BusType selectedBusType = BusType.CAN_BUS;
 
 		/// <summary>
 		/// One counter shared by all unconnected drives, not one per drive. It starts at 4, so the
@@ -219,7 +219,7 @@ namespace TelleVel.Data
 			// Both calls use Application.Current.Dispatcher, so the service can only be built
 			// while a WPF Application exists.
 			ScanAllAdapters();
-			SelectedBusType = BusType.Canopen;
+			SelectedBusType = BusType.CAN_BUS;
 		}
 
 		public bool ConnectSelectedAdapter()
@@ -230,10 +230,10 @@ namespace TelleVel.Data
 				// just before connecting. Other bus types get no settings here.
 				switch (selectedBusType)
 				{
-				case BusType.Canopen:
+				case BusType.CAN_BUS:
 					(Adapter as BusAdapterCanOpen).Baudrate = CanBusBaudrate;
 					break;
-				case BusType.ModbusRtu:
+				case BusType.MODBUS_RTU:
 					(Adapter as BusAdapterModbusRtu).Baudrate = ModbusRtuBaudrate;
 					(Adapter as BusAdapterModbusRtu).Parity = ModbusRtuParity;
 					break;
@@ -476,7 +476,7 @@ namespace TelleVel.Data
 		{
 			switch (info)
 			{
-			case BusScanInfo.BusScanInfoScanStarted:
+			case BusScanInfo.BUS_SCAN_INFO_START:
 				// The callback runs on the scan thread. Collection changes and progress are posted
 				// to the dispatcher, but ScanStarted is raised on the scan thread itself.
 				Application.Current.Dispatcher.BeginInvoke((Action)delegate
@@ -485,13 +485,13 @@ namespace TelleVel.Data
 				});
 				this.ScanStarted?.Invoke();
 				break;
-			case BusScanInfo.BusScanInfoProgress:
+			case BusScanInfo.BUS_SCAN_INFO_PROGRESS:
 				Application.Current.Dispatcher.BeginInvoke((Action)delegate
 				{
 					this.ScanBusProgressUpdated?.Invoke(this, new ProgressChangedEventArgs(data, null));
 				});
 				break;
-			case BusScanInfo.BusScanInfoPartiallyCompleted:
+			case BusScanInfo.BUS_SCAN_INFO_DEVICE_APPEARED:
 			{
 				// The found devices are converted into new objects here on the scan thread, so the
 				// posted delegate reads only this copy.
@@ -501,7 +501,7 @@ namespace TelleVel.Data
 					byte[] array = devicesFound[i].getExtraId().ToArray();
 					// For the EtherCAT bus types, an extra id of exactly six bytes becomes the
 					// secondary id as a MAC string. Every other case gets an empty secondary id.
-					ScannedDeviceBusId item = ((((Adapter.AdapterType == BusType.EtherCat || Adapter.AdapterType == BusType.EtherCatPortCheck || Adapter.AdapterType == BusType.EtherCatRaw) && array.Length == 6) ? new ScannedDeviceBusId(devicesFound[i].getDeviceId(), BusAddressConverter.MacAddressToString(array), Adapter.AdapterType, devicesFound[i].getDescription()) : new ScannedDeviceBusId(devicesFound[i].getDeviceId(), string.Empty, Adapter.AdapterType, devicesFound[i].getDescription())));
+					ScannedDeviceBusId item = ((((Adapter.AdapterType == BusType.ETHERCAT) && array.Length == 6) ? new ScannedDeviceBusId(devicesFound[i].getDeviceId(), BusAddressConverter.MacAddressToString(array), Adapter.AdapterType, devicesFound[i].getDescription()) : new ScannedDeviceBusId(devicesFound[i].getDeviceId(), string.Empty, Adapter.AdapterType, devicesFound[i].getDescription())));
 					devicesFoundCopy.Add(item);
 				}
 				Application.Current.Dispatcher.BeginInvoke((Action)delegate
@@ -510,7 +510,7 @@ namespace TelleVel.Data
 				});
 				break;
 			}
-			case BusScanInfo.BusScanInfoScanFinished:
+			case BusScanInfo.BUS_SCAN_INFO_END:
 				break;
 			}
 			// Returning an error result is how the scan is told to stop.
@@ -569,7 +569,7 @@ namespace TelleVel.Data
 				for (int i = 0; i < deviceIdVector.Count; i++)
 				{
 					byte[] array = deviceIdVector[i].getExtraId().ToArray();
-					ScannedDeviceBusId item = ((((Adapter.AdapterType == BusType.EtherCat || Adapter.AdapterType == BusType.EtherCatPortCheck || Adapter.AdapterType == BusType.EtherCatRaw) && array.Length == 6) ? new ScannedDeviceBusId(deviceIdVector[i].getDeviceId(), BusAddressConverter.MacAddressToString(array), Adapter.AdapterType, deviceIdVector[i].getDescription()) : new ScannedDeviceBusId(deviceIdVector[i].getDeviceId(), string.Empty, Adapter.AdapterType, deviceIdVector[i].getDescription())));
+					ScannedDeviceBusId item = ((((Adapter.AdapterType == BusType.ETHERCAT) && array.Length == 6) ? new ScannedDeviceBusId(deviceIdVector[i].getDeviceId(), BusAddressConverter.MacAddressToString(array), Adapter.AdapterType, deviceIdVector[i].getDescription()) : new ScannedDeviceBusId(deviceIdVector[i].getDeviceId(), string.Empty, Adapter.AdapterType, deviceIdVector[i].getDescription())));
 					devicesFoundCopy.Add(item);
 				}
 			}

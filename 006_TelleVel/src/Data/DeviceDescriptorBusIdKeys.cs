@@ -17,21 +17,21 @@ namespace TelleVel.Data
         {
             switch (busType)
             {
-                case BusType.CANopen:
+                case BusType.CAN_BUS:
                     return CanOpenNodeId;
 
-                case BusType.Modbus:
+                case BusType.MODBUS_RTU:
                     return ModbusRtuAddress;
 
                 case BusType.USB:
                     return UsbHubPort;
 
-                case BusType.TCP:
-                case BusType.SocketCAN:
-                case BusType.CanEth:
+                case BusType.MODBUS_TCP:
+                case BusType.RESTFUL:
+                case BusType.PROFINET:
                     return IpAddress;
 
-                case BusType.EtherCAT:
+                case BusType.ETHERCAT:
                     return EtherCATSlave;
                 default:
                     return Resources.DeviceDescriptorBusIdKeys_GetKey_INVALID;
@@ -47,9 +47,9 @@ namespace TelleVel.Data
             {
                 switch (busType)
                 {
-                    case BusType.TCP:
-                    case BusType.SocketCAN:
-                    case BusType.CanEth:
+                    case BusType.MODBUS_TCP:
+                    case BusType.RESTFUL:
+                    case BusType.PROFINET:
                         return MacAddress;
                     default:
                         return Resources.DeviceDescriptorBusIdKeys_GetKey_INVALID;

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows.Controls;
 using TelleVel.Enums;
 using TelleVel.Common;
-using CommServices;
 using GalaSoft.MvvmLight;
 
 namespace TelleVel.Data

@@ -6,7 +6,6 @@ using DeviceObjectDictionary;
 using TelleVel.DataManagement.Managers;
 using TelleVel.Models.DataEntries;
 using TelleVel.Models.DataStructures;
-using TelleVel.Models.EtherCAT;
 using TelleVel.Models.Other;
 using TelleVel.ViewModels.ProjectComponents;
 using lanbenia.pnds.model.console;

@@ -36,6 +36,10 @@ using lanbenia.pnds.model.enums;
 using TelleVel.Enums;
 using System.Text;
 using CommonServiceLocator;
+using CommunityToolkit.Mvvm.Messaging;
+using TelleVel.Models.Other;
+using TelleVel.ViewModels.Messages;
+using ObjectEntryDataType = DeviceObjectDictionary.ObjectEntryDataType;
 
 namespace TelleVel.Data
 {
@@ -521,9 +525,7 @@ namespace TelleVel.Data
 						DeviceId deviceId;
 						switch (adapter.AdapterType)
 						{
-						case BusType.EtherCat:
-						case BusType.EtherCatPortCheck:
-						case BusType.EtherCatRaw:
+						case BusType.ETHERCAT:
 							if (Id.SecondaryBusId != string.Empty)
 							{
 								// A stored MAC string is parsed back into bytes and passed as the
@@ -590,7 +592,7 @@ namespace TelleVel.Data
 							Log.Error(exception2, Resources.SystemDevice_ConnectDeviceTask_Fail_to_read_supported_modes_);
 						}
 					}
-					if (adapter.AdapterType == BusType.EtherCat || adapter.AdapterType == BusType.EtherCatPortCheck || adapter.AdapterType == BusType.EtherCatRaw)
+					if (adapter.AdapterType == BusType.ETHERCAT)
 					{
 						// For the EtherCAT bus types the secondary id is refreshed from the
 						// adapter, but only when the extra id has exactly six bytes.
@@ -721,8 +723,8 @@ namespace TelleVel.Data
 				try
 				{
 					// Reads 0x2303 subindex 1 and keeps only the values 512 and 768. Any other
-					// value, or an OD error for a missing object, gives 0. Other communication
-					// errors are thrown again.
+					// value, or an OD error for a missing object, gives 0. A communication error
+					// is listed among the conflicts; other than an OD error it is thrown again.
 					NanoJVersion = (uint)ReadObject(0x2303, 1);
 					if (NanoJVersion != 512 && NanoJVersion != 768)
 					{
@@ -733,6 +735,8 @@ namespace TelleVel.Data
 				{
 					string text = nanolibTranslationService.ImproveNanolibErrorMessage(ex.Message, "NanoJ");
 					string text2 = nanolibTranslationService.TranslateErrorCode(ex.ExErrorCode);
+					// The error of the connect is listed among the conflicts.
+					WeakReferenceMessenger.Default.Send(new ErrorMessage { Errors = new List<ZenneTraError> { new ZenneTraError { Description = $"{text} - {text2}" } } });
 					if (ex.ErrorCode == Nlc.NlcErrorCode.NlcErrorODError)
 					{
 						NanoJVersion = 0u;

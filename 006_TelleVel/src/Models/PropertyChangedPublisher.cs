@@ -96,6 +96,11 @@ namespace TelleVel.Models
             }
         }
 
+        public void RaisePropertyChanged<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression)
+        {
+            RaisePropertyChanged(((System.Linq.Expressions.MemberExpression)propertyExpression.Body).Member.Name);
+        }
+
         public void SynchronousRaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             var handler = PropertyChanged;

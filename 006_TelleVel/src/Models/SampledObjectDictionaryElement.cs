@@ -1,5 +1,6 @@
 using DeviceObjectDictionary;
 using Nlc;
+using ObjectEntryDataType = DeviceObjectDictionary.ObjectEntryDataType;
 using TelleVel.Models.DataEntries.Interfaces;
 using TelleVel.Models.DataStructures;
 
@@ -31,16 +32,14 @@ namespace TelleVel.Models
                     break;
                 case ObjectEntryDataType.U16:
                 case ObjectEntryDataType.Bool:
-                case ObjectEntryDataType.Unsigned24:
-                case ObjectEntryDataType.Boolean2:
+                case ObjectEntryDataType.UInt24:
                     if (value <= UInt16.MaxValue && value > Int16.MaxValue)
                     {
                         signExpanded = 0xFFFF_FFFF_FFFF_0000;
                     }
                     break;
                 case ObjectEntryDataType.U32:
-                case ObjectEntryDataType.Unsigned40:
-                case ObjectEntryDataType.Bit36:
+                case ObjectEntryDataType.UInt40:
                     if (value <= UInt32.MaxValue && value > Int32.MaxValue)
                     {
                         signExpanded = 0xFFFF_FFFF_0000_0000;

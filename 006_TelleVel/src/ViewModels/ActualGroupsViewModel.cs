@@ -125,7 +125,7 @@ namespace TelleVel.ViewModels
                 {
                     var actualValueModuleEntry = new ZenneTraActualValueModuleEntry
                     {
-                        Name = Properties.Resources.ActualGroupsViewModel_OnAddActualValuesParameter_Module_Entry__1,
+                        Name = TelleVel.Properties.Resources.ActualGroupsViewModel_OnAddActualValuesParameter_Module_Entry__1,
                         Index = 100,
                         Subindex = 0,
                         ControlType = controlType,
@@ -175,7 +175,7 @@ namespace TelleVel.ViewModels
 
         private void OnRemoveActualValuesGroupCommand()
         {
-            if (this.DialogMessageService.ShowQuestion(Properties.Resources.msgAreYouSure, Properties.Resources.msgDelete))
+            if (this.DialogMessageService.ShowQuestion(TelleVel.Properties.Resources.msgAreYouSure, TelleVel.Properties.Resources.msgDelete))
             {
                 this.MessengerInstance.Send(new NotificationMessage<ActualGroupsViewModel>(this, "RemoveActualValuesGroupMessage"));
             }

@@ -13,7 +13,7 @@ using TelleVel.ViewModels.Tabs;
 using TelleVel.ViewModels.Widgets;
 using lanbenia.pnds.model.enums;
 using lanbenia.pnds.service.help;
-using lanbenia.pnds.viewmodel.module;
+using lanbenia.pnds.service.files;
 using System;
 using TelleVel.ViewModels.StartUpAssistant;
 using TelleVel.Common;
@@ -65,6 +65,11 @@ namespace TelleVel.ViewModels
             SimpleIoc.Default.Register<IUserLevelService, UserLevelService>();
             SimpleIoc.Default.Register<IPdoMappingService, PdoMappingService>();
             SimpleIoc.Default.Register<ISafeValuesService, SafeValuesService>();
+            // The project loader asks for the project service by its class.
+            SimpleIoc.Default.Register(() => (ProjectService)SimpleIoc.Default.GetInstance<IProjectService>());
+            SimpleIoc.Default.Register<services.ProjectService>();
+            SimpleIoc.Default.Register<RecentProjectsManagementService>();
+            SimpleIoc.Default.Register<TemplateManagementService>();
 
             // ViewModels
 

@@ -5,6 +5,7 @@ using lanbenia.wpfbase.messages;
 using lanbenia.wpfbase.messages.responces;
 using lanbenia.pnds.service.files;
 using CommonServiceLocator;
+using TelleVel.Data;
 using lanbenia.pnds.view.style.Themes;
 using lanbenia.wpfbase.dialogs;
 using System.Windows.Controls;
@@ -50,6 +51,15 @@ namespace TelleVel.Views
                 string windowsRelativePath = openFileDialog.FileName;
 
                 message.Reply(new OpenFileDialogMessageResponse(dialogResult, windowsRelativePath));
+            });
+
+            // The start-up assistant closed: without a project the program ends.
+            WeakReferenceMessenger.Default.Register<CloseMainWindowMessage>(this, (recipient, message) =>
+            {
+                if (this.IsVisible && !ServiceLocator.Current.GetInstance<IProjectService>().HasProject)
+                {
+                    this.Close();
+                }
             });
         }
 

@@ -60,6 +60,7 @@ namespace TelleVel.services
 
         public void Receive(LoadProjectMessage message)
         {
+            _projectService.Project = LoadProject(message.File);
         }
     }
 }

@@ -107,9 +107,9 @@ public class OscilloscopeSettingsDataEntry : ZenneTraProjectDataStructure, IOsci
         {
             case OscilloscopeTriggerCondition.BitRaising:
             case OscilloscopeTriggerCondition.BitFalling:
-            case OscilloscopeTriggerCondition.BitHigh:
-            case OscilloscopeTriggerCondition.BitLow:
-            case OscilloscopeTriggerCondition.BitChange:
+            case OscilloscopeTriggerCondition.BitSet:
+            case OscilloscopeTriggerCondition.BitClear:
+            case OscilloscopeTriggerCondition.BitToggle:
                 return true;
 
             default:
@@ -418,7 +418,7 @@ public class OscilloscopeSettingsDataEntry : ZenneTraProjectDataStructure, IOsci
                         break;
 
                     case OscilloscopeStartOption.StartTrigger:
-                        if (_startTriggerCondition == OscilloscopeTriggerCondition.NoneInitial ||
+                        if (_startTriggerCondition == OscilloscopeTriggerCondition.Never ||
                             _startTriggerCondition == OscilloscopeTriggerCondition.Immediate)
                         {
                             StartTriggerCondition = OscilloscopeTriggerCondition.ValueNotEquals;
@@ -521,7 +521,7 @@ public class OscilloscopeSettingsDataEntry : ZenneTraProjectDataStructure, IOsci
                     StopTriggerCondition = OscilloscopeTriggerCondition.Never;
                 else
                 {
-                    if (_stopTriggerCondition == OscilloscopeTriggerCondition.NoneInitial ||
+                    if (_stopTriggerCondition == OscilloscopeTriggerCondition.Never ||
                         _stopTriggerCondition == OscilloscopeTriggerCondition.Immediate)
                     {
                         StopTriggerCondition = OscilloscopeTriggerCondition.ValueNotEquals;
@@ -674,7 +674,7 @@ public class OscilloscopeSettingsDataEntry : ZenneTraProjectDataStructure, IOsci
     /// Gets a value indicating whether the oscilloscope is using the start trigger.
     /// </summary>
     /// <value> <b>true</b> if the oscilloscope is using the start trigger; otherwise, <b>false</b>.</value>
-    [XmlIgnore] public bool UsingStartTrigger => _startTriggerCondition != OscilloscopeTriggerCondition.NoneInitial && _startTriggerCondition != OscilloscopeTriggerCondition.Immediate;
+    [XmlIgnore] public bool UsingStartTrigger => _startTriggerCondition != OscilloscopeTriggerCondition.Never && _startTriggerCondition != OscilloscopeTriggerCondition.Immediate;
 
     /// <summary>
     /// Gets a value indicating whether the oscilloscope is using the bitwise start trigger.
@@ -686,7 +686,7 @@ public class OscilloscopeSettingsDataEntry : ZenneTraProjectDataStructure, IOsci
     /// Gets a value indicating whether the oscilloscope is using the stop trigger.
     /// </summary>
     /// <value> <b>true</b> if the oscilloscope is using the stop trigger; otherwise, <b>false</b>.</value>
-    [XmlIgnore] public bool UsingStopTrigger => _stopTriggerCondition != OscilloscopeTriggerCondition.NoneInitial;
+    [XmlIgnore] public bool UsingStopTrigger => _stopTriggerCondition != OscilloscopeTriggerCondition.Never;
 
     /// <summary>
     /// Gets a value indicating whether the oscilloscope is using the bitwise stop trigger.
@@ -1051,7 +1051,7 @@ public class OscilloscopeSettingsDataEntry : ZenneTraProjectDataStructure, IOsci
         uint rowNumber = (uint)_channelDataEntries.Count();
 
         // get the list of supported oscilloscope channel colors
-        List<Color> oscilloscopeColors = OscilloscopeColorHelper.OscilloscopeColors;
+        List<Color> oscilloscopeColors = Helpers.OscilloscopeColorHelper.OscilloscopeColors;
         int oscilloscopeColorCount = oscilloscopeColors.Count;
 
         // the next index when the color needs to be assigned
@@ -1265,7 +1265,7 @@ public class OscilloscopeSettingsDataEntry : ZenneTraProjectDataStructure, IOsci
         }
 
         // and ensure this list of colors is using oscilloscope colors
-        Dictionary<Color, Color> colorsMap = OscilloscopeColorHelper.MapColorsToOscilloscopeColor(colors);
+        Dictionary<Color, Color> colorsMap = Helpers.OscilloscopeColorHelper.MapColorsToOscilloscopeColor(colors);
 
         // reinit all channel colors
         foreach (OscilloscopeChannelDataEntry channel in channels)
@@ -1686,7 +1686,7 @@ public class OscilloscopeSettingsDataEntry : ZenneTraProjectDataStructure, IOsci
         bool haveCollectedData = (channel != null);
 
         // update the field and notify this oscilloscope have change the HaveCollectedData property
-        SetPropertyFlag setPropertyFlag = _clearingCollectedData ? SetPropertyFlag.None : SetPropertyFlag.RaisePropertyChanged;
+        SetPropertyFlag setPropertyFlag = _clearingCollectedData ? SetPropertyFlag.DontRaisePropertyChanged : SetPropertyFlag.RaisePropertyChanged;
 
         SetProperty(ref _haveCollectedData, haveCollectedData, setPropertyFlag, "HaveCollectedData");
     }

@@ -268,7 +268,7 @@ namespace TelleVel.Models.DataStructures
                 return false;
             }
 
-            if (!PersistentObjectStorage.Current.SavePersistent(container, fileName))
+            if (!PersistentObjectStorage.Current.SavePersistent((IPersistentObject)container, fileName))
             {
                 return false;
             }
@@ -299,7 +299,7 @@ namespace TelleVel.Models.DataStructures
             if (container is DataStructure dataStructure)
             {
                 // Preserve all connectivity within the cloned structure
-                container = dataStructure.CloneStructure(newID: true); // Operational object has to have new ID to be placed at this container
+                container = (IPersistentObject)dataStructure.CloneStructure(newID: true); // Operational object has to have new ID to be placed at this container
                 if (container == null)
                 {
                     // Cloning has failed, IDs are not unique -> do not proceed here

@@ -2,7 +2,6 @@ using System;
 using GalaSoft.MvvmLight;
 using TelleVel.Models.DataEntries;
 using TelleVel.ViewModels.ProjectComponents;
-using lanbenia.pnds.viewmodel.ModuleEntries;
 using lanbenia.pnds.model.enums;
 using TelleVel.Enums;
 

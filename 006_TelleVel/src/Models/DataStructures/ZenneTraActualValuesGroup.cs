@@ -57,7 +57,7 @@ namespace TelleVel.Models.DataStructures
         public void AddActualValueModuleEntry(IActualValueModuleEntry actualValueModuleEntry)
         {
             var me = actualValueModuleEntry as ModuleEntry
-                ?? throw new ArgumentException(Properties.Resources.ZenneTraActualValuesGroup_AddActualValueModuleEntry_Only_Module_Entries_could_be_added_to_the_project_);
+                ?? throw new ArgumentException(TelleVel.Properties.Resources.ZenneTraActualValuesGroup_AddActualValueModuleEntry_Only_Module_Entries_could_be_added_to_the_project_);
 
             AddModuleEntry(me);
             RaisePropertyChanged("ActualValuesModuleEntries");
@@ -65,14 +65,14 @@ namespace TelleVel.Models.DataStructures
 
         public void InsertActualValueModuleEntry(int index, IActualValueModuleEntry actualValueModuleEntry)
         {
-            var me = actualValueModuleEntry as ModuleEntry ?? throw new ArgumentException(Properties.Resources.ZenneTraActualValuesGroup_InsertActualValueModuleEntry_Only_Module_Entries_could_be_included_to_the_project_);
+            var me = actualValueModuleEntry as ModuleEntry ?? throw new ArgumentException(TelleVel.Properties.Resources.ZenneTraActualValuesGroup_InsertActualValueModuleEntry_Only_Module_Entries_could_be_included_to_the_project_);
             InsertModuleEntry(me, index);
         }
 
         public void RemoveActualValueModuleEntry(IActualValueModuleEntry actualValueModuleEntry)
         {
             var me = actualValueModuleEntry as ModuleEntry
-                ?? throw new ArgumentException(Properties.Resources.ZenneTraActualValuesGroup_RemoveActualValueModuleEntry_Only_Module_Entries_could_be_handled_in_the_project_);
+                ?? throw new ArgumentException(TelleVel.Properties.Resources.ZenneTraActualValuesGroup_RemoveActualValueModuleEntry_Only_Module_Entries_could_be_handled_in_the_project_);
 
             RemoveNode(me);
             RaisePropertyChanged("ActualValuesModuleEntries");

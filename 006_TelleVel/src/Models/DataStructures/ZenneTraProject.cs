@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight;
 using lanbenia.pnds.model.enums;
 using TelleVel.Enums;
-using lanbenia.pnds.viewmodel.ModuleEntries;
 using TelleVel.Common;
 using TelleVel.Data.Descriptors;
 using TelleVel.Models.DataEntries;
@@ -22,7 +21,7 @@ namespace TelleVel.Models.DataStructures
 {
   [Serializable]
   [XmlRoot]
-  public class ZenneTraProject : ZenneTraProjectDataStructure, IZenneTraProject
+  public class ZenneTraProject : ZenneTraProjectDataStructure, IZenneTraProject, IEmergencyStoppable
     {
         public ZenneTraProject()
         {

@@ -1,7 +1,5 @@
 using DeviceObjectDictionary;
-using TelleVel.DataInterchange;
 using TelleVel.Models.DataEntries;
-using TelleVel.Models.TaskPatterns;
 using TelleVel.Tree;
 using TelleVel.Tree.Interfaces;
 using TelleVel.ViewModels.ProjectComponents;

@@ -4,7 +4,7 @@ using TelleVel.Tree.Interfaces;
 
 namespace TelleVel.Models.Interfaces
 {
-    public interface IErrorWarningReporter:IErrorReporter, IWarningReporter
+    public interface IErrorWarningReporter:IErrorReporter, IWarningReporter, System.ComponentModel.INotifyPropertyChanged
     {
     }
 }

@@ -13,6 +13,7 @@ using System.Windows.Input;
 using TelleVel.Models.DataEntries;
 using TelleVel.Models.Helpers;
 using TelleVel.Models.DataStructures;
+using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.Widgets;
 using lanbenia.techbase.general;
 using TelleVel.Utils.ChmParser;

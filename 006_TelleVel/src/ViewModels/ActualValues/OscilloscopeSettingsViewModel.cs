@@ -22,7 +22,6 @@ using TelleVel.ViewModels.Widgets;
 using TelleVel.Views.Dialogs;
 using lanbenia.pnds.model.enums;
 using lanbenia.pnds.model;
-using TelleVel.Models.DataStructures.Messages;
 
 namespace TelleVel.ViewModels.ActualValues
 {
@@ -624,15 +623,15 @@ namespace TelleVel.ViewModels.ActualValues
         {
             KeyValuePair kvp = sender as KeyValuePair;
             string description = kvp.Key;
-            if (description == EnumHelper.Descripion(PropertiesType.Name))
+            if (description == EnumHelper.GetDescription(PropertiesType.Name))
             {
                 DataEntry.Name = kvp.Value;
             }
-            else if (description == EnumHelper.Descripion(PropertiesType.Version))
+            else if (description == EnumHelper.GetDescription(PropertiesType.Version))
             {
                 DataEntry.Version = kvp.Value;
             }
-            else if (description == EnumHelper.Descripion(PropertiesType.Description))
+            else if (description == EnumHelper.GetDescription(PropertiesType.Description))
             {
                 DataEntry.Description = kvp.Value;
             }
@@ -924,9 +923,9 @@ namespace TelleVel.ViewModels.ActualValues
             ObservableCollection<KeyValuePair> propertyViewCollection = dataEntry.Properties;
             if (!propertyViewCollection.Any())
             {
-                propertyViewCollection.Add(new KeyValuePair(EnumHelper.Descripion(PropertiesType.Name), dataEntry.Name));
-                propertyViewCollection.Add(new KeyValuePair(EnumHelper.Descripion(PropertiesType.Version), dataEntry.Version));
-                propertyViewCollection.Add(new KeyValuePair(EnumHelper.Descripion(PropertiesType.Description), dataEntry.Description));
+                propertyViewCollection.Add(new KeyValuePair(EnumHelper.GetDescription(PropertiesType.Name), dataEntry.Name));
+                propertyViewCollection.Add(new KeyValuePair(EnumHelper.GetDescription(PropertiesType.Version), dataEntry.Version));
+                propertyViewCollection.Add(new KeyValuePair(EnumHelper.GetDescription(PropertiesType.Description), dataEntry.Description));
             }
             this.WindowCaption = dataEntry.Name;
             ModelessDialogService.Show(this, create);

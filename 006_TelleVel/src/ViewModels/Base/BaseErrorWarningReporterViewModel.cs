@@ -7,6 +7,7 @@
  */
 using System.Collections.Generic;
 using System.Text;
+using lanbenia.techbase.general;
 using TelleVel.Models.Enums;
 using TelleVel.ViewModels.BaseControlViewModels;
 

@@ -2,13 +2,10 @@ using System.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using GalaSoft.MvvmLight.Platform;
 using TelleVel.Common;
 using TelleVel.Data;
-using TelleVel.Helper;
 using TelleVel.Models.DataStructures;
 using TelleVel.Properties;
-using TelleVel.ViewModels.Bus;
 using TelleVel.ViewModels.Messages;
 using TelleVel.ViewModels.Tabs;
 using lanbenia.pnds.model.enums;
@@ -138,26 +135,26 @@ namespace TelleVel.ViewModels.BusSettings {
     /// <value>
     ///   <c>true</c> if the system uses a socket bus; otherwise, <c>false</c>.
     /// </value>
-    public bool IsSecondaryAddressEnable => currentSystem?.SystemDevice.Id.BusType == BusType.DIRECT_SOCKET
-                                            || currentSystem?.SystemDevice.Id.BusType == BusType.SOCKET
-                                            || currentSystem?.SystemDevice.Id.BusType == BusType.MODBUS_SOCKET;
+    public bool IsSecondaryAddressEnable => currentSystem?.SystemDevice.Id.BusType == BusType.PROFINET
+                                            || currentSystem?.SystemDevice.Id.BusType == BusType.RESTFUL
+                                            || currentSystem?.SystemDevice.Id.BusType == BusType.MODBUS_TCP;
 
     public string DeviceAddressLabel {
       get {
         switch (projectService.BusType) {
-          case BusType.CAN:
+          case BusType.CAN_BUS:
             return Resources.SystemSettingsViewModel_DeviceAddressLabel_Linked_Node_ID;
-          case BusType.RS232:
+          case BusType.MODBUS_RTU:
             return Resources.SystemSettingsViewModel_DeviceAddressLabel_Linked_Port;
           case BusType.USB:
             return Resources.SystemSettingsViewModel_DeviceAddressLabel_Linked_Address;
-          case BusType.DIRECT_SOCKET:
+          case BusType.PROFINET:
             return Resources.SystemSettingsViewModel_DeviceAddressLabel_Linked_IP_Address;
-          case BusType.SOCKET:
+          case BusType.RESTFUL:
             return Resources.SystemSettingsViewModel_DeviceAddressLabel_Linked_IP_Address;
-          case BusType.MODBUS_SOCKET:
+          case BusType.MODBUS_TCP:
             return Resources.SystemSettingsViewModel_DeviceAddressLabel_Linked_IP_Address;
-          case BusType.NOT_INITIALIZED:
+          case BusType.UNKNOWN:
             return Resources.SystemSettingsViewModel_DeviceAddressLabel_UNKNOWN;
           default:
             return Resources.SystemSettingsViewModel_DeviceAddressLabel_Linked_Address;
@@ -169,19 +166,19 @@ namespace TelleVel.ViewModels.BusSettings {
     public string DeviceSecondaryAddressLabel {
       get {
         switch (projectService.BusType) {
-          case BusType.CAN:
+          case BusType.CAN_BUS:
             return string.Empty;
-          case BusType.RS232:
+          case BusType.MODBUS_RTU:
             return string.Empty;
           case BusType.USB:
             return string.Empty;
-          case BusType.DIRECT_SOCKET:
+          case BusType.PROFINET:
             return Resources.SystemSettingsViewModel_DeviceSecondaryAddressLabel_MAC;
-          case BusType.SOCKET:
+          case BusType.RESTFUL:
             return Resources.SystemSettingsViewModel_DeviceSecondaryAddressLabel_MAC;
-          case BusType.MODBUS_SOCKET:
+          case BusType.MODBUS_TCP:
             return Resources.SystemSettingsViewModel_DeviceSecondaryAddressLabel_MAC;
-          case BusType.NOT_INITIALIZED:
+          case BusType.UNKNOWN:
             return string.Empty;
           default:
             return string.Empty;

@@ -181,9 +181,13 @@ namespace TelleVel.ViewModels.Dialogs
 
         public void DefineEntryFilters(Func<OdElement, bool> elementFilterFunction, Func<OdGroup, bool> groupFilterFunction)
         {
-            this._odElementFilter = new OdElementFilterDelegate(elementFilterFunction);
-            this._odGroupFilter = new OdGroupFilterDelegate(groupFilterFunction);
-            this.ApplyFilters();
+            // A null function clears its filter; the groups are filtered again once they are loaded.
+            this._odElementFilter = elementFilterFunction == null ? null : new OdElementFilterDelegate(elementFilterFunction);
+            this._odGroupFilter = groupFilterFunction == null ? null : new OdGroupFilterDelegate(groupFilterFunction);
+            if (this.OdGroups != null)
+            {
+                this.ApplyFilters();
+            }
         }
 
         private void LoadOdData()
@@ -224,6 +228,8 @@ namespace TelleVel.ViewModels.Dialogs
 
         private void CurrentOdGroup_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // The elements ticked in the view are what NotifyDataEntryChange hands out.
+            this.SelectedItems = new ObservableCollection<OdItem>(this.SelectedElements);
             if (this.SelectedElements != null && this.SelectedElements.Count > 0)
             {
                 this.MessengerInstance.Send(new NotificationMessage("OdElementsSelected"));
@@ -268,7 +274,7 @@ namespace TelleVel.ViewModels.Dialogs
 
         private void CreateDataEntry()
         {
-            this.DataEntry = DataEntryFactory.GroupedODCollectionFactory(this.SubEntry.DataType);
+            this.DataEntry = (DataEntryBase)DataEntryFactory.GroupedODCollectionFactory(this.SubEntry.DataType);
             (this.DataEntry as IObjectDictionaryElement).ParentDataEntryName = this.Entry.Name;
             this.DataEntry.Access = this.SubEntry.Access;
             this.DataEntry.Name = this.SubEntry.Name;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
 using TelleVel.Views.Dialogs;
 #endregion //Using Directives
@@ -59,11 +60,23 @@ namespace TelleVel.ViewModels.DlgService
 
 		/// <summary>
 		/// Shows a modeless dialog for the given view model, or updates the data context of
-		/// already open dialogs of that view model type.
+		/// already open dialogs of that view model type. <paramref name="setLocation"/> centres a new
+		/// dialog over its owner, <paramref name="noDecorationBorder"/> takes away its sizing border,
+		/// <paramref name="changeActiveState"/> activates the dialog (a new or an updated one), and
+		/// <paramref name="setFocusedElementOnDialogOpen"/> false opens it without taking the focus.
 		/// </summary>
-		public void Show(object viewModel, bool createDialog = true, bool modal = true, bool dependent = true)
+		public void Show(object viewModel, bool createDialog = true, bool modal = true, bool dependent = true,
+						 bool setLocation = false, bool noDecorationBorder = false, bool changeActiveState = false,
+						 bool setFocusedElementOnDialogOpen = true)
 		{
-			if (UpdateDataContexts(viewModel) == 0)
+			if (UpdateDataContexts(viewModel) > 0)
+			{
+				if (changeActiveState)
+				{
+					GetOpenModelessDialogs(viewModel.GetType()).OfType<Window>().ToList().ForEach(w => w.Activate());
+				}
+			}
+			else
 			{
 				if (createDialog)
 				{
@@ -92,7 +105,33 @@ namespace TelleVel.ViewModels.DlgService
 									_messengerInstance.Send<bool>(false, "ModalDialogActive");
 								}
 							};
+							if (dialog is Window window)
+							{
+								if (setLocation)
+								{
+									window.WindowStartupLocation = window.Owner != null
+										? WindowStartupLocation.CenterOwner
+										: WindowStartupLocation.CenterScreen;
+								}
+
+								if (noDecorationBorder)
+								{
+									window.ResizeMode = ResizeMode.NoResize;
+								}
+
+								window.ShowActivated = setFocusedElementOnDialogOpen;
+								if (setFocusedElementOnDialogOpen)
+								{
+									window.Loaded += (sender, e) => window.MoveFocus(new TraversalRequest(FocusNavigationDirection.First));
+								}
+							}
+
 							dialog.Show();
+
+							if (changeActiveState)
+							{
+								(dialog as Window)?.Activate();
+							}
 						}
 					}
 				}

@@ -6,7 +6,6 @@ using lanbenia.pnds.model.enums;
 using TelleVel.Models.DataEntries;
 using TelleVel.Tree;
 using TelleVel.Tree.Interfaces;
-using TelleVel.Tree.Nodes;
 
 namespace TelleVel.ViewModels.ProjectComponents;
 
@@ -68,6 +67,16 @@ public abstract class ComplexModuleEntry : ModuleEntry, IDataStructure<Item>
         DataEntries.ForEach(collection.Add);
         
         return collection;
+    }
+
+    public void AddNode(INode<Item> node)
+    {
+        AddDataEntry((DataEntryBase)node);
+    }
+
+    public void AddNode(INode<Item> parent, INode<Item> node)
+    {
+        AddDataEntry((DataEntryBase)node);
     }
 
     public void RemoveNode(INode<Item> node)

@@ -3,7 +3,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using Nlc;
 using TelleVel.Data;
-using TelleVel.Messenges;
 using TelleVel.Models;
 using TelleVel.Models.DataEntries;
 using TelleVel.Models.DataStructures;
@@ -24,8 +23,6 @@ using lanbenia.pnds;
 using lanbenia.pnds.model;
 using lanbenia.pnds.model.enums;
 using TelleVel.Enums;
-using lanbenia.pnds.model.odformat;
-using lanbenia.pnds.service.Helpers;
 using lanbenia.techbase.general;
 using Serilog;
 
@@ -594,7 +591,7 @@ namespace TelleVel.ViewModels.ProjectComponents
 
         protected virtual void DataEntryOnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(DataEntryBase.Value))
+            if (e.PropertyName == "Value")
             {
                 this.OnDataEntryValueChanged();
             }

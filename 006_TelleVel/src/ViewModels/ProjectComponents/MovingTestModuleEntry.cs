@@ -6,6 +6,7 @@ using TelleVel.Models.DataEntries.MovingTest;
 using TelleVel.Properties;
 using lanbenia.pnds.model.enums;
 using TelleVel.Enums;
+using TelleVel.Tree.Interfaces;
 
 namespace TelleVel.ViewModels.ProjectComponents;
 
@@ -13,7 +14,7 @@ namespace TelleVel.ViewModels.ProjectComponents;
 ///     Represents a motor moving test module entry.
 /// </summary>
 [Serializable]
-public class MovingTestModuleEntry : ComplexModuleEntry, IEmergencyStoppable
+public class MovingTestModuleEntry : ComplexModuleEntry, IEmergencyStoppable, IInitiiable
 {
     public MovingTestModuleEntry()
     {
@@ -137,6 +138,16 @@ public class MovingTestModuleEntry : ComplexModuleEntry, IEmergencyStoppable
         item = base.Clone(item, newID);
 
         return item;
+    }
+
+    /// <summary>
+    ///     Sorts the data entries of a loaded project into the three step lists.
+    /// </summary>
+    public void Init()
+    {
+        PositioningModeDataEntries = DataEntries.OfType<MovingTestPositioningModeDataEntry>().ToList();
+        VelocityModeDataEntries = DataEntries.OfType<MovingTestVelocityModeDataEntry>().Where(entry => entry is not MovingTestPositioningModeDataEntry).ToList();
+        TorqueModeDataEntries = DataEntries.OfType<MovingTestTorqueModeDataEntry>().ToList();
     }
 
     public void EmergencyStopActivated()

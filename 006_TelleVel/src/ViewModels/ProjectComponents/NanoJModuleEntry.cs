@@ -1,12 +1,11 @@
 using DeviceObjectDictionary;
+using TelleVel.Common;
 using TelleVel.Models;
 using TelleVel.Models.DataEntries;
 using TelleVel.Models.DataStructures;
 using TelleVel.Models.Helpers;
-using TelleVel.Models.SDO;
 using TelleVel.Properties;
 using TelleVel.ViewModels;
-using TelleVel.ViewModels.ProjectComponents.ModuleEntryComponents;
 using TelleVel.Tree;
 using TelleVel.Tree.Interfaces;
 using Newtonsoft.Json;
@@ -14,7 +13,6 @@ using lanbenia.pnds.model.dto;
 using lanbenia.pnds.model.enums;
 using TelleVel.Enums;
 using lanbenia.pnds.viewmodel;
-using lanbenia.pnds.viewmodel.InMessageHandlers.Slave;
 using lanbenia.techbase.filesystem;
 using LanbeniaCodeEditor.Models;
 using Serilog;
@@ -186,7 +184,7 @@ namespace TelleVel.ViewModels.ProjectComponents
 
                                 for (int i = 1; i < nameContentList.Count; i++)
                                 {
-                                    this.ProjectModel.AddFile(new FileModel { Directory = this.ProjectFolder, Name = Path.GetFileName(nameContentList[i].Name) }, null, System.Text.Encoding.UTF8.GetString(nameContentList[i].Content));
+                                    this.ProjectModel.AddFile(new FileModel { Directory = this.ProjectFolder, Name = System.IO.Path.GetFileName(nameContentList[i].Name) }, null, System.Text.Encoding.UTF8.GetString(nameContentList[i].Content));
                                 }
                             }
                             catch (Exception e)
@@ -235,10 +233,26 @@ namespace TelleVel.ViewModels.ProjectComponents
                 {
                     viewModelLocator.CodeEditorViewModel.ProjectFilesRefreeshTextContent();
                     viewModelLocator.CodeEditorViewModel.CommandsExecutor.StoreProject(ProjectModel);
+                    // A published project exported on its own leaves its source out.
+                    if (!IsPublished || SourceCodeDataEntry.Value != null)
+                    {
+                        StoreSourceCode();
+                    }
                 }
             }
 
 
+        }
+
+        /// <summary>
+        /// Packs the project into the source code entry the way Init reads it: the project as JSON,
+        /// then each file under its name, all zipped.
+        /// </summary>
+        public void StoreSourceCode()
+        {
+            var nameContentList = new List<NameContentModel> { new NameContentModel { Name = ProjectModel.Name, Content = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(ProjectModel)) } };
+            nameContentList.AddRange(ProjectModel.ProjectFiles.Select(file => new NameContentModel { Name = file.RelativeName ?? file.Name, Content = Encoding.UTF8.GetBytes(file.Content) }));
+            SourceCodeDataEntry.Value = DataCompressing.Zip(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(nameContentList)));
         }
 
         public void Repair(object param)

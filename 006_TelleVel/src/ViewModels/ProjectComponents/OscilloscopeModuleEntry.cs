@@ -28,6 +28,14 @@ namespace TelleVel.ViewModels.ProjectComponents
         }
 
 
+        /// <summary>
+        /// An oscilloscope module entry of an old project holds no data entries: Migrate turns it
+        /// into an oscilloscope of its system.
+        /// </summary>
+        public override void CreateDefaultDataEntries()
+        {
+        }
+
         public override Item Migrate(List<ParentChildRelationshipEntity> relations, IReadOnlyList<INode<Item>> nodes)
         {
             Guid thisID = ID;
@@ -76,7 +84,7 @@ namespace TelleVel.ViewModels.ProjectComponents
             OscilloscopeSettingsDataEntry settingsDataEntry = new OscilloscopeSettingsDataEntry();
             settingsDataEntry.SetID(thisID);
             settingsDataEntry.Name = Name;
-            settingsDataEntry.StartOption = OscilloscopeStartOption.RECORD_AND_PLOT;
+            settingsDataEntry.StartOption = OscilloscopeStartOption.Immediate;
             settingsDataEntry.Interval = 50;
             settingsDataEntry.IsModified = false;
             return settingsDataEntry;

@@ -16,7 +16,6 @@ using System.Windows.Forms;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Ioc;
 using lanbenia.wpfbase.dialogs;
-using TelleVel.Helpers;
 using TelleVel.ViewModels.ProjectTree.Interfaces;
 using TelleVel.ViewModels.Widgets.Interfaces;
 using TelleVel.Views.Dialogs;

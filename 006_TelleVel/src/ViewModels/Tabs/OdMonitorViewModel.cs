@@ -203,7 +203,6 @@ namespace TelleVel.ViewModels.Tabs {
                             case ObjectEntryDataType.VS:
                                 return this.currentSystem.SystemDevice.ReadString((ushort)odValue.Index, odValue.SubIndex);
 
-                            case ObjectEntryDataType.UnSigned64:
                             default:
                                 return string.Empty;
                         }

@@ -77,7 +77,7 @@ public class OscilloscopeViewModel : BaseDetachableViewModel, IEmergencyStoppabl
                 var duration = 60000u;
                 if (Oscilloscope.UsingDuration)
                     duration = Oscilloscope.Duration;
-                else if (Oscilloscope.StopOption == OscilloscopeStopOption.SampleCount)
+                else if (Oscilloscope.StopOption == OscilloscopeStopOption.BuffersLimit)
                 {
                     var channelCount = (uint)Oscilloscope.EnabledChannels.Count();
 
@@ -289,7 +289,7 @@ public class OscilloscopeViewModel : BaseDetachableViewModel, IEmergencyStoppabl
         public Color Color => _oscilloscopeChannel.Color;
         public IOscilloscopeChannel OscilloscopeChannel => _oscilloscopeChannel;
         public ulong Iteration { get; set; }
-        public bool BoundToChannel => _oscilloscopeChannel.Binding.Equals(OscilloscopeChannelBinding.Channel1);
+        public bool BoundToChannel => _oscilloscopeChannel.Binding.Equals(OscilloscopeChannelBinding.BindedToChannel);
 
 
         internal override bool Dispose(bool disposing)
@@ -463,7 +463,7 @@ public class OscilloscopeViewModel : BaseDetachableViewModel, IEmergencyStoppabl
     public OscilloscopeSettingsViewModel CurrentOscilloscope => _oscilloscopeComboSelectedItem != default(OscilloscopeComboItem) && _oscilloscopeComboSelectedItem.Oscilloscope is OscilloscopeSettingsDataEntry
         ? new OscilloscopeSettingsViewModel(_oscilloscopeComboSelectedItem.Oscilloscope as OscilloscopeSettingsDataEntry)
         : null;
-    public bool EndlessOscilloscopeRunning => _activeOscilloscope != null && _activeOscilloscope.StopOption == OscilloscopeStopOption.Infinite;
+    public bool EndlessOscilloscopeRunning => _activeOscilloscope != null && _activeOscilloscope.StopOption == OscilloscopeStopOption.Manual;
     public ReadOnlyObservableCollection<OscilloscopeComboItem> OscilloscopeComboItems => _oscilloscopeComboItemsReadOnly;
 
     private bool IsDeviceConnected
@@ -886,7 +886,7 @@ public class OscilloscopeViewModel : BaseDetachableViewModel, IEmergencyStoppabl
     {
         var stateMsg = new WindowStateMessage
         {
-            State = WindowStateInformation.WindowClosed,
+            State = WindowStateInformation.Closed,
             WindowType = this.GetType()
         };
         WeakReferenceMessenger.Default.Send(stateMsg);
@@ -934,7 +934,7 @@ public class OscilloscopeViewModel : BaseDetachableViewModel, IEmergencyStoppabl
 
             activeOscilloscope.ClearCollectedData();
 
-            if (activeOscilloscope.StopOption == OscilloscopeStopOption.Infinite)
+            if (activeOscilloscope.StopOption == OscilloscopeStopOption.Manual)
             {
                 ActivateOscilloscope(activeOscilloscope);
             }

@@ -7,7 +7,6 @@ using TelleVel.Data.Utils;
 using TelleVel.Models.Other;
 using TelleVel.Properties;
 using TelleVel.ViewModels.Messages;
-using TelleVel.ViewModels.Messages.ProjectBusSettingsMessages;
 using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.VisualElementsManagement;
 using TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability;
@@ -176,7 +175,7 @@ namespace TelleVel.ViewModels.Tabs
       }
     }
 
-    public bool IsModbusRtuSelected => this.ProjectService.BusType == BusType.ModbusRtu;
+    public bool IsModbusRtuSelected => this.ProjectService.BusType == BusType.MODBUS_RTU;
 
     public bool IsBusTypeEnabled
     {
@@ -188,7 +187,7 @@ namespace TelleVel.ViewModels.Tabs
       }
     }
 
-    public bool IsBaudRateRequired => this.ProjectService.BusType == BusType.CanOpen || this.ProjectService.BusType == BusType.ModbusRtu;
+    public bool IsBaudRateRequired => this.ProjectService.BusType == BusType.CAN_BUS || this.ProjectService.BusType == BusType.MODBUS_RTU;
     public bool IsAdaptersEnabled
     {
       get => this.isAdaptersEnabled;
@@ -249,10 +248,10 @@ namespace TelleVel.ViewModels.Tabs
         if (this.updatingSupportedBaudRates)
           return 0;
 
-        if(this.ProjectService.BusType == BusType.CanOpen)
+        if(this.ProjectService.BusType == BusType.CAN_BUS)
         {
           return this.SupportedBaudRates.IndexOf(this.ProjectService.CanBusBaudrate.GetAsString());
-        } else if (this.ProjectService.BusType == BusType.ModbusRtu)
+        } else if (this.ProjectService.BusType == BusType.MODBUS_RTU)
         {
           return this.SupportedBaudRates.IndexOf(this.ProjectService.ModbusRtuBaudrate.GetAsString());
         }
@@ -264,10 +263,10 @@ namespace TelleVel.ViewModels.Tabs
         if (this.updatingSupportedBaudRates)
           return;
 
-        if (this.ProjectService.BusType == BusType.CanOpen)
+        if (this.ProjectService.BusType == BusType.CAN_BUS)
         {
           this.ProjectService.CanBusBaudrate = (CanBusBaudrate)this.enumValues.GetValue(value);
-        } else if (this.ProjectService.BusType == BusType.ModbusRtu)
+        } else if (this.ProjectService.BusType == BusType.MODBUS_RTU)
         {
           this.ProjectService.ModbusRtuBaudrate = (ModbusRtuBaudrate)this.enumValues.GetValue(value);
         }
@@ -412,11 +411,11 @@ namespace TelleVel.ViewModels.Tabs
             this.AdapterEntry = this.CommService.Adapter;
           }
         }
-        IsProfineDevicesBoxVisible = this.ProjectService.BusType == BusType.Profinet;
+        IsProfineDevicesBoxVisible = this.ProjectService.BusType == BusType.PROFINET;
       }
     }
 
-    public IEnumerable<string> BusTypeValues => Enum.GetValues(typeof (BusType)).Cast<BusType>().Where(x => x != BusType.NC).Select(x => x.AsString());
+    public IEnumerable<string> BusTypeValues => Enum.GetValues(typeof (BusType)).Cast<BusType>().Where(x => x != BusType.UNKNOWN).Select(x => x.AsString());
 
     public bool Scanning => this.CommService.Scanning;
 
@@ -457,19 +456,20 @@ namespace TelleVel.ViewModels.Tabs
       {
         switch (this.ProjectService.BusType)
         {
-          case BusType.CanOpen:
+          case BusType.CAN_BUS:
             return Resources.ProjectBusSettingsViewModel_BusIdString_Node_ID;
-          case BusType.ModbusRtu:
+          case BusType.MODBUS_RTU:
             return Resources.ProjectBusSettingsViewModel_BusIdString_Address;
-          case BusType.MultiLink:
+          case BusType.USB:
             return Resources.ProjectBusSettingsViewModel_BusIdString_Location;
-          case BusType.Ethernet:
+          case BusType.MODBUS_TCP:
+          case BusType.RESTFUL:
             return Resources.ProjectBusSettingsViewModel_BusIdString_IP_Address;
-          case BusType.EtherCat:
+          case BusType.ETHERCAT:
             return Resources.ProjectBusSettingsViewModel_BusIdString_IP_Address;
-          case BusType.Profinet:
+          case BusType.PROFINET:
             return Resources.ProjectBusSettingsViewModel_BusIdString_IP_Address;
-          case BusType.NC:
+          case BusType.UNKNOWN:
             return Resources.SystemSettingsViewModel_DeviceAddressLabel_UNKNOWN;
           default:
             return Resources.ProjectBusSettingsViewModel_BusIdString_ID;
@@ -552,16 +552,16 @@ namespace TelleVel.ViewModels.Tabs
     {
       switch (this.ProjectService.BusType)
       {
-        case BusType.CanOpen: this.enumValues = Enum.GetValues(typeof(CanBusBaudrate)); break;
-        case BusType.ModbusRtu: this.enumValues = Enum.GetValues(typeof(ModbusRtuBaudrate)); break;
+        case BusType.CAN_BUS: this.enumValues = Enum.GetValues(typeof(CanBusBaudrate)); break;
+        case BusType.MODBUS_RTU: this.enumValues = Enum.GetValues(typeof(ModbusRtuBaudrate)); break;
         default: this.enumValues = Array.Empty<Enum>(); break;
       }
 
       switch (this.ProjectService.BusType)
       {
-        case BusType.CanOpen: this.SupportedBaudRates = Enum.GetValues(typeof(CanBusBaudrate)).OfType<CanBusBaudrate>().Select(x => x.GetAsString()).ToList();
+        case BusType.CAN_BUS: this.SupportedBaudRates = Enum.GetValues(typeof(CanBusBaudrate)).OfType<CanBusBaudrate>().Select(x => x.GetAsString()).ToList();
           break;
-        case BusType.ModbusRtu: this.SupportedBaudRates = Enum.GetValues(typeof(ModbusRtuBaudrate)).OfType<ModbusRtuBaudrate>().Select(x => x.GetAsString()).ToList();
+        case BusType.MODBUS_RTU: this.SupportedBaudRates = Enum.GetValues(typeof(ModbusRtuBaudrate)).OfType<ModbusRtuBaudrate>().Select(x => x.GetAsString()).ToList();
           break;
         default: this.SupportedBaudRates = new List<string>();
           break;
@@ -576,7 +576,7 @@ namespace TelleVel.ViewModels.Tabs
         this.RaisePropertyChanged("SelectedBaudrate");
         this.UpdateSupportedBaudRates();
         this.RaisePropertyChanged("SupportedBaudRates");
-        this.IsCanBusGroupBoxVisible = this.ProjectService.BusType != BusType.NC;
+        this.IsCanBusGroupBoxVisible = this.ProjectService.BusType != BusType.UNKNOWN;
         this.updatingSupportedBaudRates = false;
         this.RaisePropertyChanged("SelectedBusType");
         this.RaisePropertyChanged("SelectedBaudrate");
@@ -708,7 +708,7 @@ namespace TelleVel.ViewModels.Tabs
     private void OnScanFinished()
     {
       this.IsNoDevisesFound = this.Devices.Count == 0 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
-      if (this.CommService.SelectedBusType == BusType.Profinet)
+      if (this.CommService.SelectedBusType == BusType.PROFINET)
       {
         this.UpdateProfinetDevices();
       }
@@ -809,7 +809,7 @@ namespace TelleVel.ViewModels.Tabs
         }
         else
         {
-          this.SelectedBusType = BusType.CanOpen.AsString();
+          this.SelectedBusType = BusType.CAN_BUS.AsString();
         }
       }
     }

@@ -7,7 +7,6 @@ using System.Windows;
 using GalaSoft.MvvmLight.CommandWpf;
 using TelleVel.Common;
 using TelleVel.Data;
-using TelleVel.Helper;
 using TelleVel.Models.DataStructures;
 using TelleVel.Models.Enums;
 using TelleVel.Models.Helpers;

@@ -1151,7 +1151,7 @@ namespace TelleVel.ViewModels.Widgets
 
             switch (e.PropertyName)
             {
-                case nameof(DataEntryBase.Value):
+                case nameof(DataEntry<string>.Value):
                     RaisePropertyChanged(nameof(ConvertedValue));
                     break;
                 case nameof(DataEntryBase.HasErrors):

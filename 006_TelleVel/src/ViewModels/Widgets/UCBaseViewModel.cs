@@ -9,7 +9,6 @@ using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.ProjectTree;
 using TelleVel.ViewModels.Widgets.Interfaces;
 using lanbenia.techbase.general;
-using lanbenia.wpfbase.Commands;
 
 namespace TelleVel.ViewModels.Widgets
 {

@@ -1,17 +1,13 @@
 using GalaSoft.MvvmLight.CommandWpf;
-using lanbenia.pnds.core.CommunicationService;
 using TelleVel.Controls.Dialogs;
 using TelleVel.Models.DataEntries;
 using TelleVel.Models.Enums;
 using TelleVel.Models.Helpers;
 using TelleVel.Properties;
-using TelleVel.Services;
-using TelleVel.Utils.ChmParser.CheckSumManager;
 using TelleVel.ViewModels.BaseControlViewModels;
 using TelleVel.ViewModels.DlgService;
 using TelleVel.ViewModels.ProjectComponents;
 using TelleVel.ViewModels.ProjectTree;
-using TelleVel.ViewModels.ProjectViewModels;
 using TelleVel.ViewModels.Widgets.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -26,8 +22,6 @@ using TelleVel.Utils.ChmParser;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Documents;
-using lanbenia.pnds.core.ISystemDevices;
-using lanbenia.pnds.core.ISystemDevices.Interfaces;
 using lanbenia.pnds.model.enums;
 using TelleVel.Enums;
 using lanbenia.techbase.general;
@@ -265,7 +259,7 @@ namespace TelleVel.ViewModels.Widgets
 					if (DataEntry is ObjectDictionaryListDataEntry)
                     {   // we have a combobox
                         var de = DataEntry as ObjectDictionaryListDataEntry;
-                        if (de.SelectedValueItem != null && (de.Access == ObjectAccess.ReadWrite || de.Access == ObjectAccess.Write) && !de.HasWarnings && !de.HasLocalError(Models.Enums.ZenneTraErrorType.InputValueError))
+                        if (de.SelectedValueItem != null && (de.Access == ObjectAccess.ReadWrite || de.Access == ObjectAccess.WriteOnly) && !de.HasWarnings && !de.HasLocalError(Models.Enums.ZenneTraErrorType.InputValueError))
                         {
                             string key = (de.SelectedValueItem as KeyValuePair).Key;
                             int numeralBase = 10;
@@ -289,7 +283,7 @@ namespace TelleVel.ViewModels.Widgets
             if (DataEntry is ObjectDictionaryListDataEntry)
             {// we have a combobox
                 var de = DataEntry as ObjectDictionaryListDataEntry;
-                if (de.SelectedValueItem != null && (de.Access == ObjectAccess.ReadWrite || de.Access == ObjectAccess.Write))
+                if (de.SelectedValueItem != null && (de.Access == ObjectAccess.ReadWrite || de.Access == ObjectAccess.WriteOnly))
                 {
 					de.Value = de.LastReadValue;
 					ProjectService.HasChanged = true;

@@ -3,7 +3,6 @@ using DeviceObjectDictionary;
 using GalaSoft.MvvmLight.CommandWpf;
 using TelleVel.Controls.Dialogs;
 using TelleVel.Data;
-using TelleVel.Localization;
 using TelleVel.Models.DataEntries;
 using TelleVel.Models.Enums;
 using TelleVel.Models.Helpers;
@@ -16,7 +15,6 @@ using TelleVel.ViewModels.ProjectTree;
 using TelleVel.ViewModels.Widgets.Interfaces;
 using lanbenia.pnds.model.enums;
 using TelleVel.Enums;
-using lanbenia.pnds.service.TraceService;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,7 +22,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using TraceService.Contracts;
 using lanbenia.techbase.numeric;
 using lanbenia.techbase.general;
 using lanbenia.wpfbase.dialogs;
@@ -399,7 +396,7 @@ namespace TelleVel.ViewModels.Widgets
         {
           {
             var safeDataEntry = DataEntry as ObjectDictionaryMaskedListDataEntry;
-            if ((safeDataEntry.Access == ObjectAccess.Write
+            if ((safeDataEntry.Access == ObjectAccess.WriteOnly
                  || safeDataEntry.Access == ObjectAccess.ReadWrite) && !safeDataEntry.HasWarnings)
             {
               string keyAsString;
@@ -449,7 +446,7 @@ namespace TelleVel.ViewModels.Widgets
       {
         var safeDataEntry = DataEntry as ObjectDictionaryMaskedListDataEntry;
 
-        if (safeDataEntry.Access == ObjectAccess.Write
+        if (safeDataEntry.Access == ObjectAccess.WriteOnly
             || safeDataEntry.Access == ObjectAccess.ReadWrite)
         {
           var val = safeDataEntry.LastReadValue;

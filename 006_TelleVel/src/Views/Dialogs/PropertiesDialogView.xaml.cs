@@ -46,7 +46,7 @@ namespace TelleVel.Views.Dialogs
                 {
                     if (o is KeyValuePair keyValuePair)
                     {
-                        if (keyValuePair.Key == PropertiesType.Name.Descripion())
+                        if (keyValuePair.Key == PropertiesType.Name.GetDescription())
                         {
                             var row = (DataGridRow)grid.ItemContainerGenerator.ContainerFromIndex(i);
                             row.Visibility = Visibility.Collapsed;

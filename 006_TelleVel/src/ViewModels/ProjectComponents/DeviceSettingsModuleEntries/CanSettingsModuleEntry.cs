@@ -9,7 +9,6 @@ using TelleVel.Tree.Interfaces;
 using lanbenia.pnds.model.enums;
 using TelleVel.Enums;
 using lanbenia.pnds.service;
-using lanbenia.pnds.service.Helpers;
 using lanbenia.techbase.general;
 
 namespace TelleVel.ViewModels.ProjectComponents.DeviceSettingsModuleEntries
@@ -74,7 +73,7 @@ namespace TelleVel.ViewModels.ProjectComponents.DeviceSettingsModuleEntries
             AddDataEntry(new DataEntry<uint> { Name = Resources.CanSettingsModuleEntry_CreateDefaultDataEntries_Device_ID, Value = 127, Unit = Unit.Dimensionless });
             AddDataEntry(new DataEntry<int> { Name = Resources.CanSettingsModuleEntry_CreateDefaultDataEntries_Baudrate, Value = 0, Unit = Unit.Dimensionless});
             DeviceID = 127;
-            CanBusBaudrate = CanBusBaudrate.Baud_1000;
+            CanBusBaudrate = CanBusBaudrate.Baud_1000K;
         }
 
         #region Implementation of IInitiiable

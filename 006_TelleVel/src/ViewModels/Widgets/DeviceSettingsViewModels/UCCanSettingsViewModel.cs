@@ -104,36 +104,32 @@ namespace TelleVel.ViewModels.Widgets.DeviceSettingsViewModels
             // When the device is not connected, the command does nothing and shows no message.
             if(ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.DeviceConnectedToFirmware)
             {
-                // Starts at 0x88, so any member not listed below gets the same code as Can10k. For
-                // example, Can250k maps to 0x84.
+                // Starts at 0x88, so any member not listed below gets the same code as Baud_10K. For
+                // example, Baud_250K maps to 0x84.
                 int nBaudrate = 0x88;
                 switch ((ModuleEntry as CanSettingsModuleEntry).CanBusBaudrate)
                 {
-                    case CanBusBaudrate.Can1000k:
+                    case CanBusBaudrate.Baud_1000K:
                         nBaudrate = 0x81;
                         break;
 
-                    case CanBusBaudrate.Can800k:
-                        nBaudrate = 0x82;
-                        break;
-
-                    case CanBusBaudrate.Can500k:
+                    case CanBusBaudrate.Baud_500K:
                         nBaudrate = 0x83;
                         break;
 
-                    case CanBusBaudrate.Can250k:
+                    case CanBusBaudrate.Baud_250K:
                         nBaudrate = 0x84;
                         break;
 
-                    case CanBusBaudrate.Can125k:
+                    case CanBusBaudrate.Baud_125K:
                         nBaudrate = 0x85;
                         break;
 
-                    case CanBusBaudrate.Can50k:
+                    case CanBusBaudrate.Baud_50K:
                         nBaudrate = 0x86;
                         break;
 
-                    case CanBusBaudrate.Can10k:
+                    case CanBusBaudrate.Baud_10K:
                         nBaudrate = 0x88;
                         break;
                 }

@@ -9,7 +9,6 @@ using TelleVel.Properties;
 using TelleVel.ViewModels.Messages;
 using TelleVel.ViewModels.ProjectComponents.DeviceSettingsModuleEntries;
 using TelleVel.ViewModels.ProjectTree;
-using nanolib;
 using DorlaDor;
 using System;
 using System.Collections.Generic;

@@ -13,7 +13,6 @@ namespace TelleVel.ViewModels.Widgets.DeviceSettingsViewModels
     using TelleVel.ViewModels.ProjectComponents;
     using TelleVel.ViewModels.ProjectComponents.DeviceSettingsModuleEntries;
     using TelleVel.ViewModels.ProjectTree;
-    using Lanbenia.DorlaDor;
     using lanbenia.pnds.model.enums;
     using lanbenia.wpfbase.dialogs;
     using TelleVel.Properties;

@@ -195,7 +195,7 @@ namespace TelleVel.ViewModels.Widgets.PdoMappingViewModels
                 }
                 else
                 {
-                    return _projectService.BusType == DorlaDor.BusType.CanOpen;
+                    return _projectService.BusType == DorlaDor.BusType.CAN_BUS;
                 }
             }
         }

@@ -271,10 +271,10 @@ namespace TelleVel.ViewModels.Widgets.PdoMappingViewModels
         {
             if (dataEntry.IsRx)
             {
-                return dd.PdoMapping == lanbenia.pnds.model.enums.ObjectPdoMapping.TPDOandRPDO || dd.PdoMapping == lanbenia.pnds.model.enums.ObjectPdoMapping.RPDO;
+                return dd.PdoMapping == lanbenia.pnds.model.enums.ObjectPdoMapping.RxTx || dd.PdoMapping == lanbenia.pnds.model.enums.ObjectPdoMapping.Rx;
             }
 
-            return dd.PdoMapping == lanbenia.pnds.model.enums.ObjectPdoMapping.TPDO || dd.PdoMapping == lanbenia.pnds.model.enums.ObjectPdoMapping.TPDOandRPDO;
+            return dd.PdoMapping == lanbenia.pnds.model.enums.ObjectPdoMapping.Tx || dd.PdoMapping == lanbenia.pnds.model.enums.ObjectPdoMapping.RxTx;
         }
 
         #endregion

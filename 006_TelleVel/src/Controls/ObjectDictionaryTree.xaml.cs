@@ -1,0 +1,13 @@
+namespace TelleVel.Controls
+{
+    /// <summary>
+    /// Interaction logic for ObjectDictionaryTree.xaml
+    /// </summary>
+    public partial class ObjectDictionaryTree
+    {
+        public ObjectDictionaryTree()
+        {
+            InitializeComponent();
+        }
+    }
+}

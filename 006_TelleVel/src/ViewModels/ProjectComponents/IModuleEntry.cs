@@ -1,0 +1,9 @@
+namespace TelleVel.ViewModels.ProjectComponents
+{
+    /// <summary>
+    /// Marks the entries that a properties group holds in the project tree.
+    /// </summary>
+    public interface IModuleEntry
+    {
+    }
+}
