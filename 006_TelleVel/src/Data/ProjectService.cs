@@ -473,11 +473,15 @@ namespace TelleVel.Data
         /// <summary>
         /// Gives the system another ID unless another item of the project has it.
         /// </summary>
+        /// <summary>
+        /// Sets the address of the system's device on the bus (the id the system settings show).
+        /// </summary>
         public bool ChangeSystemID(ZenneTraSystem system, string newID)
         {
-            if (!Guid.TryParse(newID, out Guid id) || project == null || project.GetByID(id) != null) return false;
-            system.SetID(id);
-            system.SetOwnerID(project.ID);
+            ISystemDeviceBusId busId = system?.SystemDevice?.Id;
+            if (busId == null || string.IsNullOrWhiteSpace(newID) || busId.BusId == newID.Trim()) return false;
+            busId.BusId = newID.Trim();
+            system.CanOpenNodeIdChanged();
             Changed();
             return true;
         }

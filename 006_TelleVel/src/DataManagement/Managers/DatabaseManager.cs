@@ -171,6 +171,12 @@ namespace TelleVel.DataManagement.Managers
 
             List<Item> items = root.GetAllItems().ToList();
             items.OfType<IRepairable>().ToList().ForEach(r => r.Repair(root));
+            foreach (var nanoJ in items.OfType<TelleVel.ViewModels.ProjectComponents.NanoJModuleEntry>().Where(n => n.ProjectFolder == null))
+            {
+                // A NanoJ program is unpacked for editing into the projects' NanoJ folder.
+                nanoJ.ProjectFolder = Path.Combine(CommonServiceLocator.ServiceLocator.Current.GetInstance<TelleVel.Data.IProjectService>().DefaultNanoJFolder, "NanoJ project");
+                Directory.CreateDirectory(nanoJ.ProjectFolder);
+            }
             items.OfType<IInitiiable>().ToList().ForEach(i => i.Init());
             items.ForEach(i => i.IsModified = false);
             return root;

@@ -24,8 +24,26 @@ namespace TelleVel.Models.DataStructures
     /// the custom object dictionary it carries and the state it is in.
     /// </summary>
     [Serializable]
-    public class ZenneTraSystem : ZenneTraProjectDataStructure, IZenneTraSystem
+    public class ZenneTraSystem : ZenneTraProjectDataStructure, IZenneTraSystem, ICanOpenNodeIdProvider
     {
+        [NonSerialized]
+        private readonly List<ICanOpenNodeIdChangeListiner> canOpenNodeIdListeners = new List<ICanOpenNodeIdChangeListiner>();
+
+        /// <summary>
+        /// The CANopen node id: the device's address on a CAN bus (0 when it is none).
+        /// </summary>
+        byte ICanOpenNodeIdProvider.CanOpenNodeId =>
+            SystemDevice?.Id?.BusType == DorlaDor.BusType.CAN_BUS && byte.TryParse(SystemDevice.Id.BusId, out byte nodeId) ? nodeId : (byte)0;
+
+        void ICanOpenNodeIdProvider.Subscribe(ICanOpenNodeIdChangeListiner listiner) => canOpenNodeIdListeners.Add(listiner);
+
+        void ICanOpenNodeIdProvider.Unsubscribe(ICanOpenNodeIdChangeListiner listiner) => canOpenNodeIdListeners.Remove(listiner);
+
+        /// <summary>
+        /// Tells the entries that derive values from the node id (fixed PDO COB-IDs) that it changed.
+        /// </summary>
+        public void CanOpenNodeIdChanged() => canOpenNodeIdListeners.ToList().ForEach(l => l.CanOpenNodeIdChangeAction?.Invoke());
+
         [NonSerialized]
         private ISystemDevice systemDevice;
         [NonSerialized]
