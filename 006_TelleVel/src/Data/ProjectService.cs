@@ -16,6 +16,7 @@ using lanbenia.pnds.model.enums;
 using lanbenia.pnds.model.enums.console;
 using lanbenia.pnds.service.files;
 using Serilog;
+using TelleVel.Data.Utils;
 using TelleVel.DataManagement.Managers;
 using TelleVel.Models;
 using TelleVel.Models.DataEntries;
@@ -512,25 +513,7 @@ namespace TelleVel.Data
             {
                 return new ConsoleResponse { Text = "The device is not connected.", Type = ConsoleResponseType.WARNING };
             }
-            string[] parts = (command ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            try
-            {
-                if (parts.Length == 3 && parts[0].Equals("r", StringComparison.OrdinalIgnoreCase))
-                {
-                    int value = device.ReadObject(ParseHex<ushort>(parts[1]), ParseHex<byte>(parts[2]));
-                    return new ConsoleResponse { Text = string.Format(CultureInfo.InvariantCulture, "0x{0:X} ({0})", value), Type = ConsoleResponseType.DEFAULT };
-                }
-                if (parts.Length == 4 && parts[0].Equals("w", StringComparison.OrdinalIgnoreCase))
-                {
-                    bool written = device.WriteObject(ParseHex<ushort>(parts[1]), ParseHex<byte>(parts[2]), (int)ParseHex<uint>(parts[3]));
-                    return new ConsoleResponse { Text = written ? "OK" : "Write failed.", Type = written ? ConsoleResponseType.DEFAULT : ConsoleResponseType.ERROR };
-                }
-            }
-            catch (Exception ex) when (!(ex is OutOfMemoryException))
-            {
-                return new ConsoleResponse { Text = ex.Message, Type = ConsoleResponseType.ERROR };
-            }
-            return new ConsoleResponse { Text = "Unknown command. Use: r <index> <subindex> | w <index> <subindex> <value> (hex).", Type = ConsoleResponseType.WARNING };
+            return CanConsoleCommand.Execute(device, command);
         }
 
         public string GetOpenFileName(string initialDir, string fileTypes, string fileExt)
@@ -667,9 +650,6 @@ namespace TelleVel.Data
             string pattern = "*." + (fileExt ?? "*").TrimStart('.');
             return $"{fileTypes} ({pattern})|{pattern}";
         }
-
-        private static T ParseHex<T>(string text) where T : IConvertible =>
-            (T)Convert.ChangeType(ulong.Parse(text.StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? text.Substring(2) : text, NumberStyles.HexNumber, CultureInfo.InvariantCulture), typeof(T), CultureInfo.InvariantCulture);
 
         private void OnProjectPropertyChanged(object sender, PropertyChangedEventArgs e)
         {

@@ -92,6 +92,10 @@ namespace TelleVel.ViewModels
             MessengerInstance.Register<string>(this, "TabAttributeName",
                 value => AttributesContent = typeof(ViewModelLocator).GetProperty(value ?? string.Empty)?.GetValue(locator));
 
+            // While the application is busy (a bus scan) the project tree cannot be edited.
+            MessengerInstance.Register<bool>(this, "ApplicationBusy",
+                busy => MessengerInstance.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage<bool>(!busy, "SetProjectTreeEditability")));
+
             WeakReferenceMessenger.Default.Register<OpenProjectMessage>(this);
             WeakReferenceMessenger.Default.Register<CreateFromTemplateMessage>(this);
             this.projectService.PropertyChanged += OnProjectServicePropertyChanged;
@@ -196,7 +200,7 @@ namespace TelleVel.ViewModels
             message.File.FilePath = filePath;
             WeakReferenceMessenger.Default.Send(new LoadProjectMessage(message.File));
 
-            if (projectService.HasProject)
+            if (projectService.HasProject && projectService.ProjectFileName == filePath)
             {
                 projectService.Project.Name = message.File.ProjectName;
                 projectService.SaveProject();

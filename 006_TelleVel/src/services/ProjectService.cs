@@ -6,6 +6,7 @@ using lanbenia.wpfbase.messages;
 using TelleVel.Models.DataStructures;
 using Serilog;
 using System;
+using System.Windows;
 
 namespace TelleVel.services
 {
@@ -58,9 +59,21 @@ namespace TelleVel.services
             return project;
         }
 
+        /// <summary>
+        /// Loads the project file; a file that cannot be loaded (moved, not a project) is reported
+        /// and the open project stays.
+        /// </summary>
         public void Receive(LoadProjectMessage message)
         {
-            _projectService.Project = LoadProject(message.File);
+            try
+            {
+                _projectService.Project = LoadProject(message.File);
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex, message.File.FilePath);
+                WeakReferenceMessenger.Default.Send(new DisplayMessageBoxMessage(ex.Message, message.File.FilePath, MessageBoxButton.OK, MessageBoxImage.Error));
+            }
         }
     }
 }

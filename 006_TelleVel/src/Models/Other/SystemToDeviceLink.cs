@@ -77,7 +77,6 @@ namespace TelleVel.Models.Other
             system?.SystemDevice?.Id.Assign(link.Device);
             link.LinkedSystem = system;
             link.SystemIndex = system == null ? 0 : link.AvailableSystems.IndexOf(system) + 1;
-            link.NotifyPropertyChanged(nameof(SystemName));
             if (system?.SystemDevice != null)
             {
                 link.ConnectionState = system.SystemDevice.SystemConnectionState;

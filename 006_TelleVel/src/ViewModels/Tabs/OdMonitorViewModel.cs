@@ -119,6 +119,7 @@ namespace TelleVel.ViewModels.Tabs {
 
                 if (this.currentSystem?.SystemDevice != null) {
                     this.currentSystem.SystemDevice.PropertyChanged += OnCurrentSystemDevicePropertyChange;
+                    this.IsReadButtonEnabled = this.currentSystem.SystemDevice.ConnectionState == Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware;
                     this.ReloadOdSubEntries();
                 }
             }
@@ -140,7 +141,7 @@ namespace TelleVel.ViewModels.Tabs {
         //--------------------------------------------------------------------------
 
         private void ReloadOdSubEntries() {
-            this.odSubEntries.Clear();
+            this.odSubEntries = new List<CanOpenObject>();
 
             this.IsButtonsEnabled = false;
 

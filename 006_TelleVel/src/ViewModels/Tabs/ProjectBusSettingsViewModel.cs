@@ -532,7 +532,7 @@ namespace TelleVel.ViewModels.Tabs
       this.RaisePropertyChanged("IsConnectButtonEnabled");
     }
 
-    public void RefreshSystemToDeviceLinks() => this.Devices = new ObservableCollection<SystemToDeviceLink>(this.ProjectService.SystemToDeviceLinks.ToList());
+    public void RefreshSystemToDeviceLinks() => this.RefreshLinks();
 
     public void RefreshLinks()
     {
