@@ -273,6 +273,15 @@ namespace GongSolutions.Wpf.DragDrop
                 var insertIndex = dropInfo.UnfilteredInsertIndex;
                 var index = source?.IndexOf(dropInfo.Data) ?? -1;
 
+                // Within one collection that can move its items (ObservableCollection), the item is moved,
+                // so that listeners see a Move rather than a Remove and an Add.
+                if ((index >= 0) && ReferenceEquals(source, target)
+                    && (source.GetType().GetMethod("Move", new[] { typeof(int), typeof(int) }) is System.Reflection.MethodInfo move))
+                {
+                    move.Invoke(source, new object[] { index, Math.Min(Math.Max(index < insertIndex ? insertIndex - 1 : insertIndex, 0), source.Count - 1) });
+                    return;
+                }
+
                 if (index >= 0)
                 {
                     source.RemoveAt(index);

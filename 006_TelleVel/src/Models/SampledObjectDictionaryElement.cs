@@ -24,22 +24,19 @@ namespace TelleVel.Models
             ulong signExpanded = 0;
             switch (dataType)
             {
-                case ObjectEntryDataType.U8:
+                case ObjectEntryDataType.I8:
                     if (value <= byte.MaxValue && value > sbyte.MaxValue)
                     {
                         signExpanded = 0xFFFF_FFFF_FFFF_FF00;
                     }
                     break;
-                case ObjectEntryDataType.U16:
-                case ObjectEntryDataType.Bool:
-                case ObjectEntryDataType.UInt24:
+                case ObjectEntryDataType.I16:
                     if (value <= UInt16.MaxValue && value > Int16.MaxValue)
                     {
                         signExpanded = 0xFFFF_FFFF_FFFF_0000;
                     }
                     break;
-                case ObjectEntryDataType.U32:
-                case ObjectEntryDataType.UInt40:
+                case ObjectEntryDataType.I32:
                     if (value <= UInt32.MaxValue && value > Int32.MaxValue)
                     {
                         signExpanded = 0xFFFF_FFFF_0000_0000;
