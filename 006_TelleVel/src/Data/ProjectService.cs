@@ -16,6 +16,7 @@ using lanbenia.pnds.model.enums;
 using lanbenia.pnds.model.enums.console;
 using lanbenia.pnds.service.files;
 using Serilog;
+using TelleVel.Data.Descriptors;
 using TelleVel.Data.Utils;
 using TelleVel.DataManagement.Managers;
 using TelleVel.Models;
@@ -56,6 +57,10 @@ namespace TelleVel.Data
         {
             CommService = commService;
             CommService.PropertyChanged += OnCommServicePropertyChanged;
+            CommService.SystemDeviceIsConnectedAnyUpdated += (device, _) =>
+            {
+                if (device == CurrentSystem?.SystemDevice) RaisePropertyChanged(nameof(IsCurrentSystemConnected));
+            };
             DefaultProjectFolder = AppConfig.Paths.ProjectFolder;
             DefaultNanoJFolder = Path.Combine(AppConfig.Paths.ProjectFolder, "NanoJ");
         }
@@ -296,6 +301,7 @@ namespace TelleVel.Data
         public void SaveProject()
         {
             if (project == null || string.IsNullOrEmpty(projectFileName)) return;
+            UpdateProjectCanBusSettings();
             DbManager.ExportToFile(project, projectFileName, !IsNewProject);
             project.IsModified = false;
             IsNewProject = false;
@@ -387,6 +393,12 @@ namespace TelleVel.Data
         public void ConnectSystem(ZenneTraSystem system)
         {
             if (system?.SystemDevice == null) return;
+            if (system.SystemDevice.IsConnectedAny)
+            {
+                system.SystemDevice.Disconnect();
+                RaisePropertyChanged(nameof(IsCurrentSystemConnected));
+                return;
+            }
             if (!CommService.IsAdapterConnected && !CommService.ConnectSelectedAdapter()) return;
             system.SystemDevice.Connect();
             RaisePropertyChanged(nameof(IsCurrentSystemConnected));
@@ -493,13 +505,15 @@ namespace TelleVel.Data
         public void UpdateProjectCanBusSettings()
         {
             if (project == null) return;
-            SetAttribute(Resources.ProjectService_UpdateProjectCanBusSettings_Bus_type, BusType.ToString());
+            // The keys and forms ProjectBusSettingsViewModel.RestoreProjectBusSettings reads back.
+            DeviceDescriptor settings = project.CommunicationsSettings ??= new DeviceDescriptor();
+            settings[Resources.ProjectService_UpdateProjectCanBusSettings_Bus_type] = BusType.AsString();
+            settings[Resources.ModbusRtuSettingsModuleEntry_CreateDefaultDataEntries_Parity] = ModbusRtuParity.ToString();
             if (BusType == BusType.CAN_BUS)
             {
-                SetAttribute(nameof(CanBusBaudrate), CanBusBaudrate.ToString());
-                SetAttribute(Resources.ProjectService_UpdateProjectCanBusSettings_Adapter_name, AdapterBus?.ToString() ?? string.Empty);
+                settings[Resources.CanSettingsModuleEntry_CreateDefaultDataEntries_Baudrate] = CanBusBaudrate.ToString();
+                settings[Resources.ProjectService_UpdateProjectCanBusSettings_Adapter_name] = AdapterBus?.Name ?? string.Empty;
             }
-            Changed();
         }
 
         /// <summary>
@@ -621,19 +635,6 @@ namespace TelleVel.Data
                 item.Parent?.RemoveTreeNode(item);
             }
             Changed();
-        }
-
-        private void SetAttribute(string key, string value)
-        {
-            Models.Helpers.KeyValuePair attribute = project.Attributes.FirstOrDefault(a => a.Key == key);
-            if (attribute == null)
-            {
-                project.Attributes.Add(new Models.Helpers.KeyValuePair(key, value));
-            }
-            else
-            {
-                attribute.Value = value;
-            }
         }
 
         private static string DialogFolder(string initialDir)

@@ -50,7 +50,7 @@ namespace TelleVel.ViewModels.BusSettings {
       get {
         return UIControlService.AdapterConnected
                && currentSystem.SystemDevice.SystemConnectionState != SystemConnectionState.Disconnecting
-               && (currentSystem.State != SystemState.FirmwareUpdate && currentSystem.State != SystemState.FirmwareUpdate);
+               && currentSystem.State != SystemState.FirmwareUpdate;
       }
     }
     public string ConnectionButonCaption {
