@@ -1,4 +1,3 @@
-using System.IO;
 using GalaSoft.MvvmLight;
 
 namespace LanbeniaCodeEditor.Models
@@ -22,8 +21,5 @@ namespace LanbeniaCodeEditor.Models
             get => content;
             set => Set(ref content, value ?? string.Empty);
         }
-
-        /// <summary>Where the file is written: the folder, when one is set, and the relative name.</summary>
-        public string FullName => string.IsNullOrEmpty(Directory) ? RelativeName ?? Name : Path.Combine(Directory, RelativeName ?? Name);
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using LanbeniaCodeEditor.Models;
 
@@ -9,12 +8,9 @@ namespace LanbeniaCodeEditor.ViewModel
     /// </summary>
     public class CommandsExecutor
     {
-        /// <summary>Raised after a project was stored, for the owner of the project to keep it.</summary>
-        public event Action<ProjectModel> ProjectStored;
-
         /// <summary>
-        /// Writes the files of the project into its folder, when it has one, marks the project as
-        /// unmodified and tells the owner through <see cref="ProjectStored"/>.
+        /// Writes the files of the project into its folder, when it has one, and marks the project as
+        /// unmodified.
         /// </summary>
         public void StoreProject(ProjectModel project)
         {
@@ -28,7 +24,6 @@ namespace LanbeniaCodeEditor.ViewModel
                 }
             }
             project.IsModified = false;
-            ProjectStored?.Invoke(project);
         }
     }
 }

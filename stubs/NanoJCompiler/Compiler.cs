@@ -28,8 +28,6 @@ namespace NanoJCompiler
         public byte[] Image { get; set; }
 
         public List<CompilerMessage> Errors { get; } = new List<CompilerMessage>();
-
-        public bool Succeeded => Image != null;
     }
 
     public static class Compiler

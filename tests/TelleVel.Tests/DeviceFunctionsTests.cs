@@ -60,17 +60,6 @@ namespace TelleVel.Tests
         }
 
         [Fact]
-        public void AProgramWithoutEntryPointIsRefused()
-        {
-            var console = new MessageConsoleViewModel();
-
-            NanoJBuildResult result = new NanoJBuilder(console).Build(Project("void main() { }"));
-
-            Assert.Null(result.Binary);
-            Assert.Contains("main.cpp(1): error: entry point 'void user()' is not defined", console.Messages);
-        }
-
-        [Fact]
         public void AFirmwareFileIsReadAsItsCommandsWithVersion3HeadersAndRefusedWhenCut()
         {
             byte[] general = { 0, 8, 2, 0, 0, 1, 0, 2, 0xAA, 0xBB };

@@ -493,7 +493,7 @@ namespace TelleVel.Data
 				{
 					try
 					{
-						// Every early return leaves connectionResult other than Success, so the
+						// Every early return leaves connectionResult other than Connected, so the
 						// finally block resets the device to Disconnected.
 						if (!Id.IsValid)
 						{
@@ -516,7 +516,7 @@ namespace TelleVel.Data
 							}
 						}
 						// The bus id must convert to an unsigned number, or the attempt ends as
-						// BusIdNotValid.
+						// InvalidNodeID.
 						if (!(Id as SystemDeviceBusId).GetAsUInt(out var v))
 						{
 							connectionResult = ConnectionResult.InvalidNodeID;
@@ -530,7 +530,7 @@ namespace TelleVel.Data
 							{
 								// A stored MAC string is parsed back into bytes and passed as the
 								// extra id. A badly formatted string throws and ends in the catch
-								// below as Fail.
+								// below as DeviceNotConnected.
 								ByteVector bytes = new ByteVector(PhysicalAddress.Parse(Id.SecondaryBusId).GetAddressBytes());
 								deviceId = new DeviceId((adapter as BusAdapterGeneric).BusHardwareId, v, Id.Description, bytes, string.Empty);
 							}
@@ -801,8 +801,8 @@ namespace TelleVel.Data
 			public NanoJProgramStatus RunNanoJProgram()
 			{
 				// Reads 0x2301. Bit value 4 is checked before bit value 1, so a status of 5
-				// returns WaitingForStartPosition. If neither bit is set, it writes 1 to 0x2300
-				// and polls every 250 ms for up to 5 s, then gives up with NanoJNotStarted.
+				// returns StoppedWithError. If neither bit is set, it writes 1 to 0x2300
+				// and polls every 250 ms for up to 5 s, then gives up with StartFail.
 				int num = ReadObject(0x2301, 0);
 				if ((num & 4) > 0)
 				{

@@ -203,7 +203,7 @@ public class CanOpenConsoleViewModel : ViewModelBase
                 command = tb.Text;
             }
 
-            // Without an adapter, a current system, or a device that is not DISCONNECTED, nothing
+            // Without an adapter, a current system, or a device that is not DeviceConnectedToNone, nothing
             // is sent and nothing goes into history.
             if (projectService.CommService.Adapter is not null && projectService.CurrentSystem is not null &&
                 projectService.CurrentSystem.SystemDevice.ConnectionState != Nlc.DeviceConnectionStateInfo.DeviceConnectedToNone)

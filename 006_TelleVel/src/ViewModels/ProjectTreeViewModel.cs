@@ -82,7 +82,7 @@ namespace TelleVel.ViewModels
             this.MessengerInstance.Register<bool>(this,"TabNanoJIsVisible", value => TabNanoJIsVisible = value);
 
             IsProjectTreeEnabled = true;
-            // Admin users start with the tab hidden, and every other user level starts with it
+            // Expert users start with the tab hidden, and every other user level starts with it
             // shown.
             this.TabNanoJIsVisible = uiControlService.CurrentUserLevel == UserRoles.Expert ? false : true;
         }

@@ -187,10 +187,6 @@ namespace TelleVel.Models.DataStructures
             new ObservableCollection<ZenneTraMonitoringModule>(Siblings.OfType<ZenneTraMonitoringModule>());
 
         [XmlIgnore]
-        public ObservableCollection<ZenneTraModulesGroup> ModulesGroups =>
-            new ObservableCollection<ZenneTraModulesGroup>(Siblings.OfType<ZenneTraModulesGroup>());
-
-        [XmlIgnore]
         public override ObservableCollection<ModuleEntry> ModuleEntries =>
             new ObservableCollection<ModuleEntry>(GetAllItems().OfType<ModuleEntry>());
 

@@ -212,7 +212,7 @@ namespace TelleVel.ViewModels.ActualValues
                 if (PropertiesType.BitNumber.GetDescription() == propertyChanged.Key)
                 {
                     // The bit length comes from the connected system's device dictionary when the
-                    // object is found there, and otherwise from the DataType row.
+                    // object is found there, and otherwise from the ODType row.
                     byte objectLenBit = 0;
                 
                     ZenneTraSystem zenneTraSystem = moduleEntry.GetZenneTraSystem();
@@ -268,7 +268,7 @@ namespace TelleVel.ViewModels.ActualValues
         private byte GetSelectedOdLen()
         {
             var value = ModuleEntry.Properties.FirstOrDefault((i) => i.Key == PropertiesType.ODType.GetDescription());
-            // No DataType row gives 0, which makes the bit number check reject the edit.
+            // No ODType row gives 0, which makes the bit number check reject the edit.
             if (value == null)
             {
                 return 0;

@@ -329,7 +329,7 @@ namespace TelleVel.ViewModels.ProjectTree
 
         private void OnAddControlGroupCommand()
         {
-            // New groups start with Group7 for both accessibility and editability. The group is
+            // New groups start with Engineer for both accessibility and editability. The group is
             // registered with the project before its tree node is created, so the node wraps a
             // group that is already part of the model.
             ZenneTraPropertiesGroup newGroup = new ZenneTraPropertiesGroup(Resources.ModuleTreeViewModel_OnAddControlGroupCommand_New_control_group)
@@ -462,7 +462,7 @@ namespace TelleVel.ViewModels.ProjectTree
         private bool CanRemoveModuleCommand()
         {
             // -1 marks a module with no system. Removal is allowed either when the module has no
-            // system or when its system is PreOperational; every other state disables the command.
+            // system or when its system is Idle; every other state disables the command.
             SystemState systemState = this.Module.GetZenneTraSystem() != null ? this.Module.GetZenneTraSystem().State : (SystemState)(-1);
             return systemState == SystemState.Idle || systemState == (SystemState)(-1);
         }

@@ -365,7 +365,7 @@ namespace TelleVel.ViewModels.ProjectTree
             }
             else
             {
-                // A missing user role entry gets the description of BasicUser when no value is
+                // A missing user role entry gets the description of Mechanic when no value is
                 // known.
                 if (key == EnumHelper.GetDescription(PropertiesType.ProjectUserLevel))
                 {

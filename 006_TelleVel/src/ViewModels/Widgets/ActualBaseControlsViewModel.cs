@@ -703,7 +703,7 @@ namespace TelleVel.ViewModels.Widgets
 
 			if (this.ModuleEntry != null)
 			{
-				// The module stays editable only when the system is Offline or OnLine; a null or
+				// The module stays editable only when the system is Disconnected or Idle; a null or
 				// any other state makes it read-only.
 				this.ModuleEntry.IsEditable = systemState == SystemState.Disconnected || systemState == SystemState.Idle;
 			}
@@ -753,7 +753,7 @@ namespace TelleVel.ViewModels.Widgets
 			{
 				int index = ModuleEntry.Properties.IndexOf(propertyKeyValuePair);
 
-				// A Datatype row that is not a ComboBoxPropertyKeyValuePair is left untouched; the
+				// An ODType row that is not a ComboBoxPropertyKeyValuePair is left untouched; the
 				// same holds for the AutoRead and Visibility branches with their row types.
 				if (key == EnumHelper.GetDescription(PropertiesType.ODType))
 				{
@@ -789,7 +789,7 @@ namespace TelleVel.ViewModels.Widgets
 					else
 					{
 						// A Format row of another type is replaced by a combo whose value is the
-						// DefaultDec description, not the value passed in.
+						// DEC description, not the value passed in.
 						this.ModuleEntry.Properties[index] = new ComboBoxPropertyKeyValuePair()
 						{
 							Key = key,
@@ -820,8 +820,8 @@ namespace TelleVel.ViewModels.Widgets
 				}
 				else
 				{
-					// Keys without special handling, such as Description, DatadictionaryAddress
-					// and DatadictionarySubAddress, just get their text updated.
+					// Keys without special handling, such as Description, ODEntryIndex
+					// and ODEntrySubIndex, just get their text updated.
 					this.ModuleEntry.Properties[index].Value = value;
 				}
 			}

@@ -1,9 +1,9 @@
 /*
  * Runs the drive's automatic motor setup from a panel and reports how it ended. Autosetup_Start
- * runs when StartAutosetupCommand fires and awaits Autosetup. Autosetup marks the system Running,
+ * runs when StartAutosetupCommand fires and awaits Autosetup. Autosetup marks the system Autosetup,
  * starts the setup on the device and polls the status word until a completion bit appears; a fault
  * bit fails the run. BreakAutosetup handles the emergency-stop event for the panel's lifetime: it
- * writes to the device, sets a flag that the poll loop reads and returns the system to Stopped.
+ * writes to the device, sets a flag that the poll loop reads and returns the system to Idle.
  * After completion the user may reboot the device, and the code then retries the connection for
  * about 20 seconds.
  */
@@ -52,7 +52,7 @@ namespace TelleVel.ViewModels.Widgets
             autoSetupEditabilityContext = new AutoSetupEditabilityContext(ModuleEntry, UserLevelService);
             autoSetupEditabilityContext.SetEditabilityStrategy(new StandardAutoSetupEditabilityStrategy());
             IsEnabled = autoSetupEditabilityContext.CheckEditability();
-            // The menu is locked while the system is Running, which Autosetup sets for the length
+            // The menu is locked while the system is in Autosetup, which Autosetup sets for the length
             // of a run.
             IsContextMenuEditable = !(moduleEntry.GetZenneTraSystem().State == SystemState.Autosetup);
         }
@@ -145,7 +145,7 @@ namespace TelleVel.ViewModels.Widgets
             // Cleared first so that a stop from an earlier run does not end this one at once.
             isEmergencyStopPressed = false;
 
-            // Stays WasNotConnected when the connection check fails, and then nothing is sent to
+            // Stays DeviceNotConnected when the connection check fails, and then nothing is sent to
             // the device.
             AutosetupResult autosetupResult = AutosetupResult.DeviceNotConnected;
 
@@ -153,8 +153,8 @@ namespace TelleVel.ViewModels.Widgets
             {
                 try
                 {
-                    // Marking the system Running is what lets BreakAutosetup act, because it only
-                    // stops a Running system.
+                    // Marking the system Autosetup is what lets BreakAutosetup act, because it only
+                    // stops a system in Autosetup.
                     moduleEntry.GetZenneTraSystem().SetSystemState(AutosetupModuleEntry, SystemState.Autosetup);
                     IsAutosetupEnabled = false;
                     RaisePropertyChanged(nameof(AutosetupButtonTooltip));
@@ -168,7 +168,7 @@ namespace TelleVel.ViewModels.Widgets
                     // catch turns that into Error.
                     while ((statusWord & 0x1000) == 0)
                     {
-                        // BreakAutosetup sets this flag and has already marked the system Stopped
+                        // BreakAutosetup sets this flag and has already marked the system Idle
                         // and re-enabled the button, so the method returns without doing either.
                         if (isEmergencyStopPressed)
                             return AutosetupResult.Stopped;
@@ -178,7 +178,7 @@ namespace TelleVel.ViewModels.Widgets
                         statusWord = ModuleEntry.GetZenneTraSystem().SystemDevice.StatusWord;
                         if ((statusWord & 0x8) != 0)
                             throw new Exception(Resources.UCAutosetupViewModel_Autosetup_Device_fault);
-                        // Re-enables the button and marks the system Stopped when the device
+                        // Re-enables the button and marks the system Idle when the device
                         // reports no connection.
                         if (!ModuleEntry.GetZenneTraSystem().SystemDevice.IsConnectedAny)
                         {
@@ -207,7 +207,7 @@ namespace TelleVel.ViewModels.Widgets
                             sw.Restart();
                             // Tries Connect once a second while the adapter stays connected and
                             // the device is not, and gives up after 20 000 ms. The result is
-                            // CompletedSuccessfully however the loop ends, so only an exception
+                            // Done however the loop ends, so only an exception
                             // gives Error.
                             while (CommService.IsAdapterConnected && !ModuleEntry.IsSystemDeviceConnectedAny())
                             {
@@ -280,12 +280,12 @@ namespace TelleVel.ViewModels.Widgets
         private bool isEmergencyStopPressed;
         private void BreakAutosetup()
         {
-            // Acts only while a device is connected and the system is Running, so an emergency
+            // Acts only while a device is connected and the system is in Autosetup, so an emergency
             // stop outside a run changes nothing.
             if (ModuleEntry.GetZenneTraSystem().SystemDevice.IsConnectedAny && ModuleEntry.GetZenneTraSystem().State == SystemState.Autosetup)
             {
                 // Sends this write to the device first, then sets the flag. The poll loop sees the
-                // flag on its next 50 ms pass and returns InterruptedByEmergencyStop.
+                // flag on its next 50 ms pass and returns Stopped.
                 ModuleEntry.GetZenneTraSystem().SystemDevice.WriteObject(0x6040, 0, 0);
                 isEmergencyStopPressed = true;
 

@@ -709,7 +709,7 @@ namespace TelleVel.ViewModels.Widgets
                     else
                     {
                         // An ODFormat cell of any other kind is replaced by a combobox whose value
-                        // is reset to the Decimal description; the passed value is not used here.
+                        // is reset to the DEC description; the passed value is not used here.
                         this.ModuleEntry.Properties[foundElemIndex] =
                             new ComboBoxPropertyKeyValuePair()
                             {
@@ -723,7 +723,7 @@ namespace TelleVel.ViewModels.Widgets
                 }
                 else if (key == EnumHelper.GetDescription(PropertiesType.AutoRefresh))
                 {
-                    // A found Autorefresh cell that is not a CheckBoxPropertyKeyValuePair is left
+                    // A found AutoRefresh cell that is not a CheckBoxPropertyKeyValuePair is left
                     // unchanged.
                     if (ModuleEntry.Properties[foundElemIndex] is CheckBoxPropertyKeyValuePair autorefresh)
                     {
@@ -744,7 +744,7 @@ namespace TelleVel.ViewModels.Widgets
                 }
                 else
                 {
-                    // Description, Index, Subindex and HelpTopicIndex cells are edited in place.
+                    // Description, ODEntryIndex, ODEntrySubIndex and HelpTopicIndex cells are edited in place.
                     ModuleEntry.Properties[foundElemIndex].Value = value;
                 }
             }
