@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using TelleVel.Data.Utils;
+using TelleVel.Models.DataEntries;
 
 namespace TelleVel.Models.Other
 {
@@ -16,12 +18,12 @@ namespace TelleVel.Models.Other
         public ProfinetDevice(Nlc.ProfinetDevice nlcProfinetDevice)
         {
             NlcProfinetDevice = nlcProfinetDevice;
-            MacAddress = string.Join("-", BitConverter.GetBytes(nlcProfinetDevice.macAddress).Take(6).Reverse().Select(b => b.ToString("X2")));
+            MacAddress = BusAddressConverter.MacAddressToString(BitConverter.GetBytes(nlcProfinetDevice.macAddress).Take(6).Reverse().ToArray());
             DeviceName = nlcProfinetDevice.deviceName;
             DeviceVendor = nlcProfinetDevice.deviceVendor;
-            IpAddress = IpToString(nlcProfinetDevice.ipAddress);
-            NetworkMask = IpToString(nlcProfinetDevice.netMask);
-            Gateway = IpToString(nlcProfinetDevice.defaultGateway);
+            IpAddress = EthernetSettingsDataEntry.CastUintToIpIpv4(nlcProfinetDevice.ipAddress);
+            NetworkMask = EthernetSettingsDataEntry.CastUintToIpIpv4(nlcProfinetDevice.netMask);
+            Gateway = EthernetSettingsDataEntry.CastUintToIpIpv4(nlcProfinetDevice.defaultGateway);
         }
 
         public Nlc.ProfinetDevice NlcProfinetDevice { get; }
@@ -37,13 +39,5 @@ namespace TelleVel.Models.Other
         public string NetworkMask { get; set; }
 
         public string Gateway { get; set; }
-
-        /// <summary>
-        /// 0xC0A80002 gives "192.168.0.2" (the reverse of BusAddressConverter.IpStringToUint).
-        /// </summary>
-        private static string IpToString(uint address)
-        {
-            return $"{address >> 24}.{(address >> 16) & 0xFF}.{(address >> 8) & 0xFF}.{address & 0xFF}";
-        }
     }
 }
