@@ -6,16 +6,15 @@ using System.Linq;
 using CommunityToolkit.Mvvm.Messaging;
 using lanbenia.pnds.core;
 using lanbenia.pnds.model.files;
-using lanbenia.wpfbase.messages;
 using Newtonsoft.Json;
 
 namespace lanbenia.pnds.service.files
 {
     /// <summary>
     /// Keeps the recently loaded project files and the chosen theme in RecentProjects.json in the settings folder.
-    /// A project file enters the list when it is loaded (<see cref="LoadProjectMessage"/>).
+    /// A project file enters the list once it has loaded (the project loader adds it).
     /// </summary>
-    public class RecentProjectsManagementService : IRecipient<LoadProjectMessage>
+    public class RecentProjectsManagementService
     {
         private const int MaxRecentFiles = 10;
 
@@ -28,8 +27,6 @@ namespace lanbenia.pnds.service.files
             _settings = File.Exists(_settingsFile)
                 ? JsonConvert.DeserializeObject<Settings>(File.ReadAllText(_settingsFile)) ?? new Settings()
                 : new Settings();
-
-            WeakReferenceMessenger.Default.Register<LoadProjectMessage>(this);
         }
 
         /// <summary>The name of the theme last chosen, or null.</summary>
@@ -46,13 +43,13 @@ namespace lanbenia.pnds.service.files
         }
 
         /// <summary>Puts the loaded project file at the top of the list.</summary>
-        public void Receive(LoadProjectMessage message)
+        public void AddRecentFile(NprjFile file)
         {
-            _settings.RecentFiles.RemoveAll(f => string.Equals(f.FilePath, message.File.FilePath, StringComparison.OrdinalIgnoreCase));
+            _settings.RecentFiles.RemoveAll(f => string.Equals(f.FilePath, file.FilePath, StringComparison.OrdinalIgnoreCase));
             _settings.RecentFiles.Insert(0, new NprjFile
             {
-                FilePath = message.File.FilePath,
-                ProjectName = message.File.ProjectName ?? Path.GetFileNameWithoutExtension(message.File.FilePath)
+                FilePath = file.FilePath,
+                ProjectName = file.ProjectName ?? Path.GetFileNameWithoutExtension(file.FilePath)
             });
             _settings.RecentFiles = _settings.RecentFiles.Take(MaxRecentFiles).ToList();
             Save();

@@ -32,6 +32,13 @@ namespace TelleVel.Tests
         }
 
         [Fact]
+        public void AnEmergencyStopPassesTheMotionEntriesWhosePanelIsNotShown()
+        {
+            new MovingTestModuleEntry().EmergencyStopActivated();
+            new AutosetupModuleEntry().EmergencyStopActivated();
+        }
+
+        [Fact]
         public void AFirmwareFileIsNeitherLoadedNorRemovedWhileTheSystemIsInError()
         {
             var firmware = new StandardFirmwareUpdateEditabilityStrategy();

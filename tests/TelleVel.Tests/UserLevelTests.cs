@@ -45,6 +45,7 @@ namespace TelleVel.Tests
 
             Assert.True(strategy.CheckEditability(engineersEntry, userLevel, SystemState.Idle, ApplicationMode.ConfigurationMode));
             Assert.False(strategy.CheckEditability(engineersEntry, userLevel, SystemState.Busy, ApplicationMode.ConfigurationMode));
+            Assert.True(strategy.CheckEditability(engineersEntry, UserRoles.Expert, SystemState.Idle, ApplicationMode.ConfigurationMode));
 
             userLevel.SetUserRole(UserRoles.Mechanic);
             Assert.False(strategy.CheckEditability(engineersEntry, userLevel, SystemState.Idle, ApplicationMode.ConfigurationMode));

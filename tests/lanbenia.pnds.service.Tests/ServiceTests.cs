@@ -33,16 +33,14 @@ namespace lanbenia.pnds.service.Tests
             ObservableCollection<NprjFile> announced = null;
             WeakReferenceMessenger.Default.Register<RecentFilesChangedMessage>(recipient, (r, m) => announced = m.Value);
 
-            WeakReferenceMessenger.Default.Send(new LoadProjectMessage(new NprjFile { FilePath = "/p/a.nprj", ProjectName = "a" }));
-            WeakReferenceMessenger.Default.Send(new LoadProjectMessage(new NprjFile { FilePath = "/p/b.nprj", ProjectName = "b" }));
-            WeakReferenceMessenger.Default.Send(new LoadProjectMessage(new NprjFile { FilePath = "/p/a.nprj", ProjectName = "a" }));
+            service.AddRecentFile(new NprjFile { FilePath = "/p/a.nprj", ProjectName = "a" });
+            service.AddRecentFile(new NprjFile { FilePath = "/p/b.nprj", ProjectName = "b" });
+            service.AddRecentFile(new NprjFile { FilePath = "/p/a.nprj", ProjectName = "a" });
             service.UpdateTheme("Dark");
             WeakReferenceMessenger.Default.UnregisterAll(recipient);
-            WeakReferenceMessenger.Default.UnregisterAll(service);
 
             Assert.Equal(new[] { "a", "b" }, announced.Select(f => f.ProjectName));
             var reloaded = new RecentProjectsManagementService();
-            WeakReferenceMessenger.Default.UnregisterAll(reloaded);
             Assert.Equal(new[] { "/p/a.nprj", "/p/b.nprj" }, reloaded.GetRecentFiles().Select(f => f.FilePath));
             Assert.Equal("Dark", reloaded.ThemeName);
         }

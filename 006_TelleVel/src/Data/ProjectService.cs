@@ -210,19 +210,31 @@ namespace TelleVel.Data
         public CanBusBaudrate CanBusBaudrate
         {
             get => CommService.CanBusBaudrate;
-            set => CommService.CanBusBaudrate = value;
+            set
+            {
+                CommService.CanBusBaudrate = value;
+                RaisePropertyChanged();
+            }
         }
 
         public ModbusRtuBaudrate ModbusRtuBaudrate
         {
             get => CommService.ModbusRtuBaudrate;
-            set => CommService.ModbusRtuBaudrate = value;
+            set
+            {
+                CommService.ModbusRtuBaudrate = value;
+                RaisePropertyChanged();
+            }
         }
 
         public ModbusRtuParity ModbusRtuParity
         {
             get => CommService.ModbusRtuParity;
-            set => CommService.ModbusRtuParity = value;
+            set
+            {
+                CommService.ModbusRtuParity = value;
+                RaisePropertyChanged();
+            }
         }
 
         /// <summary>
@@ -484,9 +496,6 @@ namespace TelleVel.Data
         }
 
         /// <summary>
-        /// Gives the system another ID unless another item of the project has it.
-        /// </summary>
-        /// <summary>
         /// Sets the address of the system's device on the bus (the id the system settings show).
         /// </summary>
         public bool ChangeSystemID(ZenneTraSystem system, string newID)
@@ -675,9 +684,6 @@ namespace TelleVel.Data
             {
                 case nameof(ICommService.SelectedBusType):
                     RaisePropertyChanged(nameof(BusType));
-                    break;
-                case nameof(ICommService.CanBusBaudrate):
-                    RaisePropertyChanged(nameof(CanBusBaudrate));
                     break;
                 case nameof(ICommService.Adapter):
                     RaisePropertyChanged(nameof(AdapterBus));

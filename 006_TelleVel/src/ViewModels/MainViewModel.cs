@@ -18,6 +18,7 @@ using TelleVel.Enums;
 using TelleVel.Properties;
 using TelleVel.services;
 using TelleVel.ViewModels.Dialogs;
+using TelleVel.ViewModels.BusSettings;
 using TelleVel.ViewModels.DlgService;
 using TelleVel.ViewModels.Settings.Theme;
 using TelleVel.ViewModels.StartUpAssistant;
@@ -100,6 +101,12 @@ namespace TelleVel.ViewModels
             WeakReferenceMessenger.Default.Register<CreateFromTemplateMessage>(this);
             this.projectService.PropertyChanged += OnProjectServicePropertyChanged;
 
+            // The theme menu follows the themes the editor creates, saves or deletes.
+            locator.ThemeEditorViewModelInstance.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(ThemeEditorViewModel.Themes)) RaisePropertyChanged(nameof(ThemeNames));
+            };
+
             modelessDialogService.Register<StartUpAssistantViewModel, StartUpAssistantWindow>();
             modelessDialogService.Register<ThemeEditorViewModel, ThemeEditorWindow>();
             modelessDialogService.Register<ActualValuesViewModel, MonitoringWindow>();
@@ -130,6 +137,9 @@ namespace TelleVel.ViewModels
             get => attributesContent;
             private set => Set(ref attributesContent, value);
         }
+
+        /// <summary>The system settings tab's view model, made once a system is current (its constructor reads that system).</summary>
+        public SystemSettingsViewModel SystemSettingsContent => projectService.CurrentSystem != null ? locator.SystemSettingsViewModel : null;
 
         public IUserLevelService UserLevelService { get; }
 
@@ -209,6 +219,11 @@ namespace TelleVel.ViewModels
 
         private void OnProjectServicePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            if (e.PropertyName == nameof(IProjectService.CurrentSystem))
+            {
+                RaisePropertyChanged(nameof(SystemSettingsContent));
+            }
+
             if (e.PropertyName == nameof(IProjectService.Project))
             {
                 if (projectService.HasProject)

@@ -13,7 +13,8 @@ namespace TelleVel.ViewModels
     /// the user level service), whether the adapter is connected (mirrored from the comm service),
     /// whether a modal dialog is open (busy, from the dialog services' "ModalDialogActive" messages),
     /// the commissioning mode, a fault of a system, a clipboard change and the module entries whose
-    /// device function (auto setup, moving test) runs.
+    /// device function (auto setup, moving test) runs; a system's connection or state change is told as
+    /// a change of those entries.
     /// </summary>
     public class UIControlService : ObservableObject
     {
@@ -91,5 +92,11 @@ namespace TelleVel.ViewModels
         }
 
         public ObservableCollection<ModuleEntry> ActivatedModuleEntry { get; } = new ObservableCollection<ModuleEntry>();
+
+        /// <summary>
+        /// Tells the listeners that a system connected, disconnected or changed its state (and with it
+        /// the activated module entries), so that they re-check.
+        /// </summary>
+        public void SystemStateChanged() => RaisePropertyChanged(nameof(ActivatedModuleEntry));
     }
 }

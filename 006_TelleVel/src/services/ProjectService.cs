@@ -2,6 +2,7 @@ using CommonServiceLocator;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using lanbenia.pnds.model.files;
+using lanbenia.pnds.service.files;
 using lanbenia.wpfbase.messages;
 using TelleVel.Models.DataStructures;
 using Serilog;
@@ -60,14 +61,15 @@ namespace TelleVel.services
         }
 
         /// <summary>
-        /// Loads the project file; a file that cannot be loaded (moved, not a project) is reported
-        /// and the open project stays.
+        /// Loads the project file and adds it to the recent projects; a file that cannot be loaded
+        /// (moved, not a project) is reported and the open project stays.
         /// </summary>
         public void Receive(LoadProjectMessage message)
         {
             try
             {
                 _projectService.Project = LoadProject(message.File);
+                ServiceLocator.Current.GetInstance<RecentProjectsManagementService>().AddRecentFile(message.File);
             }
             catch (Exception ex)
             {

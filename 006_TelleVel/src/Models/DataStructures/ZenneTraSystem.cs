@@ -217,6 +217,7 @@ namespace TelleVel.Models.DataStructures
         {
             State = systemState;
             GetZenneTraProject()?.SetProjectState(this, systemState == SystemState.Idle ? null : moduleEntry);
+            new ViewModels.ViewModelLocator().UIControlService.SystemStateChanged();
         }
 
         public void AddMonitoringModule(ZenneTraMonitoringModule module)
@@ -348,6 +349,7 @@ namespace TelleVel.Models.DataStructures
         private void UpdateConnectionState()
         {
             bool connected = systemDevice != null && systemDevice.IsConnectedAny;
+            SystemState before = State;
             if (!connected)
             {
                 State = SystemState.Disconnected;
@@ -356,6 +358,7 @@ namespace TelleVel.Models.DataStructures
             {
                 State = SystemState.Idle;
             }
+            if (State != before) new ViewModels.ViewModelLocator().UIControlService.SystemStateChanged();
         }
 
         private static long ParseNumber(string text)

@@ -31,6 +31,6 @@ public class AutosetupModuleEntry : ComplexModuleEntry, IEmergencyStoppable
 
     public void EmergencyStopActivated()
     {
-        OnEmergencyStopActivated();
+        OnEmergencyStopActivated?.Invoke();
     }
 }

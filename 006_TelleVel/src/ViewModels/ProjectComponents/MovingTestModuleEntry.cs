@@ -152,6 +152,6 @@ public class MovingTestModuleEntry : ComplexModuleEntry, IEmergencyStoppable, II
 
     public void EmergencyStopActivated()
     {
-        OnEmergencyStopActivated();
+        OnEmergencyStopActivated?.Invoke();
     }
 }

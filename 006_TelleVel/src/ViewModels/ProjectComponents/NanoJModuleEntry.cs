@@ -233,12 +233,14 @@ namespace TelleVel.ViewModels.ProjectComponents
                 {
                     viewModelLocator.CodeEditorViewModel.ProjectFilesRefreeshTextContent();
                     viewModelLocator.CodeEditorViewModel.CommandsExecutor.StoreProject(ProjectModel);
-                    // A published project exported on its own leaves its source out.
-                    if (!IsPublished || SourceCodeDataEntry.Value != null)
-                    {
-                        StoreSourceCode();
-                    }
                 }
+            }
+
+            // The program's files, as edited (stored from the editor or not), go with the project; a
+            // published project exported on its own leaves its source out.
+            if (!IsPublished || SourceCodeDataEntry.Value != null)
+            {
+                StoreSourceCode();
             }
 
 

@@ -188,7 +188,11 @@ namespace TelleVel.ViewModels.Widgets
             {
                 foreach (var variable in variables.SelectMany(group => group.Variables))
                 {
-                    device.WriteObject(variable.Index, variable.SubIndex, variable.GetValueAsInt());
+                    if (!device.WriteObject(variable.Index, variable.SubIndex, variable.GetValueAsInt()))
+                    {
+                        Message = $"The value of {variable.Name} could not be written; the program was not started.";
+                        return;
+                    }
                 }
                 NanoJProgramStatus status = await Task.Run(() => device.RunNanoJProgram());
                 Message = status switch
@@ -199,8 +203,10 @@ namespace TelleVel.ViewModels.Widgets
                     _ => "The program did not start."
                 };
             }
-            catch (Exception error) when (error is FormatException || error is OverflowException)
+            catch (Exception error)
             {
+                Log.Error(error, "NanoJ run failed");
+                Message = "The program did not start.";
                 DialogMessage.ShowError(error.Message, "NanoJ");
             }
         }

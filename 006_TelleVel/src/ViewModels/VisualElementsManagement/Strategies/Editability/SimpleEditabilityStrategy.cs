@@ -27,7 +27,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
 		/// </summary>
 		public bool CheckEditability(Item item, UserRoles userRole, SystemState systemState, ApplicationMode applicationMode)
 		{
-            return userRole.CompareTo(item.Editability) <= 0 && systemState != SystemState.Idle;
+            return userRole.CompareTo(item.Editability) <= 0 && systemState != SystemState.Busy;
 		}
 		#endregion //Public Methods
 	}
