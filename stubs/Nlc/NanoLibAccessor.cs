@@ -427,7 +427,6 @@ namespace Nlc
                 var sample = new SampleData { iterationNumber = s.Iteration };
                 var result = w.Device(h, d =>
                 {
-                    d.Advance();
                     foreach (var a in s.Addresses)
                     {
                         var r = d.ReadNumber(a);

@@ -1,7 +1,9 @@
 // Stand-in for a device on a field bus: an in-memory object dictionary seeded from SimulatedDevice.xml, with
-// CANopen-style access and type checks, a minimal CiA-402 state machine, firmware/bootloader/NanoJ images.
+// CANopen-style access and type checks, a minimal CiA-402 state machine with a drive that follows the written mode of
+// operation and targets in time, firmware/bootloader/NanoJ images.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using lanbenia.pnds.model.enums;
@@ -30,6 +32,9 @@ namespace Nlc
         private static ObjectDictionaryFile template;
         private readonly Dictionary<int, SimCell> od = new Dictionary<int, SimCell>();
         private readonly uint nodeId;
+        private readonly Stopwatch clock = Stopwatch.StartNew();
+        private double lastTime, position, torque, target, setupTime;
+        private bool setPoint;
 
         internal SimDevice(uint nodeId, ProfinetDevice dcp = null, byte[] extraId = null)
         {
@@ -94,7 +99,11 @@ namespace Nlc
 
         private static ResultState Mismatch(OdIndex i) => ResultState.Fail(NlcErrorCode.NlcErrorODTypeMismatch, $"Data type does not match {i}", 0x06070010);
 
-        internal ResultState ReadNumber(OdIndex i) => Readable(i, out var c) ?? (c.IsNumber ? ResultState.Ok(c.Value) : Mismatch(i));
+        internal ResultState ReadNumber(OdIndex i)
+        {
+            Advance();
+            return Readable(i, out var c) ?? (c.IsNumber ? ResultState.Ok(c.Value) : Mismatch(i));
+        }
 
         internal ResultState ReadString(OdIndex i) => Readable(i, out var c) ?? (c.Type == ObjectEntryDataType.DATA_TYPE_VISIBLE_STRING ? ResultState.Ok(c.Text) : Mismatch(i));
 
@@ -103,15 +112,23 @@ namespace Nlc
 
         internal ResultState WriteNumber(long value, OdIndex i, uint bitLength)
         {
+            Advance();
             var error = Writable(i, out var c) ?? (c.IsNumber && bitLength == c.Bits ? null : Mismatch(i));
             if (error != null) return error;
+            long old = c.Raw;
             c.Raw = c.Mask(value);
             switch (i.Index)
             {
-                case 0x6040: // controlword drives the statusword
+                case 0x6040: // controlword drives the statusword; a rising bit 4 takes a new set-point, bit 6 makes the position relative
                     long cw = c.Raw;
-                    long sw = (cw & 0x80) != 0 || (cw & 0x06) != 0x06 ? 0x40 : (cw & 0x0F) == 0x0F ? 0x0427 : (cw & 0x0F) == 0x07 ? 0x23 : 0x21;
+                    long sw = (cw & 0x80) != 0 || (cw & 0x06) != 0x06 ? 0x40 : (cw & 0x0F) == 0x0F ? 0x27 : (cw & 0x0F) == 0x07 ? 0x23 : 0x21;
                     Set(0x6041, 0, sw);
+                    if ((cw & ~old & 0x10) != 0)
+                    {
+                        setPoint = true;
+                        setupTime = 0;
+                        target = Get(0x607A) + ((cw & 0x40) != 0 ? Math.Round(position) : 0);
+                    }
                     break;
                 case 0x6060: // modes of operation is mirrored into its display
                     Set(0x6061, 0, c.Raw);
@@ -142,11 +159,32 @@ namespace Nlc
             if (od.TryGetValue(Key(index, 0), out var c)) c.Text = text;
         }
 
-        /// <summary>One motion step: the actual position moves by the actual velocity.</summary>
-        internal void Advance()
+        private long Get(ushort index) => od.TryGetValue(Key(index, 0), out var c) ? c.Value : 0;
+
+        private static double Toward(double from, double to, double step) => Math.Abs(to - from) <= step ? to : from + Math.Sign(to - from) * step;
+
+        /// <summary>
+        /// Brings the motion up to now. With operation enabled the drive follows the mode of operation (0x6060): profile position (1)
+        /// moves to the set-point at the profile velocity (0x6081), profile velocity (3) moves at 0x60FF, profile torque (4) ramps the
+        /// torque (0x6077) to 0x6071 within 0x6072 at 0x6087 per second and turns at a velocity equal to it, auto setup (-2) completes
+        /// 2 s after its set-point. Velocities are in position units per second. Otherwise the motor stands and set-points are dropped.
+        /// Statusword bit 10 tells that the target is reached, bit 12 that the auto setup is complete.
+        /// </summary>
+        private void Advance()
         {
-            if (od.TryGetValue(Key(0x6064, 0), out var pos) && od.TryGetValue(Key(0x606C, 0), out var vel))
-                pos.Raw = pos.Mask(pos.Value + vel.Value);
+            double now = clock.Elapsed.TotalSeconds, dt = now - lastTime, start = position;
+            lastTime = now;
+            long mode = (Get(0x6041) & 0x6F) == 0x27 ? Get(0x6060) : 0;
+            setPoint &= mode != 0;
+            double limit = Get(0x6072), goal = Math.Max(-limit, Math.Min(limit, Get(0x6071)));
+            torque = mode == 4 ? Toward(torque, goal, Get(0x6087) * dt) : 0;
+            position = mode == 1 && setPoint ? Toward(position, target, Get(0x6081) * dt) : position + (mode == 3 ? Get(0x60FF) : torque) * dt;
+            setupTime += mode == -2 && setPoint ? dt : 0;
+            bool reached = mode == 1 ? !setPoint || position == target : mode != 4 || torque == goal;
+            Set(0x6064, 0, (long)Math.Round(position));
+            if (dt > 0) Set(0x606C, 0, (long)Math.Round((position - start) / dt));
+            Set(0x6077, 0, (long)Math.Round(torque));
+            Set(0x6041, 0, Get(0x6041) & ~0x1400L | (mode != 0 && reached ? 0x400 : 0) | (mode == -2 && setupTime >= 2 ? 0x1000 : 0));
         }
 
         internal static string BuildId(string prefix, byte[] image)

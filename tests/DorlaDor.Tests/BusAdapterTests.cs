@@ -124,6 +124,10 @@ public class BusAdapterTests
     public void SampleObjects()
     {
         var (a, h) = CanNode(2);
+        a.WriteObject(h, 0x6060, 0, 3, 8);
+        a.WriteObject(h, 0x60FF, 0, 100000, 32);
+        a.WriteObject(h, 0x6040, 0, 6, 16);
+        a.WriteObject(h, 0x6040, 0, 15, 16);
         var sampler = a.GetDeviceSampler(h);
         var configuration = new SamplerConfiguration { periodMilliseconds = 5 };
         configuration.trackedAddresses.Add(new OdIndex(0x6064, 0));
@@ -133,7 +137,8 @@ public class BusAdapterTests
         sampler.Stop();
         var positions = sampler.GetData().Select(d => d.sampledValues.Single().value).ToList();
         Assert.True(positions.Count > 2);
-        Assert.All(positions.Skip(1).Zip(positions, (next, prev) => next - prev), step => Assert.Equal(100, step));
+        Assert.All(positions.Skip(1).Zip(positions, (next, prev) => next - prev), step => Assert.True(step >= 0));
+        Assert.True(positions.Last() > positions.First());
         Assert.Equal((SamplerState.SAMPLER_STATE_READY, false), (sampler.State, sampler.Running));
 
         configuration.durationMilliseconds = 30;

@@ -231,9 +231,10 @@ namespace TelleVel.ViewModels.Widgets
                     {
                         return false;
                     }
-                    // Bit 12 of the status word acknowledges the new set point, bit 10 tells that the target is reached.
+                    // Bit 12 of the status word acknowledges the new set point, bit 10 tells that the target is reached. The status
+                    // word is read from the device: the cached one may still show the previous target reached.
                     await Task.Delay(100);
-                    while (!stopRequested && device.IsConnectedAny && (device.StatusWord & 0x400) == 0)
+                    while (!stopRequested && device.IsConnectedAny && (device.ReadObject(0x6041, 0) & 0x400) == 0)
                     {
                         await Task.Delay(50);
                     }
