@@ -1,6 +1,8 @@
+using System.Collections.ObjectModel;
 using DeviceObjectDictionary;
 using TelleVel.Enums;
 using TelleVel.Models.DataEntries;
+using TelleVel.Models.Helpers;
 using Xunit;
 
 namespace TelleVel.Tests
@@ -30,6 +32,21 @@ namespace TelleVel.Tests
 
             Assert.Equal(0x3FC00000, entry.GetValueAsInt());
             Assert.Equal("1,5", entry.GetValueAsString(ODFormatEnum.REAL32));
+        }
+
+        [Fact]
+        public void AListEntrySelectsTheItemOfItsListWithTheSelectedKeyWhenReloadedOrCloned()
+        {
+            // A loaded project gives the entry its selected item as an object of its own.
+            var entry = new ObjectDictionaryListDataEntry
+            {
+                ListItems = new ObservableCollection<KeyValuePair> { new KeyValuePair("1", "On"), new KeyValuePair("2", "Off") },
+                SelectedValueItem = new KeyValuePair("2", "Off")
+            };
+            var clone = (ObjectDictionaryListDataEntry)entry.Clone();
+
+            Assert.Same(entry.ListItems[1], entry.SelectedValueItem);
+            Assert.Same(clone.ListItems[1], clone.SelectedValueItem);
         }
 
         [Fact]

@@ -94,6 +94,22 @@ namespace TelleVel.Tests
         }
 
         [Fact]
+        public void APdoIsActiveWhileBit31OfItsCobIdIsClear()
+        {
+            var pdo = new PdoSettingsDataEntry { CobID = new PdoCobID(), IsActive = false };
+            pdo.CobID.CanID = 0x180;
+            Assert.Equal(0x80000180u, pdo.CobID.Value);
+
+            pdo.CobID.Value = 0x281;
+            Assert.True(pdo.IsActive);
+            pdo.CobID.Value = 0x80000281;
+            Assert.False(pdo.IsActive);
+            pdo.IsActive = true;
+            Assert.Equal(0x281u, pdo.CobID.Value);
+            Assert.True(((PdoSettingsDataEntry)pdo.Clone()).IsActive);
+        }
+
+        [Fact]
         public void DeviceErrorsAreExplainedToTheUser()
         {
             var translation = new NanolibTranslationService();

@@ -103,7 +103,9 @@ namespace TelleVel.ViewModels
             modelessDialogService.Register<StartUpAssistantViewModel, StartUpAssistantWindow>();
             modelessDialogService.Register<ThemeEditorViewModel, ThemeEditorWindow>();
             modelessDialogService.Register<ActualValuesViewModel, MonitoringWindow>();
-            modelessDialogService.Register<OscilloscopeViewModel, OscilloscopeWindow>();
+            // The oscilloscope window has a service of its own: on the shared one OscilloscopeViewModel opens its properties dialog.
+            var oscilloscopeWindowService = new ModelessDialogService();
+            oscilloscopeWindowService.Register<OscilloscopeViewModel, OscilloscopeWindow>();
             modelessDialogService.Register<CodeEditorViewModel, NanoJWindow>();
 
             NewProjectCommand = new RelayCommand(() => this.projectService.NewProject());
@@ -114,7 +116,7 @@ namespace TelleVel.ViewModels
             StartUpAssistantCommand = new RelayCommand(() => this.modelessDialogService.Show(locator.StartUpAssistantViewModelInstance, true, false, true));
             ThemeEditorCommand = new RelayCommand(() => this.modelessDialogService.Show(locator.ThemeEditorViewModelInstance, true, false, true));
             MonitoringWindowCommand = new RelayCommand(() => this.modelessDialogService.Show(locator.ActualValuesViewModelInstance, true, false, true));
-            OscilloscopeWindowCommand = new RelayCommand(() => this.modelessDialogService.Show(locator.OscilloscopeViewModelInstance, true, false, true));
+            OscilloscopeWindowCommand = new RelayCommand(() => oscilloscopeWindowService.Show(locator.OscilloscopeViewModelInstance, true, false, true));
             NanoJWindowCommand = new RelayCommand(() => this.modelessDialogService.Show(locator.CodeEditorViewModel, true, false, true));
             SetUserRoleCommand = new RelayCommand<UserRoles>(role => UserLevelService.SetUserRole(role));
             RestartDeviceCommand = new RelayCommand(RestartController, () => this.projectService.CurrentSystem?.SystemDevice?.IsConnectedAny == true);

@@ -38,10 +38,14 @@ namespace TelleVel.Models.DataEntries
             }
         }
 
+        /// <summary>
+        /// The item of ListItems with the key of the selected one: a reloaded, pasted or cloned
+        /// entry holds a copy of it, which the combo box would not find among its items.
+        /// </summary>
         [XmlElement]
         public KeyValuePair SelectedValueItem
         {
-            get => selectedValueItem;
+            get => selectedValueItem == null ? null : ListItems.FirstOrDefault(x => x.Key == selectedValueItem.Key) ?? selectedValueItem;
             set
             {
                 if (selectedValueItem != value)

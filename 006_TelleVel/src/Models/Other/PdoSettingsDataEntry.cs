@@ -24,6 +24,8 @@ namespace TelleVel.Models.Other
 
         private bool isActive;
 
+        private PdoCobID cobID;
+
         private byte transmissionType;
 
         private ushort inhibitTime;
@@ -35,15 +37,38 @@ namespace TelleVel.Models.Other
         [XmlElement]
         public bool IsRx { get; set; }
 
+        /// <summary>
+        /// The PDO is in use while bit 31 (not valid) of its COB-ID word is clear, so a read word
+        /// shows the state and the word written is the one the page shows.
+        /// </summary>
         [XmlElement]
         public bool IsActive
         {
-            get => isActive;
-            set => SetProperty(ref isActive, value);
+            get => CobID == null ? isActive : (CobID.Value & 0x80000000) == 0;
+            set
+            {
+                isActive = value;
+                if (CobID != null)
+                {
+                    CobID.Value = value ? CobID.Value & 0x7FFFFFFF : CobID.Value | 0x80000000;
+                }
+                RaisePropertyChanged();
+            }
         }
 
+        /// <summary>
+        /// A COB-ID set after IsActive (as in a loaded project) takes the state.
+        /// </summary>
         [XmlElement]
-        public PdoCobID CobID { get; set; }
+        public PdoCobID CobID
+        {
+            get => cobID;
+            set
+            {
+                cobID = value;
+                IsActive = isActive;
+            }
+        }
 
         [XmlElement]
         public byte TransmissionType

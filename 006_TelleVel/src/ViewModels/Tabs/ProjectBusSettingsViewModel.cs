@@ -559,7 +559,7 @@ namespace TelleVel.ViewModels.Tabs
 
       switch (this.ProjectService.BusType)
       {
-        case BusType.CAN_BUS: this.SupportedBaudRates = Enum.GetValues(typeof(CanBusBaudrate)).OfType<CanBusBaudrate>().Select(x => x.GetAsString()).ToList();
+        case BusType.CAN_BUS: this.SupportedBaudRates = Enum.GetValues(typeof(CanBusBaudrate)).OfType<CanBusBaudrate>().Where(x => x != CanBusBaudrate.Baud_800K).Select(x => x.GetAsString()).ToList();
           break;
         case BusType.MODBUS_RTU: this.SupportedBaudRates = Enum.GetValues(typeof(ModbusRtuBaudrate)).OfType<ModbusRtuBaudrate>().Select(x => x.GetAsString()).ToList();
           break;

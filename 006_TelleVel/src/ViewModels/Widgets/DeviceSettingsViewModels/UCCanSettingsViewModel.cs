@@ -104,13 +104,17 @@ namespace TelleVel.ViewModels.Widgets.DeviceSettingsViewModels
             // When the device is not connected, the command does nothing and shows no message.
             if(ModuleEntry.GetSystemDeviceConnectionState() == DeviceConnectionStateInfo.DeviceConnectedToFirmware)
             {
-                // Starts at 0x88, so any member not listed below gets the same code as Baud_10K. For
-                // example, Baud_250K maps to 0x84.
+                // Starts at 0x88, the code of Baud_10K; each member has its own case. For example,
+                // Baud_250K maps to 0x84.
                 int nBaudrate = 0x88;
                 switch ((ModuleEntry as CanSettingsModuleEntry).CanBusBaudrate)
                 {
                     case CanBusBaudrate.Baud_1000K:
                         nBaudrate = 0x81;
+                        break;
+
+                    case CanBusBaudrate.Baud_800K:
+                        nBaudrate = 0x82;
                         break;
 
                     case CanBusBaudrate.Baud_500K:
@@ -127,6 +131,10 @@ namespace TelleVel.ViewModels.Widgets.DeviceSettingsViewModels
 
                     case CanBusBaudrate.Baud_50K:
                         nBaudrate = 0x86;
+                        break;
+
+                    case CanBusBaudrate.Baud_20K:
+                        nBaudrate = 0x87;
                         break;
 
                     case CanBusBaudrate.Baud_10K:

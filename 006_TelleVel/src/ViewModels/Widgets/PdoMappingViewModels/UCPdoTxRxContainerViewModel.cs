@@ -362,6 +362,8 @@ namespace TelleVel.ViewModels.Widgets.PdoMappingViewModels
             if (e.PropertyName == "Value")
             {
                 RaisePropertyChanged("ContainerCaption");
+                // Bit 31 of the word is the Active state (a read sets it).
+                RaisePropertyChanged("IsActive");
             }
         }
 
