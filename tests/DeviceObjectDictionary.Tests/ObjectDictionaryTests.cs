@@ -28,7 +28,7 @@ public class ObjectDictionaryTests : IObjectDictionaryComm
         Assert.Same(controlword, accessor.GetObject(0x6040, 0));
         Assert.Equal(ObjectAccess.ReadOnly, od.GetObject(0x6041, 0).Access);
         Assert.Equal(ObjectEntryDataType.Bool, od.GetObjectDataType(0x3000, 0));
-        Assert.Equal(new byte[] { 0, 1, 255 }, od.Objects.Single(o => o.Index == 0x2400).SubEntries.Select(e => e.SubIndex));
+        Assert.Equal(Enumerable.Range(0, 33).Select(i => (byte)i), od.Objects.Single(o => o.Index == 0x2400).SubEntries.Select(e => e.SubIndex));
         Assert.False(od.IsObjectExist(0x1018, 5));
         Assert.Equal(ObjectEntryDataType.UNKNOWN, od.GetObjectDataType(0x5555, 0));
         Assert.Equal("1", od.GetObject(0x6060, 0).DefaultValues["Profile position"]);

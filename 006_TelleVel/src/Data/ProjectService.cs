@@ -389,14 +389,14 @@ namespace TelleVel.Data
 
         public void RemoveSystem(ZenneTraSystem system)
         {
+            project.RemoveSystem(system);
+            Changed(nameof(CurrentSystem));
             if (system.SystemDevice != null)
             {
                 system.SystemDevice.DisconnectSync();
                 CommService.DeleteSystemDevice(system.SystemDevice);
                 system.SystemDevice = null;
             }
-            project.RemoveSystem(system);
-            Changed(nameof(CurrentSystem));
         }
 
         /// <summary>
