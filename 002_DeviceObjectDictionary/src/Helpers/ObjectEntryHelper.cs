@@ -103,6 +103,10 @@ namespace DeviceObjectDictionary.Helpers
 
         private Enums.ObjectPdoMapping pdoMapping;
 
+        private Boolean accessAssigned;
+
+        private Boolean pdoMappingAssigned;
+
         [System.Xml.Serialization.XmlIgnore]
         public Byte SubIndex { get; set; }
 
@@ -156,6 +160,11 @@ namespace DeviceObjectDictionary.Helpers
         {
             get
             {
+                if (this.accessAssigned)
+                {
+                    return this.access;
+                }
+
                 switch (AccessAsString.ToUpper().Replace(" ", String.Empty))
                 {
                     case "READONLY":
@@ -169,7 +178,11 @@ namespace DeviceObjectDictionary.Helpers
                 }
             }
 
-            set { this.access = value; }
+            set
+            {
+                this.access = value;
+                this.accessAssigned = true;
+            }
         }
 
         /// <summary>
@@ -183,6 +196,11 @@ namespace DeviceObjectDictionary.Helpers
         {
             get
             {
+                if (this.pdoMappingAssigned)
+                {
+                    return this.pdoMapping;
+                }
+
                 if (this.PdoMappingAsString == "RX")
                 {
                     return Enums.ObjectPdoMapping.Rx;
@@ -195,7 +213,11 @@ namespace DeviceObjectDictionary.Helpers
                 return Enums.ObjectPdoMapping.No;
             }
 
-            set { this.pdoMapping = value; }
+            set
+            {
+                this.pdoMapping = value;
+                this.pdoMappingAssigned = true;
+            }
         }
 
         /// <summary>
