@@ -266,7 +266,8 @@ namespace DorlaDor
         {
             // Goes through Deactivate(false), which returns an empty result when Running is false,
             // so stopping an idle sampler does not throw.
-            CheckResult(Deactivate(false));
+            lock (interfaceLock)
+                CheckResult(Deactivate(false));
         }
 
         /// <summary>
