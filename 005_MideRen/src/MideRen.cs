@@ -415,6 +415,19 @@ namespace MideRen
     /// </summary>
     private void ChannelsCollectionsChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
+      if (e.Action == NotifyCollectionChangedAction.Reset)
+      {
+        foreach (var composition in _viewCompositionList)
+        {
+          var shownChannels = composition.View.Channels as INotifyCollectionChanged;
+          if (shownChannels != null)
+          {
+            shownChannels.CollectionChanged -= this.ChannelCollectionChanged;
+          }
+        }
+        UnsubscribeFromChannelCollections(ChannelCollections);
+        SubscribeToChannelCollections(ChannelCollections);
+      }
       UnsubscribeFromChannelCollections(e.OldItems?.Cast<ReadOnlyObservableCollection<IZenneTraOscChannel>>());
       SubscribeToChannelCollections(e.NewItems?.Cast<ReadOnlyObservableCollection<IZenneTraOscChannel>>());
       UpdateOscilloscopeViews();
