@@ -429,8 +429,18 @@ namespace MideRen
         {
             // Removed items are detached and added items attached; the null-conditional calls skip
             // whichever list is missing, so a replacement handles both lists.
-            UnsubscribeFromChannelCollection(e.OldItems?.Cast<IZenneTraOscChannel>());
-            SubscribeToChannelCollection(e.NewItems?.Cast<IZenneTraOscChannel>());
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                // A reset lists no old items, so every stored channel is detached and the current
+                // contents attached again.
+                UnsubscribeFromChannelCollection(_iterators.Keys.ToList());
+                SubscribeToChannelCollection(_channels);
+            }
+            else
+            {
+                UnsubscribeFromChannelCollection(e.OldItems?.Cast<IZenneTraOscChannel>());
+                SubscribeToChannelCollection(e.NewItems?.Cast<IZenneTraOscChannel>());
+            }
             Container.SetNeedsRedraw();
         }
 
@@ -675,6 +685,10 @@ namespace MideRen
                 if (iterator.Equals(endIterator))
                     break;
             }
+            if (drawMinMax)
+            {
+                bitmap.DrawLineAa(lastPointX, minPointY, lastPointX, maxPointY, color, 3);
+            }
         }
 
         private void DrawTimeGuideLines(WriteableBitmap bitmap)
@@ -741,8 +755,8 @@ namespace MideRen
                 -ViewPortWorld.StartTime * w / ViewPortWorld.Width,
                 h);
             // The first multiple of the step at or after StartTime, less one step, so the ticks
-            // start left of the edge; with StartTime 130 and step 100, lines start at 100 and go
-            // on while below EndTime + 100.
+            // start left of the edge; with StartTime 130 and step 100, ticks start at 100 and go
+            // on while below EndTime + 100, and only those up to EndTime are drawn as lines.
             var startTime = Math.Ceiling((ViewPortWorld.StartTime / timeBase)) * timeBase;
             List<(double, double)> xTimeTicks = new List<(double, double)>();
             startTime -= timeBase;
@@ -753,6 +767,9 @@ namespace MideRen
                 // Each tick records its x position in view units, taken before the edge clamp,
                 // together with its time.
                 xTimeTicks.Add((BmpToMousePoint(p).X, startTime));
+                // Ticks past the end time are only published, not drawn.
+                if (startTime > ViewPortWorld.EndTime)
+                    continue;
                 // A line exactly on the right edge is moved onto the last column so it stays
                 // visible.
                 if (p.X >= bitmap.Width)
