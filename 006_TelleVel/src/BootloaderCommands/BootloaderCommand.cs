@@ -71,7 +71,7 @@ namespace TelleVel.BootloaderCommands
             Array.Copy(BitConverter.GetBytes(BinaryConvertor.ChangeEndian(this.HeaderVersion)), 0, returnValue, 2, 2);
             Array.Copy(BitConverter.GetBytes(BinaryConvertor.ChangeEndian(this.Command)), 0, returnValue, 4, 2);
             Array.Copy(BitConverter.GetBytes(BinaryConvertor.ChangeEndian(this.DataLength)), 0, returnValue, 6, 2);
-            Array.Copy(this.Data, 0, returnValue, 8, this.DataLength);
+            Array.Copy(this.Data, 0, returnValue, this.HeaderLength, this.DataLength);
 
             return returnValue;
         }
