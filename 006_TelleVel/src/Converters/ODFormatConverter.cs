@@ -82,7 +82,7 @@ namespace TelleVel.Converters
 
             if (isFloat)
             {
-                if (int.TryParse(values[0].ToString(), out var intValue))
+                if (int.TryParse(inValue, out var intValue))
                 {
                     var deCulture = CultureInfo.CreateSpecificCulture("de-DE");
                     var bytes = BitConverter.GetBytes(intValue);
