@@ -59,8 +59,8 @@ namespace TelleVel.Data
 		private BusType selectedBusType = BusType.CAN_BUS;
 
 		/// <summary>
-		/// One counter shared by all unconnected drives, not one per drive. It starts at 4, so the
-		/// first unconnected drive seen on the first pass reaches 5 and is tried at once.
+		/// One counter advanced once per pass, not once per drive. It starts at 4, so the first
+		/// pass reaches 5 and every unconnected drive is tried at once.
 		/// </summary>
 		private uint reconnectTimeTicks = 4;
 
@@ -389,20 +389,22 @@ namespace TelleVel.Data
 			{
 				return;
 			}
+			bool retryDue = ++reconnectTimeTicks >= 5;
+			if (retryDue)
+			{
+				reconnectTimeTicks = 0u;
+			}
 			foreach (ISystemDevice systemDevice in systemDevices)
 			{
 				SystemDevice sysDev = systemDevice as SystemDevice;
-				// Example with three unconnected drives and the counter at 4: the first drive
-				// takes it to 5, resets it to 0 and is tried; the others leave it at 1 and 2. On
-				// the next tick the counts are 3, 4 and 5, so the third drive is tried.
+				// The counter advances once per pass; on every fifth pass each unconnected drive
+				// is tried.
 				if (sysDev.SystemConnectionState != SystemConnectionState.ConnectedToFirmware && sysDev.SystemConnectionState != SystemConnectionState.ConnectedToBootloader)
 				{
-					reconnectTimeTicks++;
-					if (reconnectTimeTicks != 5)
+					if (!retryDue)
 					{
 						continue;
 					}
-					reconnectTimeTicks = 0u;
 					if (!sysDev.AutoConnect)
 					{
 						continue;
