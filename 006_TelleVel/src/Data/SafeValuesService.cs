@@ -97,7 +97,7 @@ namespace TelleVel.Data
             bitDataEntries.AddRange(allItems.OfType<ObjectDictionaryBitDataEntry>().Where(item => item.IsSafeValue).ToList());
             bitDataEntries.AddRange(allItems.OfType<ObjectDictionaryMaskedListDataEntry>().Where(item => item.IsSafeValue).ToList());
 
-            for(int i = 0; i < bitDataEntries.Count - 1; i++)
+            for(int i = 0; i < bitDataEntries.Count; i++)
             {
                 ZenneTraConflict conflict = new ZenneTraConflict();
                 for(int j = 0; j < bitDataEntries.Count; j++)
@@ -108,7 +108,7 @@ namespace TelleVel.Data
                     if(bitDataEntries[i].IsOverlap(bitDataEntries[j]))
                     {
                         conflict.Errors.Add(new ZenneTraError() { DataEntry = bitDataEntries[i] as DataEntryBase, ModuleEntry = system.GetAllParents(bitDataEntries[i] as DataEntryBase).FirstOrDefault() ?? null, Description = String.Format(Resources.SafeValuesService_CheckBitDataEntriesForDuplications_Collision_between_bit_control_objects___0___on_Index__0x_1___Subindex___0x_2_, bitDataEntries[i].ToString(), bitDataEntries[j].ToString()) });
-                        conflict.Errors.Last().ModuleEntry.SetError(ZenneTraErrorType.ValidationConflict);
+                        conflict.Errors.Last().ModuleEntry?.SetError(ZenneTraErrorType.ValidationConflict);
                     }
                 }
 
@@ -161,7 +161,7 @@ namespace TelleVel.Data
                             ZenneTraConflict conflict = new ZenneTraConflict();
                             conflict.Errors.Add(new ZenneTraError() { DataEntry = i as DataEntryBase, ModuleEntry = system.GetAllParents(i as DataEntryBase).ToList().Count > 0 ? system.GetAllParents(i as DataEntryBase).ToList()[0] : null, Description = "Invalid input value in [" + (i as DataEntryBase).Name + "] on Index: 0x" + i.Index.ToString(Resources.String_Format_X).PadLeft(4, '0') + ", Subindex : 0x" + i.SubIndex.ToString(Resources.String_Format_X).PadLeft(2, '0') });
                             i.SetError(ZenneTraErrorType.InputValueError);
-                            conflict.Errors.Last().ModuleEntry.SetError(ZenneTraErrorType.ValidationConflict);
+                            conflict.Errors.Last().ModuleEntry?.SetError(ZenneTraErrorType.ValidationConflict);
                             conflictsOutput.Add(conflict);
                         }
                     });
@@ -173,7 +173,7 @@ namespace TelleVel.Data
                     duplicatedEntries.ForEach(i =>
                     {
                         conflict.Errors.Add(new ZenneTraError() { DataEntry = i as DataEntryBase, ModuleEntry = system.GetAllParents(i as DataEntryBase).ToList().Count > 0 ? system.GetAllParents(i as DataEntryBase).ToList()[0] : null, Description = "OD Type is not the same accross the Marked Values [" + (i as DataEntryBase).Name + "] on Index: 0x" + i.Index.ToString(Resources.String_Format_X).PadLeft(4, '0') + ", Subindex : 0x" + i.SubIndex.ToString(Resources.String_Format_X).PadLeft(2, '0') });
-                        conflict.Errors.Last().ModuleEntry.SetError(ZenneTraErrorType.ValidationConflict);
+                        conflict.Errors.Last().ModuleEntry?.SetError(ZenneTraErrorType.ValidationConflict);
                     });
                     conflictsOutput.Add(conflict);
                 }
