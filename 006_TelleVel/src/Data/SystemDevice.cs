@@ -358,7 +358,7 @@ namespace TelleVel.Data
 			{
 				ActualErrorCode = 0;
 				NanoJStatus = -1;
-				statusWord = 0;
+				StatusWord = 0;
 			}
 
 			/// <summary>
@@ -699,7 +699,14 @@ namespace TelleVel.Data
 						// This registration is refused unless the state is ConnectedToFirmware, so
 						// a drive in the bootloader gets no status polling.
 						AddCommObjectEntryCollection(commonCommObjects, CacheExpiryTime);
-						ReadNanoJVersion();
+						try
+						{
+							ReadNanoJVersion();
+						}
+						catch (Exception exception5)
+						{
+							Log.Error(exception5, exception5.Message);
+						}
 					}
 					// Posted after the state is set, so listeners see cleared cached values
 					// together with the new state.
@@ -1138,7 +1145,7 @@ namespace TelleVel.Data
 				}
 				try
 				{
-					lock (_lock)
+					lock (_adaptorLock)
 					{
 						adapter.WriteBytes(deviceHandle, index, subIndex, bytes);
 					}
@@ -1155,7 +1162,7 @@ namespace TelleVel.Data
 			{
 				try
 				{
-					lock (_lock)
+					lock (_adaptorLock)
 					{
 						// The bit length comes from the element's own value type.
 						adapter.WriteObject(deviceHandle, elm.Index, elm.SubIndex, value, (uint)elm.ValueType.BitLength());
@@ -1225,13 +1232,14 @@ namespace TelleVel.Data
 			{
 				Disconnect();
 				// Repeats Disconnect every 10 ms until the state is Disconnected, which also waits
-				// out a connect in progress. Only then is the semaphore disposed.
+				// out a connect in progress. Only then are the semaphore and the wait handle disposed.
 				while (SystemConnectionState != Data.SystemConnectionState.Disconnected)
 				{
 					Thread.Sleep(10);
 					Disconnect();
 				}
 				communicationJobs.Dispose();
+				schedulerWaitHandle.Dispose();
 				scheduledCommObjectEntries.Clear();
 			}
 
