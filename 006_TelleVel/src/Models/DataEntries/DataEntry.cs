@@ -37,7 +37,11 @@ namespace TelleVel.Models.DataEntries {
             get { return Value?.ToString(); }
             set
             {
-                Value = ConvertValueFromString(value);
+                // Text that does not convert to the entry type leaves the current value.
+                try {
+                    Value = ConvertValueFromString(value);
+                } catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException) {
+                }
             }
         }
 
@@ -54,40 +58,36 @@ namespace TelleVel.Models.DataEntries {
         /// </summary>
         /// <param name="value">The integer with value.</param>
         public override void SetValueFromInt(int value) {
-            try {
-                switch (Type.GetTypeCode(Value.GetType())) {
-                    case TypeCode.Byte:
-                        (this as DataEntry<byte>).Value = (byte)value;
-                        break;
-                    case TypeCode.UInt16:
-                        (this as DataEntry<ushort>).Value = (ushort)value;
-                        break;
-                    case TypeCode.UInt32:
-                        (this as DataEntry<uint>).Value = (uint)value;
-                        break;
-                    case TypeCode.SByte:
-                        (this as DataEntry<sbyte>).Value = (sbyte)value;
-                        break;
-                    case TypeCode.Int16:
-                        (this as DataEntry<short>).Value = (short)value;
-                        break;
-                    case TypeCode.Int32:
-                        (this as DataEntry<int>).Value = value;
-                        break;
-                    case TypeCode.Single:
-                        (this as DataEntry<float>).Value = BitConverter.ToSingle(BitConverter.GetBytes(value), 0);
-                        break;
-                    case TypeCode.String:
-                        (this as DataEntry<string>).Value = value.ToString();
-                        break;
-                    default:
-                        throw new ArgumentException(
-                            string.Format(
-                                Properties.Resources.DataEntry_SetValueFromInt_The_Data_entries_of_type__0__doesn_t_support_integer_values_,
-                                Value.GetType()));
-                }
-            } catch {
-                // ignored
+            switch (Type.GetTypeCode(Value.GetType())) {
+                case TypeCode.Byte:
+                    (this as DataEntry<byte>).Value = (byte)value;
+                    break;
+                case TypeCode.UInt16:
+                    (this as DataEntry<ushort>).Value = (ushort)value;
+                    break;
+                case TypeCode.UInt32:
+                    (this as DataEntry<uint>).Value = (uint)value;
+                    break;
+                case TypeCode.SByte:
+                    (this as DataEntry<sbyte>).Value = (sbyte)value;
+                    break;
+                case TypeCode.Int16:
+                    (this as DataEntry<short>).Value = (short)value;
+                    break;
+                case TypeCode.Int32:
+                    (this as DataEntry<int>).Value = value;
+                    break;
+                case TypeCode.Single:
+                    (this as DataEntry<float>).Value = BitConverter.ToSingle(BitConverter.GetBytes(value), 0);
+                    break;
+                case TypeCode.String:
+                    (this as DataEntry<string>).Value = value.ToString();
+                    break;
+                default:
+                    throw new ArgumentException(
+                        string.Format(
+                            Properties.Resources.DataEntry_SetValueFromInt_The_Data_entries_of_type__0__doesn_t_support_integer_values_,
+                            Value.GetType()));
             }
         }
 
@@ -198,7 +198,11 @@ namespace TelleVel.Models.DataEntries {
                 case ODFormatEnum.REAL32:
                     if (Type.GetTypeCode(Value.GetType()) == TypeCode.Int32
                         || Type.GetTypeCode(Value.GetType()) == TypeCode.UInt32) {
-                        bool valOk = float.TryParse(value, out float result);
+                        bool valOk = float.TryParse(value, NumberStyles.Float, CultureInfo.CreateSpecificCulture("de-DE"), out float result)
+                                     || float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
+                        if (!valOk) {
+                            throw new FormatException();
+                        }
                         byte[] bytes = BitConverter.GetBytes(result);
 
                         if (Type.GetTypeCode(Value.GetType()) == TypeCode.UInt32) {
@@ -299,11 +303,7 @@ namespace TelleVel.Models.DataEntries {
         /// <param name="value">The string value to be converted</param>
         /// <returns>The value after conversion</returns>
         public virtual T ConvertValueFromString(string value) {
-            try {
-                return (T)Convert.ChangeType(value, typeof(T));
-            } catch {
-                return default;
-            }
+            return (T)Convert.ChangeType(value, typeof(T));
         }
     }
 }

@@ -113,7 +113,11 @@ namespace TelleVel.Models.DataEntries {
         }
 
         public void SetLastReadValueFromString(string value) {
-            LastReadValue = ConvertValueFromString(value);
+            // A read text that does not convert to the entry type leaves the last read value.
+            try {
+                LastReadValue = ConvertValueFromString(value);
+            } catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException) {
+            }
         }
 
         public virtual void GetParameter() {
