@@ -31,7 +31,7 @@ namespace TelleVel.Models.DataEntries
             }
             set
             {
-                if (CheckMaxGreatherThanMin())
+                if (!CheckMaxGreatherThanMin() || mmax.CompareTo(value) > 0)
                 {
                     mmin = value;
                 }
@@ -46,7 +46,7 @@ namespace TelleVel.Models.DataEntries
             }
             set
             {
-                if (CheckMaxGreatherThanMin())
+                if (!CheckMaxGreatherThanMin() || value.CompareTo(mmin) > 0)
                 {
                     mmax = value;
                 }
