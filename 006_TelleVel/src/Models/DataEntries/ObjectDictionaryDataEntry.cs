@@ -55,7 +55,7 @@ namespace TelleVel.Models.DataEntries {
             }
         }
 
-        [XmlIgnore] public string LastReadValueAsString => lastReadValue.ToString();
+        [XmlIgnore] public string LastReadValueAsString => lastReadValue?.ToString() ?? string.Empty;
 
         [XmlElement] public T TemplateValue { get; set; }
 
@@ -158,6 +158,10 @@ namespace TelleVel.Models.DataEntries {
 
             try
             {
+                if (LastReadValue is uint lastRead)
+                {
+                    return unchecked((int)lastRead);
+                }
                 return (int)Convert.ChangeType(LastReadValue, typeof(int));
             }
             catch
@@ -169,6 +173,9 @@ namespace TelleVel.Models.DataEntries {
         public int GetTemplateValueAsInt() {
 
             try {
+                if (TemplateValue is uint templateValue) {
+                    return unchecked((int)templateValue);
+                }
                 return (int)Convert.ChangeType(TemplateValue, typeof(int));
             } catch {
                 return 0;
