@@ -33,9 +33,11 @@ namespace TelleVel.Models.DataEntries
             }
             set
             {
-                if (CheckMaxGreatherThanMin())
+                T old = mmin;
+                mmin = value;
+                if (!CheckMaxGreatherThanMin())
                 {
-                    mmin = value;
+                    mmin = old;
                 }
             }
         }
@@ -49,9 +51,11 @@ namespace TelleVel.Models.DataEntries
             }
             set
             {
-                if (CheckMaxGreatherThanMin())
+                T old = mmax;
+                mmax = value;
+                if (!CheckMaxGreatherThanMin())
                 {
-                    mmax = value;
+                    mmax = old;
                 }
             }
         }
