@@ -60,6 +60,7 @@ namespace TelleVel.Models.DataEntries {
             newDataEntry = (OscilliscopeDataEntry)base.Clone(newDataEntry, newID);
             newDataEntry.IsChecked = IsChecked;
             newDataEntry.Color = Color;
+            newDataEntry.OscilloscopeIndex = OscilloscopeIndex;
 
             return newDataEntry;
         }
