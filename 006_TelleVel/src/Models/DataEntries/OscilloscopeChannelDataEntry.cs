@@ -1135,6 +1135,12 @@ namespace TelleVel.Models.DataEntries
 					_system = null;
 				}
 
+				if ( _boundChannel != null )
+				{
+					_boundChannel.PropertyChanged -= OnBoundChannePropertyChanged;
+					_boundChannel = null;
+				}
+
 				// release managed PropertyChange publishers
 				PropertyChangedPublisher.RemoveSubscribers( _activeCurve );
 				PropertyChangedPublisher.RemoveSubscribers( _curvesHistory );
@@ -1528,7 +1534,7 @@ namespace TelleVel.Models.DataEntries
 			if ( _bindings != null )
 			{
 				OscilloscopeChannelBinding bindedToChannel = OscilloscopeChannelBinding.BindedToChannel;
-				int bindedToIndex = _bindings.IndexOf( _bindings.First( od => od.Key.Equals( bindedToChannel ) ) );
+				int bindedToIndex = _bindings.IndexOf( _bindings.FirstOrDefault( od => od.Key != null && od.Key.Equals( bindedToChannel ) ) );
 				if ( bindedToIndex >= 0 )
 					_bindings.RemoveAt( bindedToIndex );
 			}
