@@ -103,6 +103,9 @@ namespace TelleVel.Models.DataEntries
       newDataEntry.SubIndex = SubIndex;
       newDataEntry.IsSafeValue = IsSafeValue;
       newDataEntry.BinaryValue = BinaryValue;
+      newDataEntry.MaskValue = MaskValue;
+      newDataEntry.ParentDataEntryName = ParentDataEntryName;
+      newDataEntry.combinedDataEntries = new List<IObjectDictionaryElement>(this.combinedDataEntries);
       return newDataEntry;
     }
 
