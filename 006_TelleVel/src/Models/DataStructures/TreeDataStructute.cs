@@ -121,7 +121,7 @@ namespace TelleVel.Models.DataStructures
         /// <returns>Nodes on certain level in tree structure</returns>
         public IReadOnlyCollection<ITreeNode<Item>> GetAllTreeNodesFromLevel(int level, ITreeNode<Item> root = null)
         {
-            return GetAllNodesFromLevel(level, this, root);
+            return GetAllNodesFromLevel(level, root ?? this, root);
         }
 
         /// <summary>
@@ -717,6 +717,11 @@ namespace TelleVel.Models.DataStructures
         private IReadOnlyCollection<ITreeNode<Item>> GetAllNodesFromLevel(int level, ITreeNode<Item> node, ITreeNode<Item> root = null)
         {
             List<ITreeNode<Item>> nodes = new List<ITreeNode<Item>>();            
+            if (level == 0)
+            {
+                nodes.Add(node);
+                return nodes;
+            }
             if (level == GetPath(node, root).Count)
             {
                 return node.Siblings;
