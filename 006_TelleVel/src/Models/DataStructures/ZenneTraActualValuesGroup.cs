@@ -67,6 +67,7 @@ namespace TelleVel.Models.DataStructures
         {
             var me = actualValueModuleEntry as ModuleEntry ?? throw new ArgumentException(TelleVel.Properties.Resources.ZenneTraActualValuesGroup_InsertActualValueModuleEntry_Only_Module_Entries_could_be_included_to_the_project_);
             InsertModuleEntry(me, index);
+            RaisePropertyChanged("ActualValuesModuleEntries");
         }
 
         public void RemoveActualValueModuleEntry(IActualValueModuleEntry actualValueModuleEntry)
