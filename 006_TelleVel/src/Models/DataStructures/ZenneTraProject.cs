@@ -658,7 +658,7 @@ namespace TelleVel.Models.DataStructures
                 }
                 else
                 {
-                    this.oscilloscopes.Add(oscilloscope);
+                    this.oscilloscopes.Insert(0, oscilloscope);
                 }
             }
         }
