@@ -91,7 +91,7 @@ namespace TelleVel.Models.DataStructures
     public void InsertModuleEntry(ModuleEntry moduleEntry, int position)
     {
       ObservableCollection<ModuleEntry> entries = ModuleEntries;
-      moduleEntry.PositionNo = position < entries.Count ? entries[position].PositionNo : entries[position - 1].PositionNo + 1;
+      moduleEntry.PositionNo = position < entries.Count ? entries[position].PositionNo : (position > 0 ? entries[position - 1].PositionNo + 1 : 0);
       for (int me = position; me < entries.Count; me++)
       {
         entries[me].PositionNo++;
@@ -106,14 +106,14 @@ namespace TelleVel.Models.DataStructures
     /// <param name="newPosition">New position of the module entry.</param>
     public void MoveModuleEntry(int oldPositon, int newPosition)
     {
-      if ((oldPositon >= 0) && (oldPositon <= ModuleEntries[ModuleEntries.Count - 1].PositionNo)
-          && (newPosition >= 0) && (newPosition <= ModuleEntries[ModuleEntries.Count - 1].PositionNo))
+      if ((oldPositon >= 0) && (oldPositon < ModuleEntries.Count)
+          && (newPosition >= 0) && (newPosition < ModuleEntries.Count))
       {
         ModuleEntry movedEntry = ModuleEntries[oldPositon];
         ModuleEntry me2 = ModuleEntries[newPosition];
         List<ModuleEntry> reorganizendMes = ModuleEntries.Where(me => (oldPositon > newPosition) ? me.PositionNo >= me2.PositionNo : me.PositionNo > me2.PositionNo).ToList();
         reorganizendMes.ForEach(me => me.PositionNo++);
-        movedEntry.PositionNo = reorganizendMes.Count > 0 ? (me2.PositionNo - 1) : (me2.PositionNo + 1);
+        movedEntry.PositionNo = (oldPositon > newPosition) ? (me2.PositionNo - 1) : (me2.PositionNo + 1);
       }
     }
 
