@@ -71,7 +71,8 @@ namespace TelleVel.Models.Entities
       string content = Content == null ? string.Empty : BitConverter.ToString(Content).Replace("-", string.Empty);
       return "UPDATE BLOBs SET " +
              $"OwnerID='{OwnerID}', " +
-             $"Content='{content}'";
+             $"Content='{content}' " +
+             $"WHERE OwnerID='{OwnerID}'";
     }
 
     /// <summary>
