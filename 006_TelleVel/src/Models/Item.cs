@@ -112,6 +112,7 @@ namespace TelleVel.Models
                 if (accessibility != value)
                 {
                     accessibility = value;
+                    IsModified = true;
                 }
             }
         }
@@ -205,9 +206,15 @@ namespace TelleVel.Models
                     {
                         ParentIDChange(prevID, newParentID);
                     }
+                    Item oldParent = parent;
                     parent = value as Item;
                     OnChildHasErrorsChanged();
                     OnChildHasWarningsChanged();
+                    if (oldParent != null)
+                    {
+                        oldParent.OnChildHasErrorsChanged();
+                        oldParent.OnChildHasWarningsChanged();
+                    }
                     OnParentChanged();
                     RaisePropertyChanged(nameof(Parent));
                 }
@@ -716,7 +723,10 @@ namespace TelleVel.Models
         /// <param name="errorSet">Destination HashSet for tree errors. Don't create new instance of the HashSet in the method body!</param>
         protected virtual void CollectErrors(HashSet<ZenneTraErrorType> errorSet)
         {
-            errorSet.UnionWith(zenneTraErrors);
+            lock (zenneTraErrors)
+            {
+                errorSet.UnionWith(zenneTraErrors);
+            }
             siblings.ForEach(x => x.CollectErrors(errorSet));
         }
 
@@ -728,7 +738,10 @@ namespace TelleVel.Models
         /// <param name="warningSet">Destination HashSet for tree warnings. Don't create new instance of the HashSet in the method body!</param>
         protected virtual void CollectWarnings(HashSet<ZenneTraWarningType> warningSet)
         {
-            warningSet.UnionWith(zenneTraWarnings);
+            lock (zenneTraWarnings)
+            {
+                warningSet.UnionWith(zenneTraWarnings);
+            }
             siblings.ForEach(x => x.CollectWarnings(warningSet));
         }
 
