@@ -17,7 +17,9 @@ namespace TelleVel.Models
 
         public void ReadXml(XmlReader reader)
         {
+            bool isEmpty = reader.IsEmptyElement;
             reader.ReadStartElement("Parameters");
+            if (isEmpty) return;
             while (reader.IsStartElement("IEntry"))
             {
                 var t = Type.GetType(reader.GetAttribute("AssemblyQualifiedName"));
