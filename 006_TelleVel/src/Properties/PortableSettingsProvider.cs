@@ -262,7 +262,7 @@ namespace TelleVel.Properties
                 rootNode.AppendChild(valueNode);
             }
 
-            valueNode.InnerText = settingsPropertyValue.SerializedValue.ToString();
+            valueNode.InnerText = settingsPropertyValue.SerializedValue != null ? settingsPropertyValue.SerializedValue.ToString() : string.Empty;
         }
         #endregion
     }
