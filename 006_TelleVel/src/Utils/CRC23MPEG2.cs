@@ -30,7 +30,8 @@ namespace TelleVel.Utils
             var data = new byte[4];
             for (int i = off; i < off + len; i += 4)
             {
-                Array.Copy(bytes, i, data, 0, 4);
+                Array.Clear(data, 0, 4);
+                Array.Copy(bytes, i, data, 0, Math.Min(4, off + len - i));
                 result = Crc32(result, BitConverter.ToUInt32(data, 0));
             }
         }
