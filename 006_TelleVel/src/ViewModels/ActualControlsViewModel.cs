@@ -55,11 +55,15 @@ namespace TelleVel.ViewModels
         public override void Detach()
         {
             this.UIControlService.PropertyChanged -= this.OnUiControlServicePropertyChanged;
-            this.ActualValueControl.RemoveControl -= this.ActualValueControl_RemoveControl;
-            this.ActualValueControl.CopyParameter -= this.ActualValueControl_CopyParameter;
-            this.ActualValueControl.PropertyChanged -= this.ActulValueControlPropertyChanged;
+            if (this.ActualValueControl != null)
+            {
+                this.ActualValueControl.RemoveControl -= this.ActualValueControl_RemoveControl;
+                this.ActualValueControl.CopyParameter -= this.ActualValueControl_CopyParameter;
+                this.ActualValueControl.PropertyChanged -= this.ActulValueControlPropertyChanged;
 
-            this.ActualValueControl.Detach();
+                this.ActualValueControl.Detach();
+            }
+
             base.Detach();
         }
 
