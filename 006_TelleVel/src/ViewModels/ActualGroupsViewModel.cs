@@ -146,20 +146,32 @@ namespace TelleVel.ViewModels
         {
             DataFormats.Format format = DataFormats.GetFormat("ActualValuesControl");
 
-            if (System.Windows.Forms.Clipboard.ContainsData(format.Name))
+            try
             {
-                IDataObject data = System.Windows.Forms.Clipboard.GetDataObject();
-
-                var actualValueModuleEntry = (ZenneTraActualValueModuleEntry)data.GetData(format.Name);
-                var newEntry = ((ZenneTraActualValueModuleEntry)actualValueModuleEntry.Clone(null, true)).WithDataEntry(actualValueModuleEntry.DataEntry, true);
-
-                if (newEntry != null)
+                if (System.Windows.Forms.Clipboard.ContainsData(format.Name))
                 {
-                    this.Group.AddActualValueModuleEntry((ZenneTraActualValueModuleEntry)newEntry);
-                    this.Group.DataEntriesToODCheck(this.Group.GetZenneTraSystem().SystemDevice.DeviceDictionary);
-                    this.RaisePropertyChanged(nameof(this.Controls));
-                    this.MessengerInstance.Send(new NotificationMessage("RefreshActualValuesListMessage"));
+                    IDataObject data = System.Windows.Forms.Clipboard.GetDataObject();
+
+                    var actualValueModuleEntry = data?.GetData(format.Name) as ZenneTraActualValueModuleEntry;
+                    if (actualValueModuleEntry == null)
+                    {
+                        return;
+                    }
+
+                    var newEntry = ((ZenneTraActualValueModuleEntry)actualValueModuleEntry.Clone(null, true)).WithDataEntry(actualValueModuleEntry.DataEntry, true);
+
+                    if (newEntry != null)
+                    {
+                        this.Group.AddActualValueModuleEntry((ZenneTraActualValueModuleEntry)newEntry);
+                        this.Group.DataEntriesToODCheck(this.Group.GetZenneTraSystem().SystemDevice.DeviceDictionary);
+                        this.RaisePropertyChanged(nameof(this.Controls));
+                        this.MessengerInstance.Send(new NotificationMessage("RefreshActualValuesListMessage"));
+                    }
                 }
+            }
+            catch (System.Runtime.InteropServices.ExternalException ex)
+            {
+                Serilog.Log.Error(ex, "Error acessing clipboard");
             }
         }
 
@@ -206,9 +218,9 @@ namespace TelleVel.ViewModels
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    Serilog.Log.Error(this.WarningToolTipMessage, "Error acessing clipboard");
+                    Serilog.Log.Error(ex, "Error acessing clipboard");
                 }
 
                 return false;
