@@ -66,6 +66,13 @@ public class ActualModulesViewModel : ActualBaseViewModel
 
         commEntries.OnOperationCompleted -= OnValuesUpdated;
 
+        if (ProjectService.Project is not null)
+            lock (commEntries.SyncRoot)
+            {
+                foreach (var system in ProjectService.Project.Systems)
+                    system.SystemDevice?.RemoveCommObjectEntryCollection(commEntries);
+            }
+
         ActualValuesGroup0.ToList().ForEach(x => x.Detach());
         ActualValuesGroup1.ToList().ForEach(x => x.Detach());
         ActualValuesGroup2.ToList().ForEach(x => x.Detach());
