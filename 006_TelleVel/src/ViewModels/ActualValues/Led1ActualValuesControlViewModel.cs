@@ -77,11 +77,13 @@ namespace TelleVel.ViewModels.ActualValues
                         IsVisible = (oldDataEntry as DataEntryBase).IsVisible,
                         OwnerID = (oldDataEntry as DataEntryBase).OwnerID,
                         Parent = (oldDataEntry as DataEntryBase).Parent,
-                        BitNumber = 0
+                        BitNumber = 0,
+                        BitMaskDescription = chmBitParser.BitDescription
                     };
                     // The new entry keeps the old entry's ID.
                     newDataEntry.SetID(oldDataEntry.ID);
                     moduleEntry.DataEntry = newDataEntry;
+                    moduleEntry.Description = chmBitParser.BitDescription;
                     // Reassigning the same module entry reruns SetModuleEntry, which binds
                     // DataEntry to the new masked-bit entry and attaches the data-entry handler to
                     // it.
