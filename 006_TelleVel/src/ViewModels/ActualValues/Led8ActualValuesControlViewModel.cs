@@ -151,7 +151,6 @@ namespace TelleVel.ViewModels.ActualValues
         #region methods
         public override void OnCurrentCellChanged(object sender)
         {
-            char[] charsToTrim = {'0', 'x' };
             base.OnCurrentCellChanged(sender);
             if (sender is KeyValuePair info && DataEntry is ObjectDictionaryMaskedDataEntry maskedProperty)
             {
@@ -160,7 +159,8 @@ namespace TelleVel.ViewModels.ActualValues
                 {
                     try
                     {
-                        if (int.TryParse(info.Value.TrimStart(charsToTrim), System.Globalization.NumberStyles.HexNumber, null, out int intValue))
+                        string hexText = info.Value.StartsWith(Resources.hex_string_prefix__0x, StringComparison.Ordinal) ? info.Value.Substring(2) : info.Value;
+                        if (int.TryParse(hexText, System.Globalization.NumberStyles.HexNumber, null, out int intValue))
                         {
                             maskedProperty.BitMask = intValue;
                             RaisePropertyChanged(nameof(BitMask));
