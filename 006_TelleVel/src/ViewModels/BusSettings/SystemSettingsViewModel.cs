@@ -222,6 +222,8 @@ namespace TelleVel.ViewModels.BusSettings {
         RaisePropertyChanged("ConnectionButonCaption");
         RaisePropertyChanged("IsSystemConnected");
         RaisePropertyChanged("IsSecondaryAddressEnable");
+        RaisePropertyChanged("DeviceSecondaryAddress");
+        RaisePropertyChanged("IsValidDeviceSecondaryAddress");
       }
     }
 
