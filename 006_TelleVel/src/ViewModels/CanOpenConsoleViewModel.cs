@@ -219,8 +219,8 @@ public class CanOpenConsoleViewModel : ViewModelBase
     /// </summary>
     public void AddResponse(string command)
     {
-        // An empty command with an empty history does nothing. Otherwise the newest non-empty
-        // history entry is used.
+        // An empty command does nothing when the history holds no non-empty entry. Otherwise the
+        // newest non-empty history entry is used.
         if (string.IsNullOrEmpty(command))
         {
             if (Commands.Count == 0)
@@ -229,6 +229,11 @@ public class CanOpenConsoleViewModel : ViewModelBase
             }
 
             command = Commands.Where(x => !string.IsNullOrEmpty(x)).LastOrDefault();
+
+            if (string.IsNullOrEmpty(command))
+            {
+                return;
+            }
         }
 
         // Remove then Add moves a repeated command to the end, so each text appears once. Example:
@@ -335,10 +340,10 @@ public class CanOpenConsoleViewModel : ViewModelBase
             case nameof(IProjectService.Project):
             {
                 var project = projectService.Project;
-                // Only a different project instance resets state. The old handler is detached and
-                // the new current system is selected. Then tabs, history, the typed command and
-                // output are cleared, and the new project is subscribed. Setting CommandsPointer
-                // to 0 leaves one blank history entry.
+                // Only a different project instance resets state. The old handler is detached.
+                // Then tabs, history, the typed command, output and the selection are cleared, the
+                // new current system is selected, which makes its tab, and the new project is
+                // subscribed. Setting CommandsPointer to 0 leaves one blank history entry.
                 if (currentProject != project)
                 {
                     if (currentProject is not null)
@@ -346,12 +351,12 @@ public class CanOpenConsoleViewModel : ViewModelBase
                         currentProject.PropertyChanged -= OnProjectPropertyChanged;
                     }
 
-                    SelectedDevice = project?.CurrentSystem?.ID.ToString();
-
                     tabs.Clear();
                     Commands.Clear();
                     ConsoleCommand = string.Empty;
                     ConsoleContent = Resources.CanOpenConsoleViewModel_Default_console_text;
+                    selectedDevice = null;
+                    SelectedDevice = project?.CurrentSystem?.ID.ToString();
                     CommandsPointer = 0;
 
                     currentProject = project;
