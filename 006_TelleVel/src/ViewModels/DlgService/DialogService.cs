@@ -82,6 +82,7 @@ namespace TelleVel.ViewModels.DlgService
             dialog.Owner = this.owner;
             _messengerInstance.Send<bool>(true, "ModalDialogActive");
             var dialogResult = dialog.ShowDialog();
+            viewModel.CloseRequested -= handler;
             dialog.Owner.Activate();
 
 			return dialogResult;
