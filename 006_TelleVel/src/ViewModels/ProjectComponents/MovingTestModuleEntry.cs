@@ -136,6 +136,12 @@ public class MovingTestModuleEntry : ComplexModuleEntry, IEmergencyStoppable, II
     {
         item ??= new MovingTestModuleEntry();
         item = base.Clone(item, newID);
+        if (item is MovingTestModuleEntry clone)
+        {
+            clone.NumOfCycles = NumOfCycles;
+            clone.LoopType = LoopType;
+            clone.ModeType = ModeType;
+        }
 
         return item;
     }
