@@ -431,6 +431,10 @@ namespace TelleVel.ViewModels.ProjectTree
                 if (openFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     ZenneTraModule module = ProjectService.OpenModuleFromFile(openFileDialog.FileName) as ZenneTraModule;
+                    if (module == null)
+                    {
+                        return;
+                    }
                     module.ChangeAllIDs();
                     ModGroup.AddModule(module);
                     ModuleTreeViewModel moduleTreeViewModel = new ModuleTreeViewModel(module, this) {IsExpanded = true, IsSelected = true};
