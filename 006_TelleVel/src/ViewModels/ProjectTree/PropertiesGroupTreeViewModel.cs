@@ -1168,7 +1168,7 @@ namespace TelleVel.ViewModels.ProjectTree
                 // device dictionary of the system the entry reports.
                 this.PropertiesGroup.AddModuleEntry(control);
                 this.ModuleTreeItems.Add(new ModuleEntryTreeViewModel(control, this));
-                (control.DataEntry as IObjectDictionaryElement).DataEntryToOdCheck(control.GetZenneTraSystem().SystemDevice.DeviceDictionary);
+                (control.DataEntry as IObjectDictionaryElement)?.DataEntryToOdCheck(control.GetZenneTraSystem().SystemDevice.DeviceDictionary);
 
                 // Refresh group widgets
                 if (this.ParentViewModel is ModuleTreeViewModel widgetsViewModel)
