@@ -492,13 +492,18 @@ namespace TelleVel.ViewModels
             var sourceItem = dropInfo.Data;
             var targetItem = dropInfo.TargetItem;
             // InsertIndex is the position in the target collection worked out by the drag-drop
-            // library. It is passed unchanged to the service insert methods.
+            // library.
             int index = dropInfo.InsertIndex;
             var didHandle = false;
 
             // A drop onto empty space, with no target item, or a drop while the project is online
             // changes nothing.
             if (sourceItem == null || targetItem == null || !CanDropItem()) return;
+            // Within one collection the index still counts the dragged item when that sits above
+            // the drop point. The service insert methods run after the item's removal, so it is
+            // lowered by one there, as BaseDrop does for the tree.
+            if (dropInfo.DragInfo.SourceCollection == dropInfo.TargetCollection
+                && dropInfo.DragInfo.SourceCollection.TryGetList()?.IndexOf(sourceItem) is int sourceIndex && sourceIndex >= 0 && sourceIndex < index) --index;
 
             // Each branch first changes the model through the project service by removing and then
             // adding or inserting, and sets didHandle. Only handled drops are then copied into the
@@ -1078,6 +1083,7 @@ namespace TelleVel.ViewModels
 
             // From the first module selection on, requests for the property groups are answered by
             // NotifyControlsGroupInfo.
+            MessengerInstance.Unregister<NotificationMessageAction<ObservableCollection<PropertiesGroupTreeViewModel>>>(this, this.NotifyControlsGroupInfo);
             MessengerInstance.Register<NotificationMessageAction<ObservableCollection<PropertiesGroupTreeViewModel>>>(this, this.NotifyControlsGroupInfo);
             // The message has no old value; it carries only the new module under the
             // RefreshGroupsWidgets name.
