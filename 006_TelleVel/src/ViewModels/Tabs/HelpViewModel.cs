@@ -237,7 +237,7 @@ namespace TelleVel.ViewModels.Tabs
                 WebBrowserSource = _helpService.LoadHelpTopic(string.Empty);
                 Header = _helpService.CurrentHelpInfo?.Caption;
                 RaisePropertyChanged(nameof(BrowserVisible));
-                RaisePropertyChanged(nameof(BrowserVisible));
+                RaisePropertyChanged(nameof(HistoryBackEnabled));
             }
         }
 
