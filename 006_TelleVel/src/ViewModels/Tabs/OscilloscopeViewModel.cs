@@ -301,6 +301,14 @@ public class OscilloscopeViewModel : BaseDetachableViewModel, IEmergencyStoppabl
                 if (disposing)
                 {
                     _oscilloscopeChannel.PropertyChanged -= OscilloscopeChannelPropertyChanged;
+                    if (_activeCurve != null)
+                    {
+                        _activeCurve.CollectionChanged -= ActiveCurveCollectionChanged;
+                    }
+                    if (_curveHistory != null)
+                    {
+                        ((INotifyCollectionChanged)_curveHistory).CollectionChanged -= CurveHistoryCollectionChanged;
+                    }
                     if (_oscilloscopeChannel.Oscilloscope != null)
                     {
                         _oscilloscopeChannel.Oscilloscope.PropertyChanged -= OscilloscopePropertyChanged;
@@ -843,12 +851,15 @@ public class OscilloscopeViewModel : BaseDetachableViewModel, IEmergencyStoppabl
                         selectedItemRefresh = _oscilloscopeComboItems[j].Equals(_oscilloscopeComboSelectedItem);
                     }
 
+                    var oldComboItem = _oscilloscopeComboItems[j];
                     _oscilloscopeComboItems[j] = new OscilloscopeComboItem(entry2);
                     if (selectedItemRefresh)
                     {
                         selected = false;
+                        selectedItemRefresh = false;
                         OscilloscopeComboSelectedItem = _oscilloscopeComboItems[j];
                     }
+                    oldComboItem.Dispose();
                 }
             }
         }
