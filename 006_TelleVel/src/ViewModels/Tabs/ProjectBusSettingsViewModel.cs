@@ -626,24 +626,33 @@ namespace TelleVel.ViewModels.Tabs
 
       Task.Factory.StartNew(() =>
       {
-        if (this.CommService.IsAdapterConnected)
+        try
         {
-          if (!this.CommService.Scanning)
-          {          
-            this.ProjectService.Project.Systems.AsEnumerable().ToList().ForEach(s =>
-            {
-              s.SystemDevice.DisconnectSync();
-              s.GetAllItems().OfType<ComplexModuleEntry>().ToList().ForEach(i => i.IsEditable = false);
-            });
-            this.CommService.ScanBusDevicesStart();
-          }
-          else
+          if (this.CommService.IsAdapterConnected)
           {
-            this.CommService.ScanBusDevicesStop();
+            if (!this.CommService.Scanning)
+            {          
+              this.ProjectService.Project.Systems.AsEnumerable().ToList().ForEach(s =>
+              {
+                s.SystemDevice.DisconnectSync();
+                s.GetAllItems().OfType<ComplexModuleEntry>().ToList().ForEach(i => i.IsEditable = false);
+              });
+              this.CommService.ScanBusDevicesStart();
+            }
+            else
+            {
+              this.CommService.ScanBusDevicesStop();
+            }
           }
         }
-
-        MessengerInstance.Send(false, "ApplicationBusy");
+        catch (Exception ex)
+        {
+          Application.Current?.Dispatcher.Invoke(() => MessageBox.Show(ex.Message));
+        }
+        finally
+        {
+          MessengerInstance.Send(false, "ApplicationBusy");
+        }
       });
     }
 
@@ -742,10 +751,13 @@ namespace TelleVel.ViewModels.Tabs
     {
       if (this.selectedProfinetDevice != null)
       {
+        Nlc.ProfinetDevice pd = this.selectedProfinetDevice.NlcProfinetDevice;
+        var oldName = pd.deviceName;
+        var oldIp = pd.ipAddress;
+        var oldMask = pd.netMask;
+        var oldGateway = pd.defaultGateway;
         try
         {
-          Nlc.ProfinetDevice pd = this.selectedProfinetDevice.NlcProfinetDevice;
-
           pd.deviceName = this.ProfinetDeviceName;
           pd.ipAddress = BusAddressConverter.IpStringToUint(this.ProfinetDeviceIpAddress);
           pd.netMask = BusAddressConverter.IpStringToUint(this.ProfinetDeviceNetworkMask);
@@ -756,7 +768,14 @@ namespace TelleVel.ViewModels.Tabs
 
           this.UpdateProfinetDevices();
         }
-        catch { }
+        catch (Exception ex)
+        {
+          pd.deviceName = oldName;
+          pd.ipAddress = oldIp;
+          pd.netMask = oldMask;
+          pd.defaultGateway = oldGateway;
+          MessageBox.Show(ex.Message);
+        }
       }
     }
     
@@ -804,7 +823,8 @@ namespace TelleVel.ViewModels.Tabs
         {
           this.SelectedBusType = ProjectService.Project.CommunicationsSettings[Resources.ProjectService_UpdateProjectCanBusSettings_Bus_type];
           this.AdapterEntry = AdapterEntries.FirstOrDefault(a => a.Name == ProjectService.Project.CommunicationsSettings[Resources.ProjectService_UpdateProjectCanBusSettings_Adapter_name]);
-          this.SelectedBaudrate = (int)Enum.Parse(typeof(CanBusBaudrate), ProjectService.Project.CommunicationsSettings[Resources.CanSettingsModuleEntry_CreateDefaultDataEntries_Baudrate] ?? Resources.ProjectBusSettingsViewModel_RestoreProjectBusSettings_Baudrate_1M);
+          if (this.ProjectService.BusType == BusType.CAN_BUS)
+            this.SelectedBaudrate = (int)Enum.Parse(typeof(CanBusBaudrate), ProjectService.Project.CommunicationsSettings[Resources.CanSettingsModuleEntry_CreateDefaultDataEntries_Baudrate] ?? Resources.ProjectBusSettingsViewModel_RestoreProjectBusSettings_Baudrate_1M);
           this.ModbusRtuParity = ProjectService.Project.CommunicationsSettings[Resources.ModbusRtuSettingsModuleEntry_CreateDefaultDataEntries_Parity];
         }
         else
