@@ -297,12 +297,12 @@ namespace TelleVel.ViewModels.Tabs
         {
             if (notificationMessage.Notification == "ExpandAllControlsGroups")
             {
-                this.ControlsGroup.ToList().ForEach(group => group.IsExpanded = true);
+                this.ControlsGroup?.ToList().ForEach(group => group.IsExpanded = true);
             }
 
             if (notificationMessage.Notification == "CollapseAllControlsGroups")
             {
-                this.ControlsGroup.ToList().ForEach(group => group.IsExpanded = false);
+                this.ControlsGroup?.ToList().ForEach(group => group.IsExpanded = false);
             }
         }
 
@@ -339,7 +339,7 @@ namespace TelleVel.ViewModels.Tabs
                         }
                     }
 
-                    zenneTraSystem.SystemDevice.AddCommObjectEntryCollection(
+                    zenneTraSystem.SystemDevice?.AddCommObjectEntryCollection(
                         this.commEntries,
                         384L);
                 }
