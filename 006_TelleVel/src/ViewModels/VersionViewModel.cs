@@ -19,6 +19,7 @@ namespace TelleVel.ViewModels
     {
         private readonly IProjectService projectService;
         private readonly ICommService commService;
+        private ZenneTraSystem subscribedSystem;
 
         private ZenneTraSystem currentSystem
         {
@@ -268,16 +269,18 @@ namespace TelleVel.ViewModels
         #endregion
         private void ReloadValues(ZenneTraSystem newCurrentSystem)
         {
-            if (newCurrentSystem != this.currentSystem)
+            if (newCurrentSystem != this.subscribedSystem)
             {
-                if (this.currentSystem != null)
+                if (this.subscribedSystem != null)
                 {
-                    this.currentSystem.PropertyChanged -= this.OnCurrentSystemPropertyChanged;
+                    this.subscribedSystem.PropertyChanged -= this.OnCurrentSystemPropertyChanged;
                 }
 
-                if (this.currentSystem != null)
+                this.subscribedSystem = newCurrentSystem;
+
+                if (this.subscribedSystem != null)
                 {
-                    this.currentSystem.PropertyChanged += this.OnCurrentSystemPropertyChanged;
+                    this.subscribedSystem.PropertyChanged += this.OnCurrentSystemPropertyChanged;
                 }
             }
 
@@ -299,6 +302,11 @@ namespace TelleVel.ViewModels
 
         private void OnChangeOdFileCommand()
         {
+            if (this.currentSystem == null)
+            {
+                return;
+            }
+
             var openFileDialog = new OpenFileDialog
             {
                 InitialDirectory = System.Windows.Forms.Application.StartupPath ?? "",
