@@ -492,9 +492,9 @@ namespace TelleVel.ViewModels.Widgets
 								if (!string.IsNullOrEmpty(cell.Value))
 								{
 									// For example "6040" parses to 24640, which is 0x6040. Text
-									// that is not hex throws FormatException, and in an unchecked
-									// context the cast keeps only the low 16 bits.
-									ushort newOdIndex = (ushort)Convert.ToInt32(cell.Value, 16);
+									// that is not hex throws FormatException, and a value above
+									// 16 bits throws OverflowException.
+									ushort newOdIndex = Convert.ToUInt16(cell.Value, 16);
 									if (newOdIndex != objectElement.Index)
 									{
 										objectElement.Index = newOdIndex;
@@ -515,9 +515,9 @@ namespace TelleVel.ViewModels.Widgets
 							{
 								if (!string.IsNullOrEmpty(cell.Value))
 								{
-									// Same parsing for the sub-index, cast to byte; "1A" becomes
+									// Same parsing for the sub-index, as a byte; "1A" becomes
 									// 26.
-									byte newOdSubindex = (byte)Convert.ToInt32(cell.Value, 16);
+									byte newOdSubindex = Convert.ToByte(cell.Value, 16);
 									if (newOdSubindex != objectElement.SubIndex)
 									{
 										objectElement.SubIndex = newOdSubindex;
@@ -615,10 +615,12 @@ namespace TelleVel.ViewModels.Widgets
 							this.MessengerInstance.Send(new NotificationMessage("RefreshActualValuesListMessage"));
 						}
 
-						// Checks the element against the dictionary after every address edit,
-						// before ErrorToolTipMessage is raised, so the tooltip reflects the new
-						// check.
-						objectElement.DataEntryToOdCheck(this.ModuleEntry.GetZenneTraSystem().SystemDevice.DeviceDictionary);
+						// Checks the element against the dictionary, when one is available, after
+						// every address edit, before ErrorToolTipMessage is raised, so the tooltip
+						// reflects the new check.
+						var deviceDictionary = this.ModuleEntry.GetZenneTraSystem()?.SystemDevice?.DeviceDictionary;
+						if (deviceDictionary != null)
+							objectElement.DataEntryToOdCheck(deviceDictionary);
 						this.RaisePropertyChanged("ErrorToolTipMessage");
 						this.UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.DataEntryName), objectElement.Name);
 					}
@@ -964,6 +966,7 @@ namespace TelleVel.ViewModels.Widgets
 						// Only the exact text "True" turns auto refresh on; the actual values list
 						// is then told to refresh.
 						this.ModuleEntry.AutoRefresh = item.Value == "True";
+						this.ProjectService.HasChanged = true;
 						this.MessengerInstance.Send(new NotificationMessage("RefreshActualValuesListMessage"));
 					}
 				}
@@ -1033,6 +1036,7 @@ namespace TelleVel.ViewModels.Widgets
 		private void OnUserControlClick()
 		{
 			this.IsPropertyEnabled = this.GetODTypeEnabledStatus(this.DataEntry);
+			this.ToggleEditabilityOfComboBox(EnumHelper.GetDescription(PropertiesType.ODType), this.IsPropertyEnabled);
 			this.ModelessDialogService.Show(this, false);
 		}
 
@@ -1043,6 +1047,7 @@ namespace TelleVel.ViewModels.Widgets
 		private void OnControlPropertiesCommand()
 		{
 			this.IsPropertyEnabled = this.GetODTypeEnabledStatus(this.DataEntry);
+			this.ToggleEditabilityOfComboBox(EnumHelper.GetDescription(PropertiesType.ODType), this.IsPropertyEnabled);
 			this.ModelessDialogService.Show(this, true, true, true);
 		}
 
