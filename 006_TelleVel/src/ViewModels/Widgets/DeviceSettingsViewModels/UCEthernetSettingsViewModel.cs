@@ -414,7 +414,7 @@ namespace TelleVel.ViewModels.Widgets.DeviceSettingsViewModels
                 for (int i = 0; i < arraySize; i++)
                 {
                     convertedValue = int.Parse(hexValues[i], NumberStyles.HexNumber);
-                    if ((convertedValue <= 0x00) && (convertedValue >= 0xff))
+                    if ((convertedValue < 0x00) || (convertedValue > 0xff))
                     {
                         return false;
                     }
