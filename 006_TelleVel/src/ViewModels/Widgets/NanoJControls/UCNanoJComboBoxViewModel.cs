@@ -26,7 +26,10 @@ namespace TelleVel.ViewModels.Widgets.NanoJControls
                 variable.Value = AllowedValues.Count > 0 ? AllowedValues[0].Value : string.Empty;
             }
 
-            SelectedValue = AllowedValues.FirstOrDefault(value => value.Value == variable.Value);
+            if(AllowedValues.Count > 0)
+            {
+                SelectedValue = AllowedValues.FirstOrDefault(value => value.Value == variable.Value);
+            }
         }
 
         public NanoJEnumValue SelectedValue 
