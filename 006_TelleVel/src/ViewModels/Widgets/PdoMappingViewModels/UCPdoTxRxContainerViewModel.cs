@@ -82,6 +82,8 @@ namespace TelleVel.ViewModels.Widgets.PdoMappingViewModels
             PdoCobID.PropertyChanged -= OnPdoCobIDPropertiesChanged;
             dataEntry.PropertyChanged -= OnDataEntryPropertiesChanged;
             InhibitTimeErrorsWarnings.Detach();
+            EventTimerErrorsWarnings.Detach();
+            PdoCobIdErrorsWarnings.Detach();
 
             base.Detach();
         }
@@ -235,7 +237,7 @@ namespace TelleVel.ViewModels.Widgets.PdoMappingViewModels
                 catch
                 {
                     SelectedTransmissionType = TransmissionTypes[1];
-                    return TransmissionTypes.Last();
+                    return TransmissionTypes[1];
                 }
             }
             set
