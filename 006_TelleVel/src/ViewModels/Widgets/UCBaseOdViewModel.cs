@@ -316,8 +316,8 @@ namespace TelleVel.ViewModels.Widgets
             get
             {
                 return moduleEntry.DataEntry is IObjectDictionaryElement dataEntryBase
-                    ? !ModuleEntry.GetZenneTraSystem().SystemDevice.DeviceDictionary.IsObjectExist(
-                        dataEntryBase.Index, dataEntryBase.SubIndex)
+                    ? !(ModuleEntry.GetZenneTraSystem()?.SystemDevice?.DeviceDictionary?.IsObjectExist(
+                        dataEntryBase.Index, dataEntryBase.SubIndex) ?? false)
                     : false;
             }
         }
@@ -443,11 +443,11 @@ namespace TelleVel.ViewModels.Widgets
                             {
                                 if (!string.IsNullOrEmpty(sender2.Value))
                                 {
-                                    // The text is read as base 16, so "6060" gives 24672 before
-                                    // the cast to ushort. Non-hex text such as "G1" throws a
-                                    // FormatException, which the bare catch below turns into the
-                                    // invalid-input message.
-                                    var i = (ushort)Convert.ToInt32(sender2.Value, 16);
+                                    // The text is read as base 16, so "6060" gives 24672. Non-hex
+                                    // text such as "G1" throws a FormatException and text above 16
+                                    // bits an OverflowException, which the bare catch below turns
+                                    // into the invalid-input message.
+                                    var i = Convert.ToUInt16(sender2.Value, 16);
                                     if (i != objectDictionaryElement.Index)
                                     {
                                         objectDictionaryElement.Index = i;
@@ -467,9 +467,9 @@ namespace TelleVel.ViewModels.Widgets
                             {
                                 if (!string.IsNullOrEmpty(sender2.Value))
                                 {
-                                    // Base-16 parse cast to byte; for example "1F" gives subindex
+                                    // Base-16 parse as a byte; for example "1F" gives subindex
                                     // 31.
-                                    var i = (byte)Convert.ToInt32(sender2.Value, 16);
+                                    var i = Convert.ToByte(sender2.Value, 16);
                                     if (i != objectDictionaryElement.SubIndex)
                                     {
                                         objectDictionaryElement.SubIndex = i;
@@ -550,10 +550,12 @@ namespace TelleVel.ViewModels.Widgets
                             ToggleEditabilityOfComboBox(EnumHelper.GetDescription(PropertiesType.ODType), isEnabled: true);
                         }
 
-                        // Runs after both outcomes, so the entry is always checked against the
-                        // device dictionary and the error tooltip and Name cell match the new
-                        // address.
-                        objectDictionaryElement.DataEntryToOdCheck(ModuleEntry.GetZenneTraSystem().SystemDevice.DeviceDictionary);
+                        // Runs after both outcomes, so the entry is checked against the device
+                        // dictionary when one is available and the error tooltip and Name cell
+                        // match the new address.
+                        var deviceDictionary = ModuleEntry.GetZenneTraSystem()?.SystemDevice?.DeviceDictionary;
+                        if (deviceDictionary != null)
+                            objectDictionaryElement.DataEntryToOdCheck(deviceDictionary);
                         RaisePropertyChanged("ErrorToolTipMessage");
                         UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.Name),
                             objectDictionaryElement.Name);
@@ -959,6 +961,7 @@ namespace TelleVel.ViewModels.Widgets
                     sender2.Value.ToUpper(CultureInfo.InvariantCulture))
                 {
                     ModuleEntry.AutoRefresh = sender2.Value == "True";
+                    ProjectService.HasChanged = true;
                 }
             }
         }
@@ -1141,8 +1144,8 @@ namespace TelleVel.ViewModels.Widgets
         }
 
         /// <summary>
-        /// Maps each data entry change to the properties computed from it. Errors affect
-        /// editability and sending, warnings affect the safe-value flags, and access affects
+        /// Maps each data entry change to the properties computed from it. Errors affect sending,
+        /// warnings affect editability, sending and the safe-value flags, and access affects
         /// IsEnabled.
         /// </summary>
         protected override void OnDataEntryPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -1160,6 +1163,7 @@ namespace TelleVel.ViewModels.Widgets
                     RaisePropertyChanged(nameof(IsSendEnabled));
                     break;
                 case nameof(DataEntryBase.HasWarnings):
+                    RaisePropertyChanged(nameof(IsEditable));
                     RaisePropertyChanged(nameof(IsSafeValue));
                     RaisePropertyChanged(nameof(IsSendEnabled));
                     RaisePropertyChanged(nameof(IsSafeValueEnabled));
