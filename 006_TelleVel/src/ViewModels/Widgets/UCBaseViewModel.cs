@@ -49,7 +49,7 @@ namespace TelleVel.ViewModels.Widgets
         #region Public Virtual Methods
         public virtual void SetEnableDisableControlsState(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            RaisePropertyChanged(nameof(IsContextMenuEnabled));
+            RaisePropertyChanged(nameof(RemoveWidgetsCommand));
         }
         #endregion Public Virtual Methods
 
