@@ -144,22 +144,30 @@ namespace TelleVel.ViewModels.Widgets
                 {
                     LoadChmData(currentDataEntry.Index, currentDataEntry.SubIndex, (byte)currentDataEntry.BitIndex);
                     currentDataEntry.BitDescription = chmBitParser.BitDescription;
-                    currentDataEntry.FalseBitLabel = chmBitParser.FalseBitLabel;
-                    currentDataEntry.TrueBitLabel = chmBitParser.TrueBitLabel;
+                    currentDataEntry.FalseBitLabel = string.IsNullOrEmpty(chmBitParser.FalseBitLabel)
+                        ? Resources.ObjectDictionaryBitDataEntry_falseBitLabel_FALSE
+                        : chmBitParser.FalseBitLabel;
+                    currentDataEntry.TrueBitLabel = string.IsNullOrEmpty(chmBitParser.TrueBitLabel)
+                        ? Resources.ObjectDictionaryBitDataEntry_trueBitLabel_TRUE
+                        : chmBitParser.TrueBitLabel;
                     RefreshProjectProperties();
                 }
             }
             else if (pair.Key == EnumHelper.GetDescription(PropertiesType.BitNumber))
             {
-                var index = Convert.ToInt32(pair.Value, System.Globalization.CultureInfo.InvariantCulture);
+                var index = int.TryParse(pair.Value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out var parsedIndex) ? parsedIndex : -1;
                 if (currentDataEntry.BitIndex != index)
                 {
                     if (0 <= index && index < 32)
                     {
                         LoadChmData(currentDataEntry.Index, currentDataEntry.SubIndex, (byte)index);
                         currentDataEntry.BitDescription = chmBitParser.BitDescription;
-                        currentDataEntry.FalseBitLabel = chmBitParser.FalseBitLabel;
-                        currentDataEntry.TrueBitLabel = chmBitParser.TrueBitLabel;
+                        currentDataEntry.FalseBitLabel = string.IsNullOrEmpty(chmBitParser.FalseBitLabel)
+                            ? Resources.ObjectDictionaryBitDataEntry_falseBitLabel_FALSE
+                            : chmBitParser.FalseBitLabel;
+                        currentDataEntry.TrueBitLabel = string.IsNullOrEmpty(chmBitParser.TrueBitLabel)
+                            ? Resources.ObjectDictionaryBitDataEntry_trueBitLabel_TRUE
+                            : chmBitParser.TrueBitLabel;
                         currentDataEntry.BitIndex = chmBitParser.BitIndex;
                         ProjectService.HasChanged = true;
                         RaisePropertyChanged(nameof(EntryName));
@@ -246,7 +254,8 @@ namespace TelleVel.ViewModels.Widgets
                         || access == lanbenia.pnds.model.enums.ObjectAccess.WriteOnly)
                         && !data.HasWarnings && !data.HasLocalError(ZenneTraErrorType.InputValueError))
                     {
-                        var systemValue = ModuleEntry.GetZenneTraSystem().SystemDevice.ReadObject(data.Index, data.SubIndex);
+                        var deviceValue = ModuleEntry.GetZenneTraSystem().SystemDevice.ReadObject(data.Index, data.SubIndex);
+                        var systemValue = deviceValue;
                         if (data.Value == 1)
                         {
                             systemValue |= 1 << data.BitIndex;
@@ -256,7 +265,7 @@ namespace TelleVel.ViewModels.Widgets
                             systemValue &= ~(1 << data.BitIndex);
                         }
 
-                        if (data.LastReadValue != systemValue)
+                        if (deviceValue != systemValue)
                         {
                             ModuleEntry.GetZenneTraSystem().SystemDevice.WriteObjectDictionaryElement(data, systemValue);
                         }
