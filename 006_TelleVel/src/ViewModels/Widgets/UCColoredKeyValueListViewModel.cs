@@ -226,7 +226,7 @@ namespace TelleVel.ViewModels.Widgets
                 {
                     if (key == PropertiesType.DefaultColor.GetDescription())
                     {
-                        ModuleEntry.Properties.Add(new ColorRangeProperty { Key = key, Value = dataEntry.DefaultColor.ToString(), RangeColor = dataEntry.DefaultColor, PropertyType = PropertyTypeEnum.ColorPicker.GetDescription() });
+                        ModuleEntry.Properties.Add(new ColorRangeProperty { Key = key, Value = dataEntry.DefaultColor.Name, RangeColor = dataEntry.DefaultColor, PropertyType = PropertyTypeEnum.ColorPicker.GetDescription() });
                     }
                     else if (key == PropertiesType.ItemsList.GetDescription())
                     {
