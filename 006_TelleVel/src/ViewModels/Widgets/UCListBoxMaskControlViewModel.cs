@@ -136,7 +136,8 @@ namespace TelleVel.ViewModels.Widgets
 
         if (DataEntry is ObjectDictionaryMaskedListDataEntry)
         {
-          return this.LastReadValue != ((ObjectDictionaryMaskedListDataEntry)DataEntry).SelectedValueItem.Value;
+          var selectedItem = ((ObjectDictionaryMaskedListDataEntry)DataEntry).SelectedValueItem;
+          return selectedItem != null && this.LastReadValue != selectedItem.Value;
         }
 
         return false;
@@ -236,11 +237,12 @@ namespace TelleVel.ViewModels.Widgets
               break;
           }
 
-          if (!string.IsNullOrEmpty(format))
+          long numericLastReadValue;
+          if (!string.IsNullOrEmpty(format) && long.TryParse(safeLastReadValue, out numericLastReadValue))
           {
             safeLastReadValue = string.Format(
               Resources.prepadded_hex_string__0x_0_,
-              safeLastReadValue);
+              numericLastReadValue.ToString(format));
           }
 
           if (DataEntry is ObjectDictionaryMaskedListDataEntry)
@@ -372,8 +374,16 @@ namespace TelleVel.ViewModels.Widgets
 
           if (EnumHelper.GetDescription(PropertiesType.BitShift) == (changedProperyKeyValue.Key))
           {
-            safeDataEntry.BitShift = Convert.ToInt32(changedProperyKeyValue.Value);
-            this.ProjectService.HasChanged = true;
+            int shift;
+            if (int.TryParse(changedProperyKeyValue.Value, out shift))
+            {
+              safeDataEntry.BitShift = shift;
+              this.ProjectService.HasChanged = true;
+            }
+            else
+            {
+              UpdatePropertyValueByKey(EnumHelper.GetDescription(PropertiesType.BitShift), safeDataEntry.BitShift.ToString());
+            }
 
             RaisePropertyChanged("BitShift");
             RaisePropertyChanged("LastReadValue");
@@ -399,12 +409,20 @@ namespace TelleVel.ViewModels.Widgets
             if ((safeDataEntry.Access == ObjectAccess.WriteOnly
                  || safeDataEntry.Access == ObjectAccess.ReadWrite) && !safeDataEntry.HasWarnings)
             {
-              string keyAsString;
+              if (safeDataEntry.SelectedValueItem == null)
+              {
+                DialogMessage.ShowWarning(
+                  Resources.UCListBoxMaskControlViewModel_OnWriteValueCommand_Invalid_value,
+                  Resources.UCTextBoxViewModel_OnWriteValueCommand_Write_value);
+                return;
+              }
+              int intVal;
               try
               {
-                keyAsString = safeDataEntry.SelectedValueItem.Key.StartsWith(Resources.hex_string_prefix__0x)
+                var keyAsString = safeDataEntry.SelectedValueItem.Key.StartsWith(Resources.hex_string_prefix__0x)
                   ? Convert.ToUInt32(safeDataEntry.SelectedValueItem.Key, 16).ToString()
                   : safeDataEntry.SelectedValueItem.Key;
+                intVal = safeDataEntry.ConvertValueFromString(keyAsString);
               }
               catch
               {
@@ -412,7 +430,6 @@ namespace TelleVel.ViewModels.Widgets
                 return;
               }
 
-              var intVal = safeDataEntry.ConvertValueFromString(keyAsString);
               safeDataEntry.ClearError(ZenneTraErrorType.InputValueError);
               if (safeDataEntry.SelectedValueItem != null)
               {
@@ -452,14 +469,17 @@ namespace TelleVel.ViewModels.Widgets
           var val = safeDataEntry.LastReadValue;
           safeDataEntry.Value = val;
           // Select the item from the list depending on written value. If display style is hex, then the numeric value will be different then if the display mode is int
-          var item = safeDataEntry.ListItems.First(x => x.Key.Contains(val.ToString()) ||
-                                                        x.Key.Contains(string.Format(Resources.prepadded_hex_string__0x_0_, val.ToString(formatInt_X2)))
-                                                        || x.Key.Contains(string.Format(Resources.prepadded_hex_string__0x_0_, val.ToString(formatInt_X4)))
-                                                         || x.Key.Contains(string.Format(Resources.prepadded_hex_string__0x_0_, val.ToString(formatInt_X8)))
+          var item = safeDataEntry.ListItems.FirstOrDefault(x => x.Key == val.ToString() ||
+                                                        x.Key == string.Format(Resources.prepadded_hex_string__0x_0_, val.ToString(formatInt_X2))
+                                                        || x.Key == string.Format(Resources.prepadded_hex_string__0x_0_, val.ToString(formatInt_X4))
+                                                         || x.Key == string.Format(Resources.prepadded_hex_string__0x_0_, val.ToString(formatInt_X8))
                                                          );
 
-          safeDataEntry.SelectedValueItem = item;
-          safeDataEntry.ValueToSet = item.Key;
+          if (item != null)
+          {
+            safeDataEntry.SelectedValueItem = item;
+            safeDataEntry.ValueToSet = item.Key;
+          }
 
           this.ProjectService.HasChanged = true;
         }
