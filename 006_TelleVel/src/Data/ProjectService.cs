@@ -349,11 +349,12 @@ namespace TelleVel.Data
         public void SavePropertiesGroupToFile(string fileName, ZenneTraPropertiesGroup group) => SaveCopyToFile(group, fileName);
 
         /// <summary>
-        /// Adds the system of the file (with new IDs) to the project.
+        /// Adds the system of the file (with new IDs) to the project; a file of another kind adds nothing.
         /// </summary>
         public void OpenSystemFromFile(string fileName)
         {
-            var system = (ZenneTraSystem)DbManager.ImportFromFile<ZenneTraSystem>(fileName).CloneStructure(true);
+            var system = OpenCopyFromFile<ZenneTraSystem>(fileName);
+            if (system == null) return;
             system.DeviceDecriptor = new Descriptors.DeviceDescriptor();
             AddSystem(system);
         }

@@ -150,6 +150,10 @@ namespace TelleVel.ViewModels
                 {
                     // Read the Module file
                     ZenneTraMonitoringModule mod = this.projectService.OpenMonitoringModuleFromFile(dialog.FileName);
+                    if (mod == null)
+                    {
+                        return;
+                    }
 
                     // Generate new IDs of the module and it's entries to be displayed in the project tree.
                     mod.ChangeAllIDs();

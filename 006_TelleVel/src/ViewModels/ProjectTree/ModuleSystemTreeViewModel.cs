@@ -182,6 +182,7 @@ namespace TelleVel.ViewModels.ProjectTree
             if (fileName == null) return;
 
             var group = ProjectService.OpenModulesGroupFromFile(fileName);
+            if (group == null) return;
             group.ChangeAllIDs();
             ProjectService.AddModulesGroup(ModuleSystem, group);
             ModuleTreeItems.Add(new ModulesGroupTreeViewModel(group, this) { IsExpanded = true });
@@ -195,6 +196,7 @@ namespace TelleVel.ViewModels.ProjectTree
             if (fileName == null) return;
 
             var module = ProjectService.OpenModuleFromFile(fileName);
+            if (module == null) return;
             module.ChangeAllIDs();
             ProjectService.AddModules(ModuleSystem, module);
             ModuleTreeItems.Add(new ModuleTreeViewModel(module, this) { IsExpanded = true, IsSelected = true });

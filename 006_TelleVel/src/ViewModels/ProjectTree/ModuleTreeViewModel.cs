@@ -379,6 +379,10 @@ namespace TelleVel.ViewModels.ProjectTree
                 if (openDialog.ShowDialog() == DialogResult.OK)
                 {
                     ZenneTraPropertiesGroup newPropertiesGroup = ProjectService.OpenPropertiesGroupFromFile(openDialog.FileName);
+                    if (newPropertiesGroup == null)
+                    {
+                        return;
+                    }
                     // Gives the imported group new IDs before it joins the module, so importing
                     // the same file twice does not produce two groups with the same IDs.
                     newPropertiesGroup.ChangeAllIDs();

@@ -290,8 +290,14 @@ namespace TelleVel.ViewModels.ProjectTree
                 {
                     // The node is built from ProjectService.CurrentSystem, taken as the system
                     // just opened from the file. That system is then checked against its device
-                    // dictionary, and the project is marked as changed.
+                    // dictionary, and the project is marked as changed. A file of another kind
+                    // leaves the current system as it was and adds no node.
+                    var currentSystem = ProjectService.CurrentSystem;
                     ProjectService.OpenSystemFromFile(openFileDialog.FileName);
+                    if (ProjectService.CurrentSystem == currentSystem)
+                    {
+                        return;
+                    }
                     ModuleTreeItems.Add(new ModuleSystemTreeViewModel(ProjectService.CurrentSystem, this));
                     ProjectService.CurrentSystem.DataEntriesToODCheck(ProjectService.CurrentSystem.SystemDevice.DeviceDictionary);
                     ProjectService.HasChanged = true;

@@ -432,6 +432,10 @@ namespace TelleVel.ViewModels.Tabs
                 if (openFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     var pnDpropertiesGroup = ProjectService.OpenPropertiesGroupFromFile(openFileDialog.FileName);
+                    if (pnDpropertiesGroup == null)
+                    {
+                        return;
+                    }
                     pnDpropertiesGroup.ChangeAllIDs();
 
                     ProjectService.AddControlsGroup(currentModule, pnDpropertiesGroup);
