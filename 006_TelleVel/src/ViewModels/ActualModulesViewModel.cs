@@ -207,29 +207,42 @@ public class ActualModulesViewModel : ActualBaseViewModel
     private void OnPasteActualValuesGroup()
     {
         var format = DataFormats.GetFormat("ActualValuesGroup");
-        if (Clipboard.ContainsData(format.Name))
+        try
         {
-            var data = Clipboard.GetDataObject();
-            var group = (ZenneTraActualValuesGroup)((ZenneTraActualValuesGroup)data.GetData(format.Name)!).CloneStructure(true);
-            if (group != null)
+            if (Clipboard.ContainsData(format.Name))
             {
-                Module.AddActualValuesGroup(group);
-                group.DataEntriesToODCheck(Module.GetZenneTraSystem().SystemDevice!.DeviceDictionary);
-                ProjectService.HasChanged = true;
-                MessengerInstance.Send(new NotificationMessage("RefreshActualValuesListMessage"));
-                RefreshGroups();
+                var data = Clipboard.GetDataObject();
+                var group = (data?.GetData(format.Name) as ZenneTraActualValuesGroup)?.CloneStructure(true) as ZenneTraActualValuesGroup;
+                if (group != null)
+                {
+                    Module.AddActualValuesGroup(group);
+                    group.DataEntriesToODCheck(Module.GetZenneTraSystem().SystemDevice!.DeviceDictionary);
+                    ProjectService.HasChanged = true;
+                    MessengerInstance.Send(new NotificationMessage("RefreshActualValuesListMessage"));
+                    RefreshGroups();
+                }
             }
+        }
+        catch (System.Runtime.InteropServices.ExternalException ex)
+        {
+            Serilog.Log.Error(ex, "Error acessing clipboard");
         }
     }
 
     private bool CanPasteActualValuesGroup()
     {
         var format = DataFormats.GetFormat("ActualValuesGroup");
-        if (Clipboard.ContainsData(format.Name))
+        try
         {
-            var data = Clipboard.GetDataObject();
-            var group = (ZenneTraActualValuesGroup)((ZenneTraActualValuesGroup)data.GetData(format.Name)!).CloneStructure(true);
-            if (group != null) return IsEnabledDragAndDrop;
+            if (Clipboard.ContainsData(format.Name))
+            {
+                var data = Clipboard.GetDataObject();
+                if (data?.GetData(format.Name) is ZenneTraActualValuesGroup) return IsEnabledDragAndDrop;
+            }
+        }
+        catch (System.Runtime.InteropServices.ExternalException ex)
+        {
+            Serilog.Log.Error(ex, "Error acessing clipboard");
         }
 
         return false;
@@ -313,7 +326,7 @@ public class ActualModulesViewModel : ActualBaseViewModel
                         dataEntryList.Add(iODElement);
                     }
 
-                zenneTraSystem.SystemDevice.AddCommObjectEntryCollection(commEntries, 200);
+                zenneTraSystem.SystemDevice?.AddCommObjectEntryCollection(commEntries, 200);
             }
         }
     }
