@@ -170,6 +170,7 @@ public class BusAdapterTests
         fresh.deviceName = "drive-2";
         fresh.ipAddress = 0x0A00000B;
         pn.SetupProfinetDevice(fresh, true);
+        Assert.Throws<DorlaDorException>(() => pn.SetupProfinetDevice(new ProfinetDevice { macAddress = 0x0012_3456_0009 }, true));
         pn.BlinkProfinetDevice(fresh);
         var found = pn.ScanBus(null);
         Assert.Equal(new[] { 0x0A00000Au, 0x0A00000Bu }, found.Select(d => d.getDeviceId()));

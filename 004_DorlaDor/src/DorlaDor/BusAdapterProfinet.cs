@@ -68,7 +68,11 @@ namespace DorlaDor
         /// <param name="savePermanent">Boolean to decide if the setup should be saved permanent.</param>
         public void SetupProfinetDevice(Nlc.ProfinetDevice profinetDevice, bool savePermanent)
         {
-            profinetDCP.setupProfinetDevice(BusHardwareId, profinetDevice, savePermanent);
+            Nlc.ResultVoid result = profinetDCP.setupProfinetDevice(BusHardwareId, profinetDevice, savePermanent);
+            if (result.hasError())
+            {
+                throw new DorlaDorException(result);
+            }
         }
 
         /// <summary>
