@@ -32,6 +32,12 @@ namespace TelleVel.Tests
 
             Assert.Equal(0x3FC00000, entry.GetValueAsInt());
             Assert.Equal("1,5", entry.GetValueAsString(ODFormatEnum.REAL32));
+
+            // The shown form is read back as the same number; text that is no number is refused.
+            entry.SetValueFromString("-2,5", ODFormatEnum.REAL32);
+            Assert.Equal(unchecked((int)0xC0200000), entry.GetValueAsInt());
+            Assert.Throws<System.FormatException>(() => entry.SetValueFromString("abc", ODFormatEnum.REAL32));
+            Assert.Equal(unchecked((int)0xC0200000), entry.GetValueAsInt());
         }
 
         [Fact]
@@ -58,6 +64,14 @@ namespace TelleVel.Tests
 
             var text = new DataEntry<string> { Value = "abc" };
             Assert.Equal(0, text.GetValueAsInt());
+
+            // Text out of the entry's range leaves its value; unsigned values above the signed
+            // range keep their bits.
+            var copy = new DataEntry<int> { Value = -1 };
+            copy.ValueAsString = "4294967295";
+            Assert.Equal(-1, copy.Value);
+            var unsigned = new ObjectDictionaryDataEntry<uint> { LastReadValue = 0x80000000u };
+            Assert.Equal(unchecked((int)0x80000000), unsigned.GetLastReadValueAsInt());
         }
     }
 }

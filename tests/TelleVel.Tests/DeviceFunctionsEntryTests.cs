@@ -39,6 +39,16 @@ namespace TelleVel.Tests
         }
 
         [Fact]
+        public void ACopiedMovingTestKeepsItsCyclesLoopAndMode()
+        {
+            var entry = new MovingTestModuleEntry { NumOfCycles = 7, LoopType = MovingTestLoopType.NumberOfCycles, ModeType = MovingTestType.TorqueMovingTest };
+
+            var copy = (MovingTestModuleEntry)entry.Clone(null, true);
+
+            Assert.Equal((7, MovingTestLoopType.NumberOfCycles, MovingTestType.TorqueMovingTest), (copy.NumOfCycles, copy.LoopType, copy.ModeType));
+        }
+
+        [Fact]
         public void AFirmwareFileIsNeitherLoadedNorRemovedWhileTheSystemIsInError()
         {
             var firmware = new StandardFirmwareUpdateEditabilityStrategy();

@@ -71,6 +71,7 @@ namespace TelleVel.Tests
             Assert.IsType<BootloaderGeneralCommand>(commands[0]);
             Assert.IsType<BootloaderVersion3Command>(commands[1]);
             Assert.Equal(new byte[] { 0xCC }, commands[1].Data);
+            Assert.Equal(version3, commands[1].ToByteArray());
             Assert.Throws<ArgumentException>(() => BootloaderCommand.ParseFile(file.Take(file.Length - 1).ToArray()));
             Assert.Throws<ArgumentException>(() => BootloaderCommand.ParseFile(general.Concat(new byte[] { 0, 8 }).ToArray()));
             Assert.Throws<ArgumentException>(() => BootloaderCommand.ParseFile(new byte[0]));
