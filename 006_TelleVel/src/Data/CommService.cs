@@ -147,8 +147,8 @@ namespace TelleVel.Data
 				}
 				// Restores the adapter last chosen for this bus type, or null if FilterOutAdapters
 				// found none.
-				selectedAdapters.TryGetValue(value, out var value2);
-				Adapter = value2;
+				selectedAdapters.TryGetValue(value, out var selectedAdapter);
+				Adapter = selectedAdapter;
 				NotifyPropertyChanged("SelectedBusType");
 			}
 		}
@@ -409,20 +409,20 @@ namespace TelleVel.Data
 					{
 						continue;
 					}
-					bool flag = false;
+					bool idInUse = false;
 					// Another entry that is already connected with an equal bus id blocks this
 					// one. The entry cannot match itself, because it is not connected.
-					foreach (ISystemDevice systemDevice2 in systemDevices)
+					foreach (ISystemDevice otherDevice in systemDevices)
 					{
-						if (systemDevice2.IsConnectedAny && systemDevice2.Id.Equals(systemDevice.Id))
+						if (otherDevice.IsConnectedAny && otherDevice.Id.Equals(systemDevice.Id))
 						{
-							flag = true;
+							idInUse = true;
 							break;
 						}
 					}
 					// A duplicate id or an invalid id turns AutoConnect off, so the drive is not
 					// tried again until Connect is called.
-					if (!flag && sysDev.Id.IsValid)
+					if (!idInUse && sysDev.Id.IsValid)
 					{
 						sysDev.ConnectPrivate(sync: false);
 					}
@@ -630,8 +630,8 @@ namespace TelleVel.Data
 			List<BusType> list = new List<BusType>();
 			foreach (BusType key in selectedAdapters.Keys)
 			{
-				selectedAdapters.TryGetValue(key, out var value2);
-				if (!allScannedAdapters.Contains(value2))
+				selectedAdapters.TryGetValue(key, out var selectedAdapter);
+				if (!allScannedAdapters.Contains(selectedAdapter))
 				{
 					list.Add(key);
 				}
@@ -641,11 +641,11 @@ namespace TelleVel.Data
 				selectedAdapters.Remove(item);
 			}
 			// Every bus type that still has no choice gets the first scanned adapter of that type.
-			foreach (IBusAdapter allScannedAdapter2 in allScannedAdapters)
+			foreach (IBusAdapter scannedAdapter in allScannedAdapters)
 			{
-				if (!selectedAdapters.ContainsKey(allScannedAdapter2.AdapterType))
+				if (!selectedAdapters.ContainsKey(scannedAdapter.AdapterType))
 				{
-					selectedAdapters.Add(allScannedAdapter2.AdapterType, allScannedAdapter2);
+					selectedAdapters.Add(scannedAdapter.AdapterType, scannedAdapter);
 				}
 			}
 		}

@@ -548,10 +548,10 @@ namespace TelleVel.Data
 						deviceHandle = adapter.AddDevice(deviceId);
 						deviceId.Dispose();
 					}
-					catch (Exception exception4)
+					catch (Exception exception)
 					{
 						connectionResult = ConnectionResult.DeviceNotConnected;
-						Log.Error(exception4, string.Format(Resources.SystemDevice_ConnectDeviceTask_Unable_to_init_the_device___0_, exception4.Message));
+						Log.Error(exception, string.Format(Resources.SystemDevice_ConnectDeviceTask_Unable_to_init_the_device___0_, exception.Message));
 						return;
 					}
 					try
@@ -563,13 +563,13 @@ namespace TelleVel.Data
 						// do not start before the setup reads below.
 						latestConnectionStateInfo = adapter.GetDeviceConnectionState(deviceHandle);
 					}
-					catch (Exception exception3)
+					catch (Exception exception)
 					{
 						// On a failed connect, the device is disconnected and removed from the
 						// adapter again, so the handle is not left registered.
 						adapter.DisconnectDevice(deviceHandle);
 						adapter.RemoveDevice(deviceHandle);
-						Log.Error(exception3, string.Format(Resources.SystemDevice_ConnectDeviceTask_Unable_to_connect_to_the_device___0_, exception3.Message));
+						Log.Error(exception, string.Format(Resources.SystemDevice_ConnectDeviceTask_Unable_to_connect_to_the_device___0_, exception.Message));
 						connectionResult = ConnectionResult.DeviceNotConnected;
 						return;
 					}
@@ -587,9 +587,9 @@ namespace TelleVel.Data
 						{
 							SupportedModes = ReadObject(0x6502, 0);
 						}
-						catch (Exception exception2)
+						catch (Exception exception)
 						{
-							Log.Error(exception2, Resources.SystemDevice_ConnectDeviceTask_Fail_to_read_supported_modes_);
+							Log.Error(exception, Resources.SystemDevice_ConnectDeviceTask_Fail_to_read_supported_modes_);
 						}
 					}
 					if (adapter.AdapterType == BusType.ETHERCAT)
@@ -703,9 +703,9 @@ namespace TelleVel.Data
 						{
 							ReadNanoJVersion();
 						}
-						catch (Exception exception5)
+						catch (Exception exception)
 						{
-							Log.Error(exception5, exception5.Message);
+							Log.Error(exception, exception.Message);
 						}
 					}
 					// Posted after the state is set, so listeners see cleared cached values
@@ -740,10 +740,10 @@ namespace TelleVel.Data
 				}
 				catch (DorlaDorException ex)
 				{
-					string text = nanolibTranslationService.ImproveNanolibErrorMessage(ex.Message, "NanoJ");
-					string text2 = nanolibTranslationService.TranslateErrorCode(ex.ExErrorCode);
+					string message = nanolibTranslationService.ImproveNanolibErrorMessage(ex.Message, "NanoJ");
+					string explanation = nanolibTranslationService.TranslateErrorCode(ex.ExErrorCode);
 					// The error of the connect is listed among the conflicts.
-					WeakReferenceMessenger.Default.Send(new ErrorMessage { Errors = new List<ZenneTraError> { new ZenneTraError { Description = $"{text} - {text2}" } } });
+					WeakReferenceMessenger.Default.Send(new ErrorMessage { Errors = new List<ZenneTraError> { new ZenneTraError { Description = $"{message} - {explanation}" } } });
 					if (ex.ErrorCode == Nlc.NlcErrorCode.NlcErrorODError)
 					{
 						NanoJVersion = 0u;
@@ -810,12 +810,12 @@ namespace TelleVel.Data
 				// Reads 0x2301. Bit value 4 is checked before bit value 1, so a status of 5
 				// returns StoppedWithError. If neither bit is set, it writes 1 to 0x2300
 				// and polls every 250 ms for up to 5 s, then gives up with StartFail.
-				int num = ReadObject(0x2301, 0);
-				if ((num & 4) > 0)
+				int programStatus = ReadObject(0x2301, 0);
+				if ((programStatus & 4) > 0)
 				{
 					return NanoJProgramStatus.StoppedWithError;
 				}
-				if ((num & 1) > 0)
+				if ((programStatus & 1) > 0)
 				{
 					return NanoJProgramStatus.AlreadyStarted;
 				}
@@ -825,12 +825,12 @@ namespace TelleVel.Data
 				while (stopwatch.ElapsedMilliseconds < 5000)
 				{
 					Thread.Sleep(250);
-					num = ReadObject(0x2301, 0);
-					if ((num & 4) > 0)
+					programStatus = ReadObject(0x2301, 0);
+					if ((programStatus & 4) > 0)
 					{
 						return NanoJProgramStatus.StoppedWithError;
 					}
-					if ((num & 1) > 0)
+					if ((programStatus & 1) > 0)
 					{
 						return NanoJProgramStatus.Started;
 					}

@@ -278,8 +278,7 @@ namespace TelleVel.ViewModels
             // every pair except the parent-child pairs listed in IsChildOf.
             if (TestCompatibleTypes(dropInfo.TargetCollection, dropInfo.Data))
             {
-                var flag = IsChildOf(dropInfo.VisualTargetItem, dropInfo.DragInfo.VisualSourceItem);
-                return !flag;
+                return !IsChildOf(dropInfo.VisualTargetItem, dropInfo.DragInfo.VisualSourceItem);
             }
 
             return false;
@@ -746,20 +745,20 @@ namespace TelleVel.ViewModels
 
                 foreach (var o in data)
                 {
-                    var obj2 = o;
+                    var droppedItem = o;
 
                     if (copy)
                     {
-                        if (obj2 is ICloneable cloneable)
+                        if (droppedItem is ICloneable cloneable)
                         {
-                            obj2 = cloneable.Clone();
+                            droppedItem = cloneable.Clone();
                         }
                     }
 
-                    newItems.Add(obj2);
+                    newItems.Add(droppedItem);
                     // insertIndex is post-incremented, so several dropped items keep their dragged
                     // order.
-                    destinationList.Insert(insertIndex++, obj2);
+                    destinationList.Insert(insertIndex++, droppedItem);
                 }
 
                 // Should we select dropped items?

@@ -20,10 +20,10 @@ namespace TelleVel.Models.DataEntries {
             get => value;
             set {
                 var comp = Comparer<T>.Default;
-                var flag = value is IComparable
+                var changed = value is IComparable
                     ? comp.Compare(this.value, value) != 0
                     : true;
-                if (flag) {
+                if (changed) {
                     this.value = value;
                     IsModified = true;
                     RaisePropertyChanged(nameof(Value));

@@ -817,12 +817,12 @@ public class OscilloscopeSettingsDataEntry : ZenneTraProjectDataStructure, IOsci
             {
                 if (_startOption == OscilloscopeStartOption.MotionTest)
                 {
-                    string result1;
-                    if (_startTriggerValue < 1) result1 = Resources.OscilloscopeSettingsDataEntry_ValidateField_Invalid;
-                    else if (_startTriggerValue > 32) result1 = Resources.OscilloscopeSettingsDataEntry_ValidateField_Unsupported;
+                    string error;
+                    if (_startTriggerValue < 1) error = Resources.OscilloscopeSettingsDataEntry_ValidateField_Invalid;
+                    else if (_startTriggerValue > 32) error = Resources.OscilloscopeSettingsDataEntry_ValidateField_Unsupported;
                     else return string.Empty;
 
-                    return result1 + Resources.OscilloscopeSettingsDataEntry_ValidateField__step_number_;
+                    return error + Resources.OscilloscopeSettingsDataEntry_ValidateField__step_number_;
                 }
 
                 ObjectSubEntryBase entry = GetStartTriggerAddressEntry();

@@ -172,7 +172,6 @@ namespace TelleVel.ViewModels.Widgets
         {
             get
             {
-                bool flag;
                 if (moduleEntry.GetZenneTraSystem() != null && moduleEntry.GetZenneTraSystem().State != SystemState.RealTimeIntraNet &&
                     moduleEntry.GetZenneTraSystem().State != SystemState.RealTimeInterNet)
                 {
@@ -180,13 +179,11 @@ namespace TelleVel.ViewModels.Widgets
                     if ((zenneTraSystem != null ? zenneTraSystem.SystemDevice?.ConnectionState : null) ==
                         Nlc.DeviceConnectionStateInfo.DeviceConnectedToFirmware)
                     {
-                        flag = !DataEntry.HasLocalWarning(ZenneTraWarningType.DeviceOdDoesNotExist);
-                        return flag;
+                        return !DataEntry.HasLocalWarning(ZenneTraWarningType.DeviceOdDoesNotExist);
                     }
                 }
 
-                flag = false;
-                return flag;
+                return false;
             }
         }
 
