@@ -66,14 +66,14 @@ namespace TelleVel.Tests
         [Fact]
         public void ChecksumIsTheCrc32Mpeg2OfTheLittleEndianWords()
         {
-            CRC23MPEG2.Reset();
-            CRC23MPEG2.CalculateChecksum(new byte[] { 0x00, 0x78, 0x56, 0x34, 0x12 }, 1, 4);
-            Assert.Equal(0xDF8A8A2Bu, CRC23MPEG2.result);
+            CRC32MPEG2.Reset();
+            CRC32MPEG2.CalculateChecksum(new byte[] { 0x00, 0x78, 0x56, 0x34, 0x12 }, 1, 4);
+            Assert.Equal(0xDF8A8A2Bu, CRC32MPEG2.result);
 
             // A range that ends inside a word hashes that word padded with zeros.
-            CRC23MPEG2.Reset();
-            CRC23MPEG2.CalculateChecksum(new byte[] { 0x00, 0x78, 0x56, 0x34 }, 1, 3);
-            Assert.Equal(0x94848F51u, CRC23MPEG2.result);
+            CRC32MPEG2.Reset();
+            CRC32MPEG2.CalculateChecksum(new byte[] { 0x00, 0x78, 0x56, 0x34 }, 1, 3);
+            Assert.Equal(0x94848F51u, CRC32MPEG2.result);
         }
     }
 }

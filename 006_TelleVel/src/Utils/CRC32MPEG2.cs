@@ -2,7 +2,7 @@ using System;
 
 namespace TelleVel.Utils
 {
-    public static class CRC23MPEG2
+    public static class CRC32MPEG2
     {
         public static UInt32 result = 0xFFFFFFFF;
 
