@@ -1,5 +1,5 @@
 // Stand-in for the native device library's P/Invoke layer: a managed handle table in place of native
-// memory, holding the objects behind the pointers that the SWIG-style files in 004_DorlaDor/src/Nlc pass.
+// memory, holding the objects behind the pointers that the SWIG-style files in DorlaDor/src/Nlc pass.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
