@@ -63,7 +63,8 @@ namespace TelleVel.Models.Entities
     /// Query the database to update the block with the specified owner
     /// </summary>
     /// <remarks>
-    ///  Remeber this is the owner id which changes
+    ///  Updates every row of this owner; a BLOB data entry owns two rows (body and value), so
+    ///  saving deletes and inserts them instead.
     /// </remarks>
     /// <returns>a string containing the query</returns>
     public string UpdateQuery()
