@@ -264,10 +264,9 @@ namespace DorlaDor
         /// <exception cref="ObjectDisposedException">Sampler interface already disposed</exception>
         public void Stop()
         {
-            // Goes through Deactivate(false), which returns an empty result when Running is false,
-            // so stopping an idle sampler does not throw.
-            lock (interfaceLock)
-                CheckResult(Deactivate(false));
+            // Goes through Deactivate, which takes the interface lock and returns an empty result
+            // when Running is false, so stopping an idle sampler does not throw.
+            CheckResult(Deactivate());
         }
 
         /// <summary>
