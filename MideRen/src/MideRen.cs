@@ -417,14 +417,7 @@ namespace MideRen
     {
       if (e.Action == NotifyCollectionChangedAction.Reset)
       {
-        foreach (var composition in _viewCompositionList)
-        {
-          var shownChannels = composition.View.Channels as INotifyCollectionChanged;
-          if (shownChannels != null)
-          {
-            shownChannels.CollectionChanged -= this.ChannelCollectionChanged;
-          }
-        }
+        UnsubscribeFromChannelCollections(_viewCompositionList.Select(composition => composition.View.Channels).Where(channels => channels != null));
         UnsubscribeFromChannelCollections(ChannelCollections);
         SubscribeToChannelCollections(ChannelCollections);
       }
