@@ -57,12 +57,8 @@ namespace TelleVel.ViewModels.Widgets
                     Parent = ((DataEntryBase)old).Parent,
                     BitDescription = chmBitParser.BitDescription,
                     BitIndex = chmBitParser.BitIndex,
-                    FalseBitLabel = string.IsNullOrEmpty(chmBitParser.FalseBitLabel)
-                        ? Resources.ObjectDictionaryBitDataEntry_falseBitLabel_FALSE
-                        : chmBitParser.FalseBitLabel,
-                    TrueBitLabel = string.IsNullOrEmpty(chmBitParser.TrueBitLabel)
-                        ? Resources.ObjectDictionaryBitDataEntry_trueBitLabel_TRUE
-                        : chmBitParser.TrueBitLabel
+                    FalseBitLabel = ChmFalseBitLabel,
+                    TrueBitLabel = ChmTrueBitLabel
                 };
                 newDataEntry.SetID(old.ID);
                 moduleEntry.DataEntry = newDataEntry;
@@ -144,12 +140,8 @@ namespace TelleVel.ViewModels.Widgets
                 {
                     LoadChmData(currentDataEntry.Index, currentDataEntry.SubIndex, (byte)currentDataEntry.BitIndex);
                     currentDataEntry.BitDescription = chmBitParser.BitDescription;
-                    currentDataEntry.FalseBitLabel = string.IsNullOrEmpty(chmBitParser.FalseBitLabel)
-                        ? Resources.ObjectDictionaryBitDataEntry_falseBitLabel_FALSE
-                        : chmBitParser.FalseBitLabel;
-                    currentDataEntry.TrueBitLabel = string.IsNullOrEmpty(chmBitParser.TrueBitLabel)
-                        ? Resources.ObjectDictionaryBitDataEntry_trueBitLabel_TRUE
-                        : chmBitParser.TrueBitLabel;
+                    currentDataEntry.FalseBitLabel = ChmFalseBitLabel;
+                    currentDataEntry.TrueBitLabel = ChmTrueBitLabel;
                     RefreshProjectProperties();
                 }
             }
@@ -162,12 +154,8 @@ namespace TelleVel.ViewModels.Widgets
                     {
                         LoadChmData(currentDataEntry.Index, currentDataEntry.SubIndex, (byte)index);
                         currentDataEntry.BitDescription = chmBitParser.BitDescription;
-                        currentDataEntry.FalseBitLabel = string.IsNullOrEmpty(chmBitParser.FalseBitLabel)
-                            ? Resources.ObjectDictionaryBitDataEntry_falseBitLabel_FALSE
-                            : chmBitParser.FalseBitLabel;
-                        currentDataEntry.TrueBitLabel = string.IsNullOrEmpty(chmBitParser.TrueBitLabel)
-                            ? Resources.ObjectDictionaryBitDataEntry_trueBitLabel_TRUE
-                            : chmBitParser.TrueBitLabel;
+                        currentDataEntry.FalseBitLabel = ChmFalseBitLabel;
+                        currentDataEntry.TrueBitLabel = ChmTrueBitLabel;
                         currentDataEntry.BitIndex = chmBitParser.BitIndex;
                         ProjectService.HasChanged = true;
                         RaisePropertyChanged(nameof(EntryName));
@@ -224,6 +212,17 @@ namespace TelleVel.ViewModels.Widgets
         #endregion Public method
 
         #region Private Method
+        /// <summary>
+        /// The parsed bit labels; a bit without labels in the help file gets the default text.
+        /// </summary>
+        private string ChmFalseBitLabel => string.IsNullOrEmpty(chmBitParser.FalseBitLabel)
+            ? Resources.ObjectDictionaryBitDataEntry_falseBitLabel_FALSE
+            : chmBitParser.FalseBitLabel;
+
+        private string ChmTrueBitLabel => string.IsNullOrEmpty(chmBitParser.TrueBitLabel)
+            ? Resources.ObjectDictionaryBitDataEntry_trueBitLabel_TRUE
+            : chmBitParser.TrueBitLabel;
+
         private void LoadChmData(ushort index, byte subIndex, byte bitNumber)
         {
             chmBitParser.Index = index;
