@@ -38,9 +38,8 @@ namespace TelleVel.Models.DataEntries {
             set
             {
                 // Text that does not convert to the entry type leaves the current value.
-                try {
-                    Value = ConvertValueFromString(value);
-                } catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException) {
+                if (TryConvertValueFromString(value, out T converted)) {
+                    Value = converted;
                 }
             }
         }
@@ -304,6 +303,20 @@ namespace TelleVel.Models.DataEntries {
         /// <returns>The value after conversion</returns>
         public virtual T ConvertValueFromString(string value) {
             return (T)Convert.ChangeType(value, typeof(T));
+        }
+
+        /// <summary>
+        /// Converts like ConvertValueFromString, but text that does not convert to the type of the
+        /// data entry gives false instead of an exception.
+        /// </summary>
+        protected bool TryConvertValueFromString(string value, out T result) {
+            try {
+                result = ConvertValueFromString(value);
+                return true;
+            } catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException) {
+                result = default;
+                return false;
+            }
         }
     }
 }

@@ -114,9 +114,8 @@ namespace TelleVel.Models.DataEntries {
 
         public void SetLastReadValueFromString(string value) {
             // A read text that does not convert to the entry type leaves the last read value.
-            try {
-                LastReadValue = ConvertValueFromString(value);
-            } catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException) {
+            if (TryConvertValueFromString(value, out T converted)) {
+                LastReadValue = converted;
             }
         }
 
@@ -158,11 +157,7 @@ namespace TelleVel.Models.DataEntries {
 
             try
             {
-                if (LastReadValue is uint lastRead)
-                {
-                    return unchecked((int)lastRead);
-                }
-                return (int)Convert.ChangeType(LastReadValue, typeof(int));
+                return ToInt(LastReadValue);
             }
             catch
             {
@@ -170,13 +165,16 @@ namespace TelleVel.Models.DataEntries {
             }
         }
 
+        /// <summary>
+        /// An unsigned value above the signed range keeps its bits, as GetValueAsInt does.
+        /// </summary>
+        private static int ToInt(T value) =>
+            value is uint unsigned ? unchecked((int)unsigned) : (int)Convert.ChangeType(value, typeof(int));
+
         public int GetTemplateValueAsInt() {
 
             try {
-                if (TemplateValue is uint templateValue) {
-                    return unchecked((int)templateValue);
-                }
-                return (int)Convert.ChangeType(TemplateValue, typeof(int));
+                return ToInt(TemplateValue);
             } catch {
                 return 0;
             }
