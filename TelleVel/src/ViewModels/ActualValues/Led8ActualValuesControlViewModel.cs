@@ -159,7 +159,7 @@ namespace TelleVel.ViewModels.ActualValues
                 {
                     try
                     {
-                        string hexText = info.Value.StartsWith(Resources.hex_string_prefix__0x, StringComparison.Ordinal) ? info.Value.Substring(2) : info.Value;
+                        string hexText = info.Value.StartsWith(Resources.hex_string_prefix__0x, StringComparison.Ordinal) ? info.Value.Substring(Resources.hex_string_prefix__0x.Length) : info.Value;
                         if (int.TryParse(hexText, System.Globalization.NumberStyles.HexNumber, null, out int intValue))
                         {
                             maskedProperty.BitMask = intValue;
