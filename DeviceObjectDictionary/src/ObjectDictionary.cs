@@ -253,8 +253,8 @@ namespace DeviceObjectDictionary
                         // Picks the CLR type of the sub entry from NanoLib's data type. A type
                         // with no case leaves sub null, so that sub entry is left out, and an
                         // object's SubEntries can hold fewer than MaxSubIndex + 1 items. Every
-                        // case casts NanoLib's type to the local enum by number and the bit length
-                        // to byte, so a length above 255 wraps: 256 bits becomes 0.
+                        // case casts NanoLib's type to the local enum by number. The string and
+                        // domain cases keep the whole bit length, as it can exceed 255.
                         switch (dataTypeFromNanoLib)
                         {
                             case Nlc.ObjectEntryDataType.DATA_TYPE_BOOLEAN:
@@ -387,7 +387,7 @@ namespace DeviceObjectDictionary
                                                 : subDataFromFile.Name,
                                         objEntry.getSubEntry(subIndex).getSubIndex(),
                                         (ObjectEntryDataType)objEntry.getSubEntry(subIndex).getDataType(),
-                                        (byte)objEntry.getSubEntry(subIndex).getBitLength(),
+                                        objEntry.getSubEntry(subIndex).getBitLength(),
                                         objEntry.getSubEntry(subIndex).getSdoAccess(),
                                         objEntry.getSubEntry(subIndex).getPdoAccess());
                                     break;
@@ -403,7 +403,7 @@ namespace DeviceObjectDictionary
                                                 : subDataFromFile.Name,
                                         objEntry.getSubEntry(subIndex).getSubIndex(),
                                         (ObjectEntryDataType)objEntry.getSubEntry(subIndex).getDataType(),
-                                        (byte)objEntry.getSubEntry(subIndex).getBitLength(),
+                                        objEntry.getSubEntry(subIndex).getBitLength(),
                                         objEntry.getSubEntry(subIndex).getSdoAccess(),
                                         objEntry.getSubEntry(subIndex).getPdoAccess());
                                     break;
@@ -419,7 +419,7 @@ namespace DeviceObjectDictionary
                                                 : subDataFromFile.Name,
                                         objEntry.getSubEntry(subIndex).getSubIndex(),
                                         (ObjectEntryDataType)objEntry.getSubEntry(subIndex).getDataType(),
-                                        (byte)objEntry.getSubEntry(subIndex).getBitLength(),
+                                        objEntry.getSubEntry(subIndex).getBitLength(),
                                         objEntry.getSubEntry(subIndex).getSdoAccess(),
                                         objEntry.getSubEntry(subIndex).getPdoAccess());
                                     break;

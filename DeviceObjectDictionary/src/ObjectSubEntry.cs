@@ -15,7 +15,7 @@ namespace DeviceObjectDictionary
             string name,
             byte subIndex,
             ObjectEntryDataType dataType,
-            byte bitLength,
+            uint bitLength,
             ObjectAccess access,
             ObjectPdoMapping pdoMapping) : base(parent, name, subIndex, dataType, bitLength, access, pdoMapping)
         {

@@ -21,7 +21,7 @@ namespace DeviceObjectDictionary
             string name,
             byte subIndex,
             ObjectEntryDataType dataType,
-            byte bitLength,
+            uint bitLength,
             ObjectAccess access,
             ObjectPdoMapping pdoMapping)
         {
@@ -44,7 +44,7 @@ namespace DeviceObjectDictionary
 
         public ObjectEntryDataType DataType { get; }
 
-        public byte BitLength { get; }
+        public uint BitLength { get; }
 
         public ObjectAccess Access { get; }
 

@@ -77,15 +77,15 @@ namespace MideRen
         /// Data must be added sequentially.</exception>
         public void AddData(double time, double value)
         {
-            // Equal times pass this check; only a time earlier than the last one is refused,
-            // before the lock is taken and before anything changes. The first sample may have any time.
-            if (_length > 0 && time < _lastTimeValue)
-            {
-                throw new ArgumentOutOfRangeException(nameof(time), "The sampling time is not sequential.");
-            }
-
             lock (_dataBlocksList)
             {
+                // Equal times pass this check; only a time earlier than the last one is refused,
+                // under the lock and before anything changes. The first sample may have any time.
+                if (_length > 0 && time < _lastTimeValue)
+                {
+                    throw new ArgumentOutOfRangeException(nameof(time), "The sampling time is not sequential.");
+                }
+
                 bool addNewBlockAfter = false;
                 SampleDataBlock block = null;
                 // The last block is reused while it has room. When the list is empty or the last

@@ -34,6 +34,11 @@ public class ObjectDictionaryTests : IObjectDictionaryComm
         Assert.Equal("1", od.GetObject(0x6060, 0).DefaultValues["Profile position"]);
         Assert.Equal("Product codes: 0x00001234, 0x00001235", od.GetSupportedProductCodesAsString());
         Assert.Equal("Software version: FW-00000001, FW-00000002", od.GetSupportedSoftwareVersionsAsString());
+
+        // A string of 32 characters is 256 bits long.
+        var longString = Encoding.UTF8.GetBytes("<ObjectDictionary><Object><ObjectEntry><Index>0x1008</Index><Name>Name</Name><IsPrivate>false</IsPrivate><DataType>VS</DataType><MaxSubIndex>0x00</MaxSubIndex><ObjectCode>VAR</ObjectCode><Saveable>no</Saveable>"
+            + "<Sub><SubEntry><SubIndex>0x00</SubIndex><Name>Name</Name><DataType>VS</DataType><Access>read only</Access><BitLength>256</BitLength></SubEntry></Sub></ObjectEntry></Object></ObjectDictionary>");
+        Assert.Equal(256u, new ObjectDictionary(longString, this).GetObject(0x1008, 0).BitLength);
     }
 
     [Fact]

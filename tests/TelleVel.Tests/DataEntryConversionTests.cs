@@ -21,6 +21,9 @@ namespace TelleVel.Tests
 
             entry.SetValueFromString("7", ODFormatEnum.DEC);
             Assert.Equal("0007", entry.GetValueAsString(ODFormatEnum.DEC4));
+
+            var name = new DataEntry<string> { ValueType = ObjectEntryDataType.VS, Value = "Drive" };
+            Assert.Equal("Drive", name.GetValueAsString(ODFormatEnum.HEX));
         }
 
         [Fact]

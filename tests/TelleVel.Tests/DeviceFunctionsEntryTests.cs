@@ -57,5 +57,11 @@ namespace TelleVel.Tests
             Assert.False(firmware.CheckLoadFromFileButtonEditability(null, null, SystemState.Error));
             Assert.False(firmware.CheckRemoveFromProjectButtonEditability(null, null, SystemState.Error));
         }
+
+        [Fact]
+        public void TheMovingTestGridIsLockedWhileTheTestRuns()
+        {
+            Assert.False(new StandardMovingTestEditabilityStrategy().CheckDataGridEditability(null, null, SystemState.MovingTest));
+        }
     }
 }

@@ -104,7 +104,7 @@ namespace TelleVel.Models.DataEntries {
         /// <param name="dataFormat">The dataFormat of the string.</param>
         /// <returns>The value as string.</returns>
         public string GetValueAsString(ODFormatEnum dataFormat) {
-            if (ValueType == ObjectEntryDataType.OS) {
+            if (ValueType == ObjectEntryDataType.OS || ValueType == ObjectEntryDataType.VS) {
                 return Value != null ? Value.ToString() : string.Empty;
             }
 

@@ -215,7 +215,7 @@ namespace TelleVel.ViewModels.ActualValues
                 {
                     // The bit length comes from the connected system's device dictionary when the
                     // object is found there, and otherwise from the ODType row.
-                    byte objectLenBit = 0;
+                    uint objectLenBit = 0;
                 
                     ZenneTraSystem zenneTraSystem = moduleEntry.GetZenneTraSystem();
 

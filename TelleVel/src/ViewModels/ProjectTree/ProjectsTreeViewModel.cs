@@ -317,10 +317,10 @@ namespace TelleVel.ViewModels.ProjectTree
             if (property != null)
             {
                 int index = Project.Properties.IndexOf(property);
-                // An existing user role entry is cast to ComboBoxPropertyKeyValuePair, its options
-                // are reset to the names of the UserRoles enum, and it is enabled before its value
-                // is set.
-                if (key == EnumHelper.GetDescription(PropertiesType.ProjectUserLevel))
+                // An existing user role entry that is a ComboBoxPropertyKeyValuePair has its options
+                // reset to the names of the UserRoles enum, and it is enabled before its value is
+                // set. Any other user role entry only gets its value, in the last branch.
+                if (key == EnumHelper.GetDescription(PropertiesType.ProjectUserLevel) && Project.Properties[index] is ComboBoxPropertyKeyValuePair)
                 {
                     (Project.Properties[index] as ComboBoxPropertyKeyValuePair).PropertyType = EnumHelper
                         .GetDescription(PropertyTypeEnum.ComboBox);

@@ -245,7 +245,7 @@ namespace TelleVel.ViewModels.Tabs
         {
             if (e.PropertyName == "IsBusy")
             {
-                IsBusy = !UiControlService.IsBusy;
+                IsBusy = UiControlService.IsBusy;
             }
         }
     }

@@ -178,12 +178,13 @@ namespace TelleVel.ViewModels.Widgets
                         statusWord = ModuleEntry.GetZenneTraSystem().SystemDevice.StatusWord;
                         if ((statusWord & 0x8) != 0)
                             throw new Exception(Resources.UCAutosetupViewModel_Autosetup_Device_fault);
-                        // Re-enables the button and marks the system Idle when the device
-                        // reports no connection.
+                        // Re-enables the button, marks the system Idle and ends the run when the
+                        // device reports no connection.
                         if (!ModuleEntry.GetZenneTraSystem().SystemDevice.IsConnectedAny)
                         {
                             IsAutosetupEnabled = true;
                             moduleEntry.GetZenneTraSystem().SetSystemState(AutosetupModuleEntry, SystemState.Idle);
+                            return AutosetupResult.DeviceNotConnected;
                         }
                     }
 

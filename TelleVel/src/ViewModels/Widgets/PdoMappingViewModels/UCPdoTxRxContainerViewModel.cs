@@ -316,7 +316,7 @@ namespace TelleVel.ViewModels.Widgets.PdoMappingViewModels
                                                           {
                                                               Index = objectDictionaryElement.Index,
                                                               SubIndex = objectDictionaryElement.SubIndex,
-                                                              ObjectLength = moduleEntry.GetZenneTraSystem().SystemDevice.DeviceDictionary.GetObject(
+                                                              ObjectLength = (byte)moduleEntry.GetZenneTraSystem().SystemDevice.DeviceDictionary.GetObject(
                                                                   objectDictionaryElement.Index,
                                                                   objectDictionaryElement.SubIndex).BitLength,
                                                               Description = objectDictionaryElement.Name,

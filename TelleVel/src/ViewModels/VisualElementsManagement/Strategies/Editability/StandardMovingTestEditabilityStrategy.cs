@@ -172,7 +172,7 @@ namespace TelleVel.ViewModels.VisualElementsManagement.Strategies.Editability
         /// </summary>
         public bool CheckDataGridEditability(ModuleEntry moduleEntry, UIControlService controlService, SystemState systemState)
         {
-            return (systemState == SystemState.Idle || systemState == SystemState.Disconnected) || !IsModuleEntrySystemDeviceInError(moduleEntry);
+            return (systemState == SystemState.Idle || systemState == SystemState.Disconnected) && !IsModuleEntrySystemDeviceInError(moduleEntry);
         }
 
         /// <summary>
